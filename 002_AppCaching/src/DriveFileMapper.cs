@@ -1,0 +1,60 @@
+using BrireBex.Core.Entity;
+using BrireBex.Core.Mapper;
+using BrireBex.Core.Utils;
+using Microsoft.Extensions.Logging;
+using Resources;
+
+namespace App.Caching
+{
+    public class DriveFileMapper
+    {
+        private readonly ILogger<DriveFileMapper> _logger;
+
+        public DriveFileMapper(ILogger<DriveFileMapper> logger)
+        {
+            _logger = logger;
+        }
+
+        protected virtual DriveFileWithPermissions CreateFileEntity()
+        {
+            return new DriveFileWithPermissions();
+        }
+
+        /// <summary>
+        /// Maps a remote entry to a file record; a null entry yields null.
+        /// </summary>
+        public virtual DriveFileWithPermissions MapFile(a.af entity)
+        {
+            if (entity == null) return null;
+
+            var result = CreateFileEntity();
+            result.Id = entity.A();
+            result.Name = entity.d();
+            result.LastModifyingDatetime = entity.D()?.ToString();
+            result.IsFolder = entity.C();
+            result.CreationDate = entity.a()?.ToString();
+            // When no MIME type is given, a fixed folder or file default is picked from the folder
+            // flag.
+            result.MimeType = entity.c() ?? (entity.C() ? StringTable.GetString20() : StringTable.GetStringAlt19());
+            result.Size = (entity.E().ToString()) ?? StringTable.GetStringAlt09();
+
+            if (result.Id != null)
+            {
+                // ParentId keeps the Id from its last separator onward; an Id without the
+                // separator gives index -1 and Remove throws.
+                result.ParentId = result.Id.Remove(0, result.Id.LastIndexOf(StringTable.GetStringAlt01()));
+                // The extension is the text after the last dot, lower-cased; a name without a dot
+                // yields the whole name.
+                result.Extension = result.Id.ToLower().Split(StringTable.GetStringAlt21()).Last();
+            }
+
+            // Folders get no extension even when their name contains a dot.
+            if (result.IsFolder)
+            {
+                result.Extension = null;
+            }
+
+            return result;
+        }
+    }
+}

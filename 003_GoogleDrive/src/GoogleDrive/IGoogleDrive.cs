@@ -1,0 +1,11 @@
+using BrireBex.Core.Entity;
+
+namespace GoogleDrive {
+
+    /// <summary>
+    /// Type argument that ties the generic Core services to this drive.
+    /// </summary>
+    public interface IGoogleDrive : IDriveType {
+        public const string GoogleDriveName = "GoogleDrive";
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using A;
+using bc;
+using Envelope;
+
+namespace Attestation;
+
+/// <summary>
+/// Packs a payload with its timestamp and key entries into a ZIP archive, and reads such an archive
+/// back.
+/// </summary>
+public class ZipSerializer : ValidatorFactory
+{
+    /// <summary>Packs the payload together with the timestamp and key entries into a ZIP archive.</summary>
+    public byte[] CreateArchive(byte[] payload, System.Collections.Generic.IEnumerable<byte[]> timestamps, KeyEntry[] keyEntries)
+    {
+        using var outputZip = new MemoryStream();
+
+        // The archive must be disposed before ToArray below, because disposing writes the central
+        // directory; reading the stream earlier would give an incomplete ZIP.
+        using (var outZip = new ZipArchive(outputZip, ZipArchiveMode.Update))
+        {
+            // Timestamp and key entries are written before the payload entry.
+            outZip.AddPayloadEntries(timestamps, keyEntries);
+
+            var payEntry = outZip.CreateEntry(EntryMatcher.A(EntryKind.Fc).a());
+            using (var fileStream = new MemoryStream(payload))
+            using (var entryStream = payEntry.Open())
+                fileStream.CopyTo(entryStream);
+        }
+
+        return outputZip.ToArray();
+    }
+
+    /// <summary>Unpacks an archive made by <see cref="CreateArchive"/>.</summary>
+    public ArchiveContents ReadArchive(byte[] data)
+    {
+        var fileObj = new ArchiveContents();
+        using (var zipStream = new MemoryStream(data))
+        using (var archive = new ZipArchive(zipStream, ZipArchiveMode.Read))
+        {
+            // The payload entry name is looked up from the archive itself; if it is missing,
+            // GetEntry returns null and Open throws.
+            var entry = archive.GetEntry(EntryMatcher.A(archive).a());
+            using (var dataStream = entry.Open())
+            {
+                var memoryStream = new MemoryStream();
+                dataStream.CopyTo(memoryStream);
+                fileObj.A(memoryStream.ToArray());
+            }
+
+            {
+                // Timestamps come back as raw bytes, in entry-number order.
+                fileObj.A(archive.ReadNumberedEntries(Messages.T()));
+            }
+            {
+                var rBytes = archive.ReadNumberedEntries(Messages.t());
+                // Key entries were written as ASCII, so they are decoded as ASCII here.
+                fileObj.A(rBytes.Select(Encoding.ASCII.GetString));
+            }
+            {
+                var rBytes = archive.ReadNumberedEntries(Messages.U()).Select(Encoding.UTF8.GetString).ToList();
+                // The UTF-8 list is set only when at least one entry exists, so archives without
+                // these entries leave that field untouched.
+                if (rBytes.Count > 0)
+                    fileObj.a(rBytes);
+            }
+        }
+
+        return fileObj;
+    }
+}

@@ -1,0 +1,9 @@
+namespace App.Configuration;
+
+public interface ISessionProvider
+{
+    /// <summary>
+    /// Returns the session key held for the current pairing session.
+    /// </summary>
+    CryptoContracts.SessionKey GetSession();
+}

@@ -1,0 +1,17 @@
+using LanroRen.Core;
+using Org.BouncyCastle.Crypto;
+
+namespace App.Configuration
+{
+    public static class KeyPairExtensions
+    {
+        /// <summary>
+        /// Prefers the key pair marked for encryption, and falls back to the default pair when
+        /// there is none.
+        /// </summary>
+        public static AsymmetricCipherKeyPair ToRsaKeyPair(this CryptoContracts.CertificateOptions options)
+        {
+            return options.A(RsaKeyType.Encryption) ?? options.A();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using BRADENOR.Models;
+using BrireBex.Nextcloud.Fichiers;
+using ReactiveUI;
+
+namespace BRADENOR.ViewModels;
+
+/// <summary>
+/// Common base that gives every view model ReactiveUI change notification.
+/// </summary>
+public class ViewModelBase : ReactiveObject
+{
+}

@@ -1,0 +1,22 @@
+using System.Reactive.Linq;
+using Avalonia.Controls;
+using Avalonia.ReactiveUI;
+using BRADENOR.Helpers;
+using BRADENOR.Models;
+using BRADENOR.ViewModels.Interfaces;
+using ReactiveUI;
+using Splat;
+
+namespace BRADENOR.Views
+{
+    public partial class GroupKeysButtonView : UserControl
+    {
+        public GroupKeysButtonView()
+        {
+            InitializeComponent();
+            // The view model comes from the Splat locator rather than a parent DataContext, so
+            // every XAML binding here depends on IGroupsViewModel being registered.
+            DataContext = DependencyResolverMixins.GetService<IGroupsViewModel>(Locator.Current);
+        }
+    }
+}

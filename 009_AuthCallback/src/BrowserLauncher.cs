@@ -24,7 +24,7 @@ namespace AuthCallback
             query??=new Dictionary<string, string>(); 
             // Values are URL-encoded but keys are inserted as given; a null or empty query still
             // appends the separator with nothing after it.
-            string url = authorizeRequestUrl+Constants.Url.Separator+String.Join(Constants.Url.QuerySeperator,query.Select(x=>String.Format(Constants.Url.QueryFormat,x.Key,System.Web.HttpUtility.UrlEncode(x.Value))));
+            string url = authorizeRequestUrl+Constants.Url.QueryStart+String.Join(Constants.Url.QuerySeperator,query.Select(x=>String.Format(Constants.Url.QueryFormat,x.Key,System.Web.HttpUtility.UrlEncode(x.Value))));
             try
             {
                 // Fallback below runs only when starting the address directly throws, so each

@@ -53,3 +53,10 @@ public interface IDriveClient
     public Task<DriveFileEntity> MoveFileAsync(DriveFileEntity fileEntity, string newParentId);
     public Task UpdateFilePermissionAsync(DriveFileEntity fileEntity, string permissionId, bool isWriter);
 }
+
+/// <summary>
+/// The client of one drive type.
+/// </summary>
+public interface IDriveClient<T> : IDriveClient where T : IDriveType
+{
+}

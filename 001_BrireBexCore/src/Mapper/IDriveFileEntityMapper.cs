@@ -11,3 +11,10 @@ public interface IDriveFileEntityMapper
 
     List<DriveFileEntity> MapMultiple(string jsonContent);
 }
+
+/// <summary>
+/// The drive-file mapper of one drive type.
+/// </summary>
+public interface IDriveFileEntityMapper<T> : IDriveFileEntityMapper where T : IDriveType
+{
+}

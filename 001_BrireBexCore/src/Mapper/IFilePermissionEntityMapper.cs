@@ -10,3 +10,10 @@ public interface IFilePermissionEntityMapper
     public FilePermissionEntity MapSingle(string jsonContent);
     public List<FilePermissionEntity> MapMultiple(string jsonContent);
 }
+
+/// <summary>
+/// The permission mapper of one drive type.
+/// </summary>
+public interface IFilePermissionEntityMapper<T> : IFilePermissionEntityMapper where T : IDriveType
+{
+}

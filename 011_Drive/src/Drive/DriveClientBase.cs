@@ -64,11 +64,11 @@ namespace Drive
                 if (Directory.Exists(fileId))
                     Directory.Delete(fileId, true);
 
-                return Task.FromResult(FileDeletionStatus.DELETED);
+                return Task.FromResult(FileDeletionStatus.Ok);
             }
             catch
             {
-                return Task.FromResult(FileDeletionStatus.NOT_DELETED);
+                return Task.FromResult(FileDeletionStatus.Error);
             }
         }
 
@@ -120,7 +120,7 @@ namespace Drive
             else if (Directory.Exists(fileId))
                 Directory.Move(fileId, directoryName);
 
-            return Task.FromResult(FileRenameStatus.RENAMED);
+            return Task.FromResult(FileRenameStatus.Ok);
         }
 
         public Task<FileRenameStatus> RenameFileAsync(DriveFileEntity driveFile)

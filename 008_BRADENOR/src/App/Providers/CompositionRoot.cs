@@ -1,0 +1,21 @@
+using BrireBex.Core.Client;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+
+namespace App.Providers
+{
+    /// <summary>
+    /// Creates the program's services: the drive clients and the application services.
+    /// </summary>
+    public static class CompositionRoot
+    {
+        public static IServiceProvider Build()
+        {
+            var services = new ServiceCollection();
+            var driveTypeByName = new Dictionary<string, Type>();
+            services.AddLogging();
+            services.AddSingleton<IDriveClientProvider>(provider => new DriveClientProvider(provider, driveTypeByName));
+            return services.BuildServiceProvider();
+        }
+    }
+}

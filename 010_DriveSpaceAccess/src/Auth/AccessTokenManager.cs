@@ -1,6 +1,7 @@
 namespace Auth;
 
 using App.Resources;
+using AuthCallback;
 using BrireBex.Core.Auth;
 using BrireBex.Core.Entity;
 using BrireBex.Core.Exceptions;
@@ -52,12 +53,12 @@ public class AccessTokenManager : IAccessTokenManagerProvider<IOneDriveDriveType
     /// </summary>
     public IBrowserOpener GetBrowserOpener()
     {
-        return _browserOpener ?? new SystemBrowserOpener();
+        return _browserOpener ?? new BrowserLauncher();
     }
 
     public ICallbackManager GetCallbackManager()
     {
-        return new CallbackManager();
+        return new CallbackListener();
     }
 
     public IUserAuth GetUserAuth()

@@ -11,7 +11,7 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Text;
 using System.Threading.Tasks;
-using BrireBex.Utils;
+using AuthCallback;
 using BrireBex.Core.Provider;
 using Microsoft.Extensions.Logging;
 using App.Resources;
@@ -52,7 +52,7 @@ namespace Auth
         /// </summary>
         private GraphDriveRequestor(GraphDriveRequestor parent, string driveId) : base(
             parent.driveFileEntityMapper,
-            parent.filePermissionEntityMapper,
+            (IFilePermissionEntityMapper<IOneDriveDriveType>)parent.filePermissionEntityMapper,
             parent.driveFileEntityChildrensMapper,
             parent.connectionEntityMapper,
             parent._client)
@@ -136,7 +136,7 @@ namespace Auth
         protected override HttpRequestMessage GenerateRequestForCreate(string accessToken, Stream fileContent, string fileName, string parentId, Func<Stream, Stream>? contentTransform = null)
         {
             string nameFile = Path.GetFileName(fileName);
-            var content = ContentBuilder.A(fileContent, contentTransform, true);
+            var content = StreamContentFactory.Create(fileContent, contentTransform, true);
             return httpFactory.HttpRequesterDefault(HttpMethod.Put, PrefixUrlForPath(parentId) + ReplaceSpecialCharacters(nameFile) + StringTable.GetString19(), accessToken, content);
         }
 
@@ -289,11 +289,11 @@ namespace Auth
         {
             if (driveId == null)
             {
-                return httpFactory.HttpRequesterDefault(HttpMethod.Put, driveUrl() + StringTable.GetString18() + fileId + StringTable.GetString19(), accessToken, ContentBuilder.A(fileContent, contentTransform, true));
+                return httpFactory.HttpRequesterDefault(HttpMethod.Put, driveUrl() + StringTable.GetString18() + fileId + StringTable.GetString19(), accessToken, StreamContentFactory.Create(fileContent, contentTransform, true));
             }
             else
             {
-                return httpFactory.HttpRequesterDefault(HttpMethod.Put, StringTable.GetString20() + driveId + StringTable.GetString18() + fileId + StringTable.GetString19(), accessToken, ContentBuilder.A(fileContent, contentTransform, true));
+                return httpFactory.HttpRequesterDefault(HttpMethod.Put, StringTable.GetString20() + driveId + StringTable.GetString18() + fileId + StringTable.GetString19(), accessToken, StreamContentFactory.Create(fileContent, contentTransform, true));
             }
         }
 
@@ -444,6 +444,13 @@ namespace Auth
             return httpFactory.HttpRequesterDefault(HttpMethod.Get, StringTable.GetString30() + p_accessTokenEntity.AccountId, p_accessTokenEntity.AccessToken);
         }
 
+        protected override HttpRequestMessage GenerateRequestForLogoutUser(string accessToken)
+        {
+            // Sign-out is local: DriveSpaceClient removes the stored token and never asks the
+            // server, which keeps no session to end for one token.
+            throw new NotSupportedException();
+        }
+
         private string PrefixUrlForPath(string? parentId)
         {
             if (!string.IsNullOrEmpty(parentId))
@@ -473,6 +480,12 @@ namespace Auth
         {
             // The email is appended to the URL path as given, without escaping.
             return httpFactory.HttpRequesterDefault(HttpMethod.Delete, driveUrl() + StringTable.GetString18() + driveDatas.Id + StringTable.GetString38() + toEmail, userAccessToken.AccessToken);
+        }
+
+        protected override HttpRequestMessage GenerateRequestToGetUserPermissionEmail(DriveFileEntity driveDatas, string toEmail, AccessTokenEntity userAccessToken)
+        {
+            // Same permission address as revoke and update; the reply is handed back unparsed.
+            return httpFactory.HttpRequesterDefault(HttpMethod.Get, driveUrl() + StringTable.GetString18() + driveDatas.Id + StringTable.GetString38() + toEmail, userAccessToken.AccessToken);
         }
 
         protected override HttpRequestMessage GenerateRequestForMove(DriveFileEntity file, string destinationFolderId, AccessTokenEntity userAccessToken)

@@ -1,0 +1,118 @@
+namespace App.Resources;
+
+/// <summary>
+/// The Graph part's hidden texts: addresses, form and JSON keys, scopes, provider name and error
+/// texts. Each GetStringN returns slot N of the cache. The texts themselves are not part of this
+/// code base, so the cache stays unfilled and every accessor returns null.
+/// </summary>
+internal static class StringTable
+{
+    internal static string[] CachedStrings = new string[106];
+
+    public static string GetString0() => CachedStrings[0];
+    public static string GetString1() => CachedStrings[1];
+    public static string GetString2() => CachedStrings[2];
+    public static string GetString3() => CachedStrings[3];
+    public static string GetString4() => CachedStrings[4];
+    public static string GetString5() => CachedStrings[5];
+    public static string GetString6() => CachedStrings[6];
+    public static string GetString7() => CachedStrings[7];
+    public static string GetString8() => CachedStrings[8];
+    public static string GetString9() => CachedStrings[9];
+    public static string GetString10() => CachedStrings[10];
+    public static string GetString11() => CachedStrings[11];
+    public static string GetString12() => CachedStrings[12];
+    public static string GetString13() => CachedStrings[13];
+    public static string GetString14() => CachedStrings[14];
+    public static string GetString15() => CachedStrings[15];
+    public static string GetString16() => CachedStrings[16];
+    public static string GetString17() => CachedStrings[17];
+    public static string GetString18() => CachedStrings[18];
+    public static string GetString19() => CachedStrings[19];
+    public static string GetString20() => CachedStrings[20];
+    public static string GetString21() => CachedStrings[21];
+    public static string GetString22() => CachedStrings[22];
+    public static string GetString23() => CachedStrings[23];
+    public static string GetString24() => CachedStrings[24];
+    public static string GetString25() => CachedStrings[25];
+    public static string GetString26() => CachedStrings[26];
+    public static string GetString27() => CachedStrings[27];
+    public static string GetString28() => CachedStrings[28];
+    public static string GetString29() => CachedStrings[29];
+    public static string GetString30() => CachedStrings[30];
+    public static string GetString31() => CachedStrings[31];
+    public static string GetString32() => CachedStrings[32];
+    public static string GetString33() => CachedStrings[33];
+    public static string GetString34() => CachedStrings[34];
+    public static string GetString35() => CachedStrings[35];
+    public static string GetString36() => CachedStrings[36];
+    public static string GetString37() => CachedStrings[37];
+    public static string GetString38() => CachedStrings[38];
+    public static string GetString39() => CachedStrings[39];
+    public static string GetString40() => CachedStrings[40];
+    public static string GetString41() => CachedStrings[41];
+    public static string GetString42() => CachedStrings[42];
+    public static string GetString43() => CachedStrings[43];
+    public static string GetString44() => CachedStrings[44];
+    public static string GetString45() => CachedStrings[45];
+    public static string GetString46() => CachedStrings[46];
+    public static string GetString47() => CachedStrings[47];
+    public static string GetString48() => CachedStrings[48];
+    public static string GetString49() => CachedStrings[49];
+    public static string GetString50() => CachedStrings[50];
+    public static string GetString51() => CachedStrings[51];
+    public static string GetString52() => CachedStrings[52];
+    public static string GetString53() => CachedStrings[53];
+    public static string GetString54() => CachedStrings[54];
+    public static string GetString55() => CachedStrings[55];
+    public static string GetString56() => CachedStrings[56];
+    public static string GetString57() => CachedStrings[57];
+    public static string GetString58() => CachedStrings[58];
+    public static string GetString59() => CachedStrings[59];
+    public static string GetString60() => CachedStrings[60];
+    public static string GetString61() => CachedStrings[61];
+    public static string GetString62() => CachedStrings[62];
+    public static string GetString63() => CachedStrings[63];
+    public static string GetString64() => CachedStrings[64];
+    public static string GetString65() => CachedStrings[65];
+    public static string GetString66() => CachedStrings[66];
+    public static string GetString67() => CachedStrings[67];
+    public static string GetString68() => CachedStrings[68];
+    public static string GetString69() => CachedStrings[69];
+    public static string GetString70() => CachedStrings[70];
+    public static string GetString71() => CachedStrings[71];
+    public static string GetString72() => CachedStrings[72];
+    public static string GetString73() => CachedStrings[73];
+    public static string GetString74() => CachedStrings[74];
+    public static string GetString75() => CachedStrings[75];
+    public static string GetString76() => CachedStrings[76];
+    public static string GetString77() => CachedStrings[77];
+    public static string GetString78() => CachedStrings[78];
+    public static string GetString79() => CachedStrings[79];
+    public static string GetString80() => CachedStrings[80];
+    public static string GetString81() => CachedStrings[81];
+    public static string GetString82() => CachedStrings[82];
+    public static string GetString83() => CachedStrings[83];
+    public static string GetString84() => CachedStrings[84];
+    public static string GetString85() => CachedStrings[85];
+    public static string GetString86() => CachedStrings[86];
+    public static string GetString87() => CachedStrings[87];
+    public static string GetString88() => CachedStrings[88];
+    public static string GetString89() => CachedStrings[89];
+    public static string GetString90() => CachedStrings[90];
+    public static string GetString91() => CachedStrings[91];
+    public static string GetString92() => CachedStrings[92];
+    public static string GetString93() => CachedStrings[93];
+    public static string GetString94() => CachedStrings[94];
+    public static string GetString95() => CachedStrings[95];
+    public static string GetString96() => CachedStrings[96];
+    public static string GetString97() => CachedStrings[97];
+    public static string GetString98() => CachedStrings[98];
+    public static string GetString99() => CachedStrings[99];
+    public static string GetString100() => CachedStrings[100];
+    public static string GetString101() => CachedStrings[101];
+    public static string GetString102() => CachedStrings[102];
+    public static string GetString103() => CachedStrings[103];
+    public static string GetString104() => CachedStrings[104];
+    public static string GetString105() => CachedStrings[105];
+}

@@ -33,7 +33,7 @@ namespace App.Caching
         /// </summary>
         public IBrowserOpener GetBrowserOpener()
         {
-            return new global::A.A();
+            return new AuthCallback.BrowserLauncher();
         }
 
         /// <summary>

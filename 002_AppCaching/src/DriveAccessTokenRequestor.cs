@@ -49,7 +49,7 @@ namespace App.Caching
                 var respond = JsonSerializer.Deserialize<LoginFlowResponse>(responseStr);
                 // Opens the login URL from the response so the user can approve access in the
                 // browser while polling runs.
-                _browserOpener!.OpenBrowserOnUrl(respond!.Login);
+                _browserOpener!.OpenBrowserOnUrl(respond!.Login, null);
 
                 return await PollLoginAsync(respond!);
             }

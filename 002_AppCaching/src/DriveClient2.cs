@@ -131,7 +131,7 @@ namespace App.Caching
             // Success is always reported once the call returns without throwing; its result is not
             // checked.
             await client.DeleteFile(idFile);
-            return FileDeletionStatus.SUCCESS;
+            return FileDeletionStatus.Ok;
         }
 
         /// <summary>
@@ -221,9 +221,9 @@ namespace App.Caching
         /// <summary>
         /// Replace a file's content by uploading it again to its folder
         /// </summary>
-        public override async Task<DriveFileEntity> UpdateFileAsync(string path, Stream inputStream, string fileId, string filePath = null, string parentId = null, Func<Stream, Stream> postProcessStream = null)
+        public override async Task<DriveFileEntity> UpdateFileAsync(string path, Stream inputStream, string fileName, string fileId = null, string parentId = null, Func<Stream, Stream> postProcessStream = null)
         {
-            if (filePath == null)
+            if (fileId == null)
             {
                 throw new Exception(StringTable.GetStringAlt35());
             }
@@ -231,8 +231,8 @@ namespace App.Caching
             // The split uses the last '/': for "a/b/c.txt" the parent is "a/b/" (slash kept) and
             // the name is "c.txt"; the content is replaced by uploading to the same folder under
             // the same name.
-            string parentFolder = filePath.Substring(0, filePath.LastIndexOf('/') + 1);
-            string fileName = filePath.Substring(filePath.LastIndexOf('/') + 1);
+            string parentFolder = fileId.Substring(0, fileId.LastIndexOf('/') + 1);
+            fileName = fileId.Substring(fileId.LastIndexOf('/') + 1);
 
             return await CreateFileAsync(path, inputStream, fileName, parentFolder, postProcessStream);
         }
@@ -256,14 +256,14 @@ namespace App.Caching
                 // instead of propagating.
                 if (await client.MoveFile(idFileToRename, CacheKeyBuilder.GetParentPath(idFileToRename, client.BasePath) + newFileName))
                 {
-                    return FileRenameStatus.SUCCESS;
+                    return FileRenameStatus.Ok;
                 }
-                return FileRenameStatus.ERROR;
+                return FileRenameStatus.Error;
 
             }
             catch (Exception)
             {
-                return FileRenameStatus.ERROR;
+                return FileRenameStatus.Error;
             }
 
         }
@@ -472,6 +472,63 @@ namespace App.Caching
             };
 
             return this.GenerateConnectedRequest(HttpMethod.Put, pAccessToken.AccessToken, StringTable.GetString12() + pPermissionId, formData);
+        }
+
+        // The operations below are overridden above with WebDAV calls, so their base request builders are
+        // never used.
+        protected override HttpRequestMessage GenerateRequestForDriveDatas(string accessToken, string uri)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForDriveFolder(string accessToken, string id, string? referenceDriveId = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForFileContent(string accessToken, string fileId, string? remoteItemid = null, string? parentReferenceDriveId = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForDelete(string accessToken, string fileId)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForCreate(string accessToken, Stream file, string fileName, string parentId, Func<Stream, Stream>? streamContentWriter = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForCreateDriveFolder(string accessToken, string folderName, string parentId)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForUpdate(string accessToken, Stream file, string fileName, string fileId, string? parentRefDriveId = null, Func<Stream, Stream>? streamContentWriter = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForUserInformations(AccessTokenEntity accessToken)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForLogoutUser(string accessToken)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForRename(string accessToken, string filename, string fileId)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override HttpRequestMessage GenerateRequestForMove(DriveFileEntity fileEntity, string newParentId, AccessTokenEntity accessToken)
+        {
+            throw new NotSupportedException();
         }
 
         protected override IFilePermissionEntityMapper GetFilePermissionEntityMapper(AccessTokenEntity accessToken)

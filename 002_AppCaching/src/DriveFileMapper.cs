@@ -3,6 +3,7 @@ using BrireBex.Core.Mapper;
 using BrireBex.Core.Utils;
 using Microsoft.Extensions.Logging;
 using Resources;
+using WebDAVClient.Model;
 
 namespace App.Caching
 {
@@ -23,20 +24,20 @@ namespace App.Caching
         /// <summary>
         /// Maps a remote entry to a file record; a null entry yields null.
         /// </summary>
-        public virtual DriveFileWithPermissions MapFile(a.af entity)
+        public virtual DriveFileWithPermissions MapFile(Item entity)
         {
             if (entity == null) return null;
 
             var result = CreateFileEntity();
-            result.Id = entity.A();
-            result.Name = entity.d();
-            result.LastModifyingDatetime = entity.D()?.ToString();
-            result.IsFolder = entity.C();
-            result.CreationDate = entity.a()?.ToString();
+            result.Id = entity.Href;
+            result.Name = entity.DisplayName;
+            result.LastModifyingDatetime = entity.LastModified?.ToString();
+            result.IsFolder = entity.IsCollection;
+            result.CreationDate = entity.CreationDate?.ToString();
             // When no MIME type is given, a fixed folder or file default is picked from the folder
             // flag.
-            result.MimeType = entity.c() ?? (entity.C() ? StringTable.GetString20() : StringTable.GetStringAlt19());
-            result.Size = (entity.E().ToString()) ?? StringTable.GetStringAlt09();
+            result.MimeType = entity.ContentType ?? (entity.IsCollection ? StringTable.GetString20() : StringTable.GetStringAlt19());
+            result.Size = (entity.ContentLength.ToString()) ?? StringTable.GetStringAlt09();
 
             if (result.Id != null)
             {

@@ -38,12 +38,12 @@ namespace App.Caching
 
             // The server is taken from the stored access token, which packs server, login name and
             // password.
-            var accountId = PageCacheExtensions.B(_tokenEntity.AccessToken).Server;
+            var accountId = PageCacheExtensions.GetPathVerify(_tokenEntity.AccessToken).Server;
 
             var permission = new FilePermissionDetails
             {
                 Id = StaticTools.Get(children, (XName)StringTable.GetStringAlt23()),
-                Roles = PageCacheExtensions.A(StaticTools.Get(children, (XName)StringTable.GetString16())),
+                Roles = PageCacheExtensions.ToAccessLevel(StaticTools.Get(children, (XName)StringTable.GetString16())),
                 Email = accountId + PageCacheExtensions.PathSeparator + StaticTools.Get(children, (XName)StringTable.GetString24())
             };
 

@@ -13,7 +13,7 @@ public static class PageCacheExtensions
     [Obsolete("Use NCTools.BasicAuthToken.")]
     public static string ToBasicToken(this LoginCredentials auth)
     {
-        return CacheKeyBuilder.EncodeBasicToken(auth);
+        return CacheKeyBuilder.GetToken(auth);
     }
 
     /// <summary>
@@ -31,7 +31,7 @@ public static class PageCacheExtensions
         return FilePermissionEntity.ACCESS_NONE;
     }
 
-    public static string ToAccessCode(this string header)
+    public static string GetFilePermission(this string header)
     {
         if (FilePermissionEntity.ACCESS_WRITE == header)
             return 19.ToString();
@@ -51,7 +51,7 @@ public static class PageCacheExtensions
     /// <summary>
     /// Fewer than three parts throws; parts past the third are ignored.
     /// </summary>
-    public static LoginCredentials ParseCredential(this string auth)
+    public static LoginCredentials GetPathVerify(this string auth)
     {
         var parts = auth.Split(PathSeparator, StringSplitOptions.None);
         return new LoginCredentials { Server = parts[0], LoginName = parts[1], AppPassword = parts[2] };
@@ -60,12 +60,12 @@ public static class PageCacheExtensions
     /// <summary>
     /// Writes only server and login name, never the password.
     /// </summary>
-    public static string FormatCredential(this LoginCredentials auth)
+    public static string GetLogin(this LoginCredentials auth)
     {
         return auth.Server + PathSeparator + auth.LoginName;
     }
 
-    public static string ToObjectPath(this LoginCredentials auth)
+    public static string getBasePath(this LoginCredentials auth)
     {
         return StringTable.GetString00() + auth.LoginName + StringTable.GetStringAlt01();
     }
@@ -78,7 +78,7 @@ public static class CacheKeyBuilder
     /// <summary>
     /// Base64 of the UTF-8 bytes, without the scheme prefix.
     /// </summary>
-    public static string EncodeBasicToken(LoginCredentials authData)
+    public static string GetToken(LoginCredentials authData)
     {
         var token = authData.LoginName + StringTable.GetStringAlt03() + authData.AppPassword;
         return Convert.ToBase64String(Encoding.UTF8.GetBytes(token));

@@ -1708,5 +1708,888 @@ namespace App.Configuration {
         public static string Text416() {
             return Manager.GetString(StringTable.Entry543(), resourceCulture);
         }
+
+        public static string @as() {
+            return Manager.GetString(StringTable.Entry544(), resourceCulture);
+        }
+
+        public static string Bl() {
+            return Manager.GetString(StringTable.Entry545(), resourceCulture);
+        }
+
+        public static string Bm() {
+            return Manager.GetString(StringTable.Entry546(), resourceCulture);
+        }
+
+        public static string Bw() {
+            return Manager.GetString(StringTable.Entry547(), resourceCulture);
+        }
+
+        public static string CP() {
+            return Manager.GetString(StringTable.Entry548(), resourceCulture);
+        }
+
+        public static string Cb() {
+            return Manager.GetString(StringTable.Entry549(), resourceCulture);
+        }
+
+        public static string Cr() {
+            return Manager.GetString(StringTable.Entry550(), resourceCulture);
+        }
+
+        public static string Cx() {
+            return Manager.GetString(StringTable.Entry551(), resourceCulture);
+        }
+
+        public static string DN() {
+            return Manager.GetString(StringTable.Entry552(), resourceCulture);
+        }
+
+        public static string DO() {
+            return Manager.GetString(StringTable.Entry553(), resourceCulture);
+        }
+
+        public static string DT() {
+            return Manager.GetString(StringTable.Entry554(), resourceCulture);
+        }
+
+        public static string DV() {
+            return Manager.GetString(StringTable.Entry555(), resourceCulture);
+        }
+
+        public static string Dn() {
+            return Manager.GetString(StringTable.Entry556(), resourceCulture);
+        }
+
+        public static string E() {
+            return Manager.GetString(StringTable.Entry557(), resourceCulture);
+        }
+
+        public static string G() {
+            return Manager.GetString(StringTable.Entry558(), resourceCulture);
+        }
+
+        public static string H() {
+            return Manager.GetString(StringTable.Entry559(), resourceCulture);
+        }
+
+        public static string X() {
+            return Manager.GetString(StringTable.Entry560(), resourceCulture);
+        }
+
+        public static string aD() {
+            return Manager.GetString(StringTable.Entry561(), resourceCulture);
+        }
+
+        public static string aE() {
+            return Manager.GetString(StringTable.Entry562(), resourceCulture);
+        }
+
+        public static string aP() {
+            return Manager.GetString(StringTable.Entry563(), resourceCulture);
+        }
+
+        public static string aQ() {
+            return Manager.GetString(StringTable.Entry564(), resourceCulture);
+        }
+
+        public static string aR() {
+            return Manager.GetString(StringTable.Entry565(), resourceCulture);
+        }
+
+        public static string aS() {
+            return Manager.GetString(StringTable.Entry566(), resourceCulture);
+        }
+
+        public static string aV() {
+            return Manager.GetString(StringTable.Entry567(), resourceCulture);
+        }
+
+        public static string ad() {
+            return Manager.GetString(StringTable.Entry568(), resourceCulture);
+        }
+
+        public static string ag() {
+            return Manager.GetString(StringTable.Entry569(), resourceCulture);
+        }
+
+        public static string an() {
+            return Manager.GetString(StringTable.Entry570(), resourceCulture);
+        }
+
+        public static string ap() {
+            return Manager.GetString(StringTable.Entry571(), resourceCulture);
+        }
+
+        public static string aq() {
+            return Manager.GetString(StringTable.Entry572(), resourceCulture);
+        }
+
+        public static string ar() {
+            return Manager.GetString(StringTable.Entry573(), resourceCulture);
+        }
+
+        public static string az() {
+            return Manager.GetString(StringTable.Entry574(), resourceCulture);
+        }
+
+        public static string bY() {
+            return Manager.GetString(StringTable.Entry575(), resourceCulture);
+        }
+
+        public static string bi() {
+            return Manager.GetString(StringTable.Entry576(), resourceCulture);
+        }
+
+        public static string bp() {
+            return Manager.GetString(StringTable.Entry577(), resourceCulture);
+        }
+
+        public static string br() {
+            return Manager.GetString(StringTable.Entry578(), resourceCulture);
+        }
+
+        public static string bu() {
+            return Manager.GetString(StringTable.Entry579(), resourceCulture);
+        }
+
+        public static string bx() {
+            return Manager.GetString(StringTable.Entry580(), resourceCulture);
+        }
+
+        public static string cD() {
+            return Manager.GetString(StringTable.Entry581(), resourceCulture);
+        }
+
+        public static string cg() {
+            return Manager.GetString(StringTable.Entry582(), resourceCulture);
+        }
+
+        public static string ck() {
+            return Manager.GetString(StringTable.Entry583(), resourceCulture);
+        }
+
+        public static string cr() {
+            return Manager.GetString(StringTable.Entry584(), resourceCulture);
+        }
+
+        public static string cv() {
+            return Manager.GetString(StringTable.Entry585(), resourceCulture);
+        }
+
+        public static string d() {
+            return Manager.GetString(StringTable.Entry586(), resourceCulture);
+        }
+
+        public static string e() {
+            return Manager.GetString(StringTable.Entry587(), resourceCulture);
+        }
+
+        public static string f() {
+            return Manager.GetString(StringTable.Entry588(), resourceCulture);
+        }
+
+        public static string g() {
+            return Manager.GetString(StringTable.Entry589(), resourceCulture);
+        }
+
+        public static string BlobImportFilter() {
+            return Manager.GetString("BlobImportFilter", resourceCulture);
+        }
+
+        public static string GetCertificateMissing() {
+            return Manager.GetString("GetCertificateMissing", resourceCulture);
+        }
+
+        public static string GetCsrFailed() {
+            return Manager.GetString("GetCsrFailed", resourceCulture);
+        }
+
+        public static string GetCsrSubmitted() {
+            return Manager.GetString("GetCsrSubmitted", resourceCulture);
+        }
+
+        public static string GetEnvPath() {
+            return Manager.GetString("GetEnvPath", resourceCulture);
+        }
+
+        public static string GetKemUpgradeCompleted() {
+            return Manager.GetString("GetKemUpgradeCompleted", resourceCulture);
+        }
+
+        public static string GetKemUpgradeMessage() {
+            return Manager.GetString("GetKemUpgradeMessage", resourceCulture);
+        }
+
+        public static string GetKemUpgradeTitle() {
+            return Manager.GetString("GetKemUpgradeTitle", resourceCulture);
+        }
+
+        public static string GetRemoveFileRole() {
+            return Manager.GetString("GetRemoveFileRole", resourceCulture);
+        }
+
+        public static string GetSigningUpgradeMessage() {
+            return Manager.GetString("GetSigningUpgradeMessage", resourceCulture);
+        }
+
+        public static string GetSigningUpgradeTitle() {
+            return Manager.GetString("GetSigningUpgradeTitle", resourceCulture);
+        }
+
+        public static string GroupStatusKeyLoaded() {
+            return Manager.GetString("GroupStatusKeyLoaded", resourceCulture);
+        }
+
+        public static string GroupStatusKeyRegistered() {
+            return Manager.GetString("GroupStatusKeyRegistered", resourceCulture);
+        }
+
+        public static string GroupStatusPending() {
+            return Manager.GetString("GroupStatusPending", resourceCulture);
+        }
+
+        public static string KeysLoadedStatus() {
+            return Manager.GetString("KeysLoadedStatus", resourceCulture);
+        }
+
+        public static string KeysNotLoadedStatus() {
+            return Manager.GetString("KeysNotLoadedStatus", resourceCulture);
+        }
+
+        public static string NextcloudGatewayUnavailable() {
+            return Manager.GetString("NextcloudGatewayUnavailable", resourceCulture);
+        }
+
+        public static string NextcloudServerApprovalMessage() {
+            return Manager.GetString("NextcloudServerApprovalMessage", resourceCulture);
+        }
+
+        public static string PairingBrowserMessage() {
+            return Manager.GetString("PairingBrowserMessage", resourceCulture);
+        }
+
+        public static string PairingWaitingMessage() {
+            return Manager.GetString("PairingWaitingMessage", resourceCulture);
+        }
+
+        public static string PlatformTrustMessage() {
+            return Manager.GetString("PlatformTrustMessage", resourceCulture);
+        }
+
+        public static string Recipients_FileName() {
+            return Manager.GetString("Recipients_FileName", resourceCulture);
+        }
+
+        public static string SomeKeysNotLoadedNotice() {
+            return Manager.GetString("SomeKeysNotLoadedNotice", resourceCulture);
+        }
+
+        public static string ActiveSessions {
+            get {
+                return Manager.GetString("ActiveSessions", resourceCulture);
+            }
+        }
+
+        public static string AddMailLabel {
+            get {
+                return Manager.GetString("AddMailLabel", resourceCulture);
+            }
+        }
+
+        public static string Approve {
+            get {
+                return Manager.GetString("Approve", resourceCulture);
+            }
+        }
+
+        public static string ButtonForget {
+            get {
+                return Manager.GetString("ButtonForget", resourceCulture);
+            }
+        }
+
+        public static string Cancel {
+            get {
+                return Manager.GetString("Cancel", resourceCulture);
+            }
+        }
+
+        public static string CancelText {
+            get {
+                return Manager.GetString("CancelText", resourceCulture);
+            }
+        }
+
+        public static string CertifRequestPendingMessage {
+            get {
+                return Manager.GetString("CertifRequestPendingMessage", resourceCulture);
+            }
+        }
+
+        public static string CertifRequestSentMessage {
+            get {
+                return Manager.GetString("CertifRequestSentMessage", resourceCulture);
+            }
+        }
+
+        public static string CertifRequestSentTitle {
+            get {
+                return Manager.GetString("CertifRequestSentTitle", resourceCulture);
+            }
+        }
+
+        public static string ClientApprovalTitle {
+            get {
+                return Manager.GetString("ClientApprovalTitle", resourceCulture);
+            }
+        }
+
+        public static string ClientApprovalWorkspaceLabel {
+            get {
+                return Manager.GetString("ClientApprovalWorkspaceLabel", resourceCulture);
+            }
+        }
+
+        public static string Close {
+            get {
+                return Manager.GetString("Close", resourceCulture);
+            }
+        }
+
+        public static string Confirm {
+            get {
+                return Manager.GetString("Confirm", resourceCulture);
+            }
+        }
+
+        public static string ConfirmButton {
+            get {
+                return Manager.GetString("ConfirmButton", resourceCulture);
+            }
+        }
+
+        public static string ConfirmEmailWatermark {
+            get {
+                return Manager.GetString("ConfirmEmailWatermark", resourceCulture);
+            }
+        }
+
+        public static string ConfirmMinimizedMessage {
+            get {
+                return Manager.GetString("ConfirmMinimizedMessage", resourceCulture);
+            }
+        }
+
+        public static string ConfirmMinimizedTitle {
+            get {
+                return Manager.GetString("ConfirmMinimizedTitle", resourceCulture);
+            }
+        }
+
+        public static string ConnectClientDescription {
+            get {
+                return Manager.GetString("ConnectClientDescription", resourceCulture);
+            }
+        }
+
+        public static string ConnectClientTitle {
+            get {
+                return Manager.GetString("ConnectClientTitle", resourceCulture);
+            }
+        }
+
+        public static string ContactMailsHeader {
+            get {
+                return Manager.GetString("ContactMailsHeader", resourceCulture);
+            }
+        }
+
+        public static string ContactNameLabel {
+            get {
+                return Manager.GetString("ContactNameLabel", resourceCulture);
+            }
+        }
+
+        public static string ContactNoteLabel {
+            get {
+                return Manager.GetString("ContactNoteLabel", resourceCulture);
+            }
+        }
+
+        public static string ContactPhoneLabel {
+            get {
+                return Manager.GetString("ContactPhoneLabel", resourceCulture);
+            }
+        }
+
+        public static string ContactTitle {
+            get {
+                return Manager.GetString("ContactTitle", resourceCulture);
+            }
+        }
+
+        public static string Copied {
+            get {
+                return Manager.GetString("Copied", resourceCulture);
+            }
+        }
+
+        public static string Copy {
+            get {
+                return Manager.GetString("Copy", resourceCulture);
+            }
+        }
+
+        public static string CopyAddress {
+            get {
+                return Manager.GetString("CopyAddress", resourceCulture);
+            }
+        }
+
+        public static string CopyButton {
+            get {
+                return Manager.GetString("CopyButton", resourceCulture);
+            }
+        }
+
+        public static string DeleteConfirmEnd {
+            get {
+                return Manager.GetString("DeleteConfirmEnd", resourceCulture);
+            }
+        }
+
+        public static string DeleteConfirmStart {
+            get {
+                return Manager.GetString("DeleteConfirmStart", resourceCulture);
+            }
+        }
+
+        public static string DeleteFolderText {
+            get {
+                return Manager.GetString("DeleteFolderText", resourceCulture);
+            }
+        }
+
+        public static string Description {
+            get {
+                return Manager.GetString("Description", resourceCulture);
+            }
+        }
+
+        public static string DisconnectButton {
+            get {
+                return Manager.GetString("DisconnectButton", resourceCulture);
+            }
+        }
+
+        public static string DontShowAgain {
+            get {
+                return Manager.GetString("DontShowAgain", resourceCulture);
+            }
+        }
+
+        public static string EmailWatermark {
+            get {
+                return Manager.GetString("EmailWatermark", resourceCulture);
+            }
+        }
+
+        public static string EmptyFieldError {
+            get {
+                return Manager.GetString("EmptyFieldError", resourceCulture);
+            }
+        }
+
+        public static string End {
+            get {
+                return Manager.GetString("End", resourceCulture);
+            }
+        }
+
+        public static string EnterPasswordMessage {
+            get {
+                return Manager.GetString("EnterPasswordMessage", resourceCulture);
+            }
+        }
+
+        public static string EnterPasswordTitle {
+            get {
+                return Manager.GetString("EnterPasswordTitle", resourceCulture);
+            }
+        }
+
+        public static string ErrorEmailEmptyText {
+            get {
+                return Manager.GetString("ErrorEmailEmptyText", resourceCulture);
+            }
+        }
+
+        public static string ErrorMailText {
+            get {
+                return Manager.GetString("ErrorMailText", resourceCulture);
+            }
+        }
+
+        public static string ExportContactAction {
+            get {
+                return Manager.GetString("ExportContactAction", resourceCulture);
+            }
+        }
+
+        public static string ExportContactActionAlternative {
+            get {
+                return Manager.GetString("ExportContactActionAlternative", resourceCulture);
+            }
+        }
+
+        public static string ExportContactTitle {
+            get {
+                return Manager.GetString("ExportContactTitle", resourceCulture);
+            }
+        }
+
+        public static string ExportContactTitleAlternative {
+            get {
+                return Manager.GetString("ExportContactTitleAlternative", resourceCulture);
+            }
+        }
+
+        public static string FolderOptionText {
+            get {
+                return Manager.GetString("FolderOptionText", resourceCulture);
+            }
+        }
+
+        public static string ForgotPasswordLink {
+            get {
+                return Manager.GetString("ForgotPasswordLink", resourceCulture);
+            }
+        }
+
+        public static string GetBackAccountDescription {
+            get {
+                return Manager.GetString("GetBackAccountDescription", resourceCulture);
+            }
+        }
+
+        public static string GetBackAccountTitle {
+            get {
+                return Manager.GetString("GetBackAccountTitle", resourceCulture);
+            }
+        }
+
+        public static string GroupsLabel {
+            get {
+                return Manager.GetString("GroupsLabel", resourceCulture);
+            }
+        }
+
+        public static string GroupsTitle {
+            get {
+                return Manager.GetString("GroupsTitle", resourceCulture);
+            }
+        }
+
+        public static string GroupsUnavailable {
+            get {
+                return Manager.GetString("GroupsUnavailable", resourceCulture);
+            }
+        }
+
+        public static string HeaderName {
+            get {
+                return Manager.GetString("HeaderName", resourceCulture);
+            }
+        }
+
+        public static string HeaderPermission {
+            get {
+                return Manager.GetString("HeaderPermission", resourceCulture);
+            }
+        }
+
+        public static string HeaderStatus {
+            get {
+                return Manager.GetString("HeaderStatus", resourceCulture);
+            }
+        }
+
+        public static string HintMessage {
+            get {
+                return Manager.GetString("HintMessage", resourceCulture);
+            }
+        }
+
+        public static string HintTitle {
+            get {
+                return Manager.GetString("HintTitle", resourceCulture);
+            }
+        }
+
+        public static string InvalidEmailError {
+            get {
+                return Manager.GetString("InvalidEmailError", resourceCulture);
+            }
+        }
+
+        public static string InvalidPhoneNumber {
+            get {
+                return Manager.GetString("InvalidPhoneNumber", resourceCulture);
+            }
+        }
+
+        public static string IssuedAtFormat {
+            get {
+                return Manager.GetString("IssuedAtFormat", resourceCulture);
+            }
+        }
+
+        public static string KeySecretWatermark {
+            get {
+                return Manager.GetString("KeySecretWatermark", resourceCulture);
+            }
+        }
+
+        public static string KeyUpgradeExplanation {
+            get {
+                return Manager.GetString("KeyUpgradeExplanation", resourceCulture);
+            }
+        }
+
+        public static string LoadGroupKeys {
+            get {
+                return Manager.GetString("LoadGroupKeys", resourceCulture);
+            }
+        }
+
+        public static string MenuDockedTitle {
+            get {
+                return Manager.GetString("MenuDockedTitle", resourceCulture);
+            }
+        }
+
+        public static string MenuFourthTitle {
+            get {
+                return Manager.GetString("MenuFourthTitle", resourceCulture);
+            }
+        }
+
+        public static string MenuSecondTitle {
+            get {
+                return Manager.GetString("MenuSecondTitle", resourceCulture);
+            }
+        }
+
+        public static string MenuThirdTitle {
+            get {
+                return Manager.GetString("MenuThirdTitle", resourceCulture);
+            }
+        }
+
+        public static string NextButton {
+            get {
+                return Manager.GetString("NextButton", resourceCulture);
+            }
+        }
+
+        public static string NextcloudClientsDescription {
+            get {
+                return Manager.GetString("NextcloudClientsDescription", resourceCulture);
+            }
+        }
+
+        public static string NextcloudClientsTitle {
+            get {
+                return Manager.GetString("NextcloudClientsTitle", resourceCulture);
+            }
+        }
+
+        public static string Nuage {
+            get {
+                return Manager.GetString("Nuage", resourceCulture);
+            }
+        }
+
+        public static string PasswordWatermark {
+            get {
+                return Manager.GetString("PasswordWatermark", resourceCulture);
+            }
+        }
+
+        public static string PermissionEdit {
+            get {
+                return Manager.GetString("PermissionEdit", resourceCulture);
+            }
+        }
+
+        public static string PermissionOwner {
+            get {
+                return Manager.GetString("PermissionOwner", resourceCulture);
+            }
+        }
+
+        public static string PermissionView {
+            get {
+                return Manager.GetString("PermissionView", resourceCulture);
+            }
+        }
+
+        public static string RemoveAccess {
+            get {
+                return Manager.GetString("RemoveAccess", resourceCulture);
+            }
+        }
+
+        public static string Save {
+            get {
+                return Manager.GetString("Save", resourceCulture);
+            }
+        }
+
+        public static string SearchRecipients {
+            get {
+                return Manager.GetString("SearchRecipients", resourceCulture);
+            }
+        }
+
+        public static string SendText {
+            get {
+                return Manager.GetString("SendText", resourceCulture);
+            }
+        }
+
+        public static string SessionExpiryFormat {
+            get {
+                return Manager.GetString("SessionExpiryFormat", resourceCulture);
+            }
+        }
+
+        public static string SignIn {
+            get {
+                return Manager.GetString("SignIn", resourceCulture);
+            }
+        }
+
+        public static string SignedInDevice {
+            get {
+                return Manager.GetString("SignedInDevice", resourceCulture);
+            }
+        }
+
+        public static string Title {
+            get {
+                return Manager.GetString("Title", resourceCulture);
+            }
+        }
+
+        public static string TooltipGroup {
+            get {
+                return Manager.GetString("TooltipGroup", resourceCulture);
+            }
+        }
+
+        public static string TooltipGroupInfo {
+            get {
+                return Manager.GetString("TooltipGroupInfo", resourceCulture);
+            }
+        }
+
+        public static string TooltipPending {
+            get {
+                return Manager.GetString("TooltipPending", resourceCulture);
+            }
+        }
+
+        public static string TooltipSynced {
+            get {
+                return Manager.GetString("TooltipSynced", resourceCulture);
+            }
+        }
+
+        public static string Upgrade {
+            get {
+                return Manager.GetString("Upgrade", resourceCulture);
+            }
+        }
+
+        public static string WrongPasswordMessage {
+            get {
+                return Manager.GetString("WrongPasswordMessage", resourceCulture);
+            }
+        }
+
+        public static string integrated {
+            get {
+                return Manager.GetString("integrated", resourceCulture);
+            }
+        }
+
+        public static string momMsg {
+            get {
+                return Manager.GetString("momMsg", resourceCulture);
+            }
+        }
+
+        public static string offline {
+            get {
+                return Manager.GetString("offline", resourceCulture);
+            }
+        }
+
+        public static string offlineMsg {
+            get {
+                return Manager.GetString("offlineMsg", resourceCulture);
+            }
+        }
+
+        public static string ok {
+            get {
+                return Manager.GetString("ok", resourceCulture);
+            }
+        }
+
+        public static string option1 {
+            get {
+                return Manager.GetString("option1", resourceCulture);
+            }
+        }
+
+        public static string option1msg {
+            get {
+                return Manager.GetString("option1msg", resourceCulture);
+            }
+        }
+
+        public static string option1tip {
+            get {
+                return Manager.GetString("option1tip", resourceCulture);
+            }
+        }
+
+        public static string option1tipmsg {
+            get {
+                return Manager.GetString("option1tipmsg", resourceCulture);
+            }
+        }
+
+        public static string option1warn {
+            get {
+                return Manager.GetString("option1warn", resourceCulture);
+            }
+        }
+
+        public static string option1warnmsg {
+            get {
+                return Manager.GetString("option1warnmsg", resourceCulture);
+            }
+        }
+
+        // Resource names are case-insensitive, so "title" cannot stand next to "Title"; this offline popup title reads OfflineTitle.
+        public static string title {
+            get {
+                return Manager.GetString("OfflineTitle", resourceCulture);
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
-using BrireBex.Nuage.Model;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 using System.Net.Http.Headers;
 using System.Text;
 

@@ -9,7 +9,6 @@ using System.Text.Json;
 using BrireBex.Core.Extension;
 using System.Text.Json.Serialization;
 using Microsoft.Extensions.Logging;
-using BrireBex.Core.Server;
 
 public class GoogleDriveFileMapper(ILogger<GoogleDriveFileMapper> logger) : IDriveFileEntityMapper<Google>
 {

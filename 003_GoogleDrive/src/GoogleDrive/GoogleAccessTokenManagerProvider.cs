@@ -6,7 +6,7 @@ using BrireBex.Core.Requestor;
 using BrireBex.Core.Storage;
 using BrireBex.Core.Utils;
 using System.Net.Http;
-using BrireBex.Core.Server;
+using AuthCallback;
 
 /// <summary>
 /// Hands out the Google token requestor, the storage, and the login helpers built from one client
@@ -51,24 +51,23 @@ public class GoogleAccessTokenManagerProvider : IAccessTokenManagerProvider<Goog
     /// </summary>
     public IBrowserOpener GetBrowserOpener()
     {
-        return _browserOpener ?? new DefaultBrowserOpener();
+        return _browserOpener ?? new BrowserLauncher();
     }
 
     public ICallbackManager GetCallbackManager()
     {
-        return new DefaultCallBackManager();
+        return new CallbackListener();
     }
 
     /// <summary>
-    /// The port may be null; that case is left to UserAuth.
+    /// The scopes are left to GoogleUserAuth's defaults; the callback listener picks its own port.
     /// </summary>
     public IUserAuth GetUserAuth()
     {
-        return new UserAuth(
+        return new GoogleUserAuth(
             this.GetCallbackManager(),
             this.GetBrowserOpener(),
-            _accessClientId,
-            _port
+            _accessClientId
         );
     }
 }

@@ -6,7 +6,7 @@ using BrireBex.Core.Mapper;
 using BrireBex.Core.Requestor;
 using BrireBex.Google.Constants;
 using System.Net.Http;
-using BrireBex.Core.Server;
+using AuthCallback;
 
 /// <summary>
 /// Builds the Drive HTTP requests for listing, content, create, update, rename, trash, move and
@@ -165,7 +165,7 @@ public class GoogleDriveRequestor(
         jsonContent.Headers.ContentDisposition =
             System.Net.Http.Headers.ContentDispositionHeaderValue.Parse(GoogleMultipartConstants.MultipartTypeData());
         // File content
-        var fileContentMultipart = MediaContentFactory.ToStreamContent(
+        var fileContentMultipart = StreamContentFactory.Create(
             fileContent,
             encryptFunc,
             true
@@ -210,7 +210,7 @@ public class GoogleDriveRequestor(
     )
     {
         var multipartContent = new MultipartFormDataContent();
-        var fileContentMultipart = MediaContentFactory.ToStreamContent(
+        var fileContentMultipart = StreamContentFactory.Create(
             fileContent,
             encryptFunc,
             true

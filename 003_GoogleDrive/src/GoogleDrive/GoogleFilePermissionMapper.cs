@@ -4,7 +4,6 @@ using BrireBex.Core.Mapper;
 using System.Text.Json;
 using BrireBex.Core.Extension;
 using Microsoft.Extensions.Logging;
-using BrireBex.Core.Server;
 
 namespace GoogleDrive;
 

@@ -1,3 +1,4 @@
+global using Google = GoogleDrive.IGoogleDrive;
 using BrireBex.Core.Entity;
 
 namespace GoogleDrive {

@@ -74,7 +74,7 @@ public static class GoogleCreateConstants
     public static string UpdatePermissionRoleEnd()
     {
         return
-            @"'}";
+            @"}";
     }
     #endregion
 }

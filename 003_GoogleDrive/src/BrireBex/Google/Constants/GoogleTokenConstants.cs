@@ -5,11 +5,11 @@ public static class GoogleTokenConstants
     #region Service
 
     /// <summary>
-    /// Returns "Google" through nameof, so renaming the Google type changes this value.
+    /// The one provider name, the one the program finds Google Drive clients by.
     /// </summary>
     public static string Provider()
     {
-        return nameof(Google);
+        return GoogleDrive.IGoogleDrive.GoogleDriveName;
     }
     public static string BaseUrl()
     {

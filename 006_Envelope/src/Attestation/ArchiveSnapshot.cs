@@ -28,7 +28,7 @@ namespace Attestation
             this.signedData = signedData;
         }
 
-        public byte[] GetKey()
+        public byte[] CreateKey()
         {
             return _contentDecryptionKey;
         }
@@ -42,7 +42,7 @@ namespace Attestation
         {
         }
 
-        public IReadOnlyList<KeyValuePair<string, byte[]>> GetEntries()
+        public IReadOnlyList<KeyValuePair<string, byte[]>> GetHeaderEntries()
         {
             return _entries;
         }
@@ -50,7 +50,7 @@ namespace Attestation
         /// <summary>
         /// The entries argument is ignored; the value stored at construction is always returned.
         /// </summary>
-        public byte[] GetPayloadKey(IReadOnlyList<KeyValuePair<string, byte[]>> entries)
+        public byte[] WrapPayloadKey(IReadOnlyList<KeyValuePair<string, byte[]>> entries)
         {
             return signedData;
         }

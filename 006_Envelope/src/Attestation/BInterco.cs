@@ -12,26 +12,26 @@ using LanroRen.Core.Interco;
 
 namespace Attestation;
 
-public class PairingException : A.ProtocolException
+public class PairingException : Crypto.CryptoException
 {
     public PairingException(string message) : base(message) { }
 }
 
-public class PairingRejectedException : A.ProtocolException
+public class PairingRejectedException : Crypto.CryptoException
 {
     public PairingRejectedException() : base(bc.Messages.By()) { }
 
     public PairingRejectedException(string message) : base(message) { }
 }
 
-public class PairingExpiredException : A.ProtocolException
+public class PairingExpiredException : Crypto.CryptoException
 {
     public PairingExpiredException() : base(bc.Messages.BZ()) { }
 
     public PairingExpiredException(string message) : base(message) { }
 }
 
-public class PairingCancelledException : A.ProtocolException
+public class PairingCancelledException : Crypto.CryptoException
 {
     public PairingCancelledException(string message) : base(message) { }
 }
@@ -83,7 +83,7 @@ public static class PairingProtocol2
 
     public static JsonObject CreateTimestampedMessage(string exchangeId, string value, DateTimeOffset timestamp)
     {
-        var message = WireMessages.CreateMessage(PairingMessageType.Complete, exchangeId);
+        var message = WireMessages.CreateMessage(PairingMessageType.Paired, exchangeId);
         message[bc.Messages.Bb()] = value;
         message[bc.Messages.y()] = UtcDateFormatter.FormatUtc(timestamp);
         return message;
@@ -106,7 +106,7 @@ public static class PairingProtocol2
         }
 
         string? error = null;
-        if (!global::Envelope.TextEquality.A(GetStringClaim(payload, bc.Messages.af()), expectation.Email))
+        if (!global::Crypto.TextNormalizer.AreEquivalent(GetStringClaim(payload, bc.Messages.af()), expectation.Email))
         {
             error = bc.Messages.Bn();
         }
@@ -293,7 +293,7 @@ public static class PairingProtocol2
 
         // The email claim must equal the signer's subject common name, so a certificate cannot
         // vouch for a different identity.
-        if (!global::Envelope.TextEquality.A(GetStringClaim(payload, bc.Messages.af()), CertificateChainValidator.GetSubjectCommonName(signer)))
+        if (!global::Crypto.TextNormalizer.AreEquivalent(GetStringClaim(payload, bc.Messages.af()), CertificateChainValidator.GetSubjectCommonName(signer)))
         {
             return Fail(bc.Messages.BW());
         }
@@ -316,7 +316,7 @@ public static class PairingProtocol2
         string expectedBinding,
         string expectedIdentity)
     {
-        if (!WireMessages.IsMessageOfType(message, PairingMessageType.Confirm, exchangeId))
+        if (!WireMessages.IsMessageOfType(message, PairingMessageType.Confirmed, exchangeId))
         {
             return null;
         }
@@ -324,7 +324,7 @@ public static class PairingProtocol2
         var value = global::Envelope.JsonNodeHelper.GetString(message, bc.Messages.Bb());
         if (string.IsNullOrEmpty(value) ||
             global::Envelope.JsonNodeHelper.GetString(message, bc.Messages.Bl()) != expectedBinding ||
-            !global::Envelope.TextEquality.A(global::Envelope.JsonNodeHelper.GetString(message, bc.Messages.BM()), expectedIdentity) ||
+            !global::Crypto.TextNormalizer.AreEquivalent(global::Envelope.JsonNodeHelper.GetString(message, bc.Messages.BM()), expectedIdentity) ||
             !UtcDateFormatter.TryParseUtc(global::Envelope.JsonNodeHelper.GetString(message, bc.Messages.y()), out var timestamp))
         {
             return null;

@@ -3,7 +3,7 @@ namespace Attestation;
 using System;
 using System.Buffers.Text;
 using System.Text.Json.Nodes;
-using A;
+using Crypto;
 using bc;
 using LanroRen.Core.Interco;
 using Envelope;
@@ -19,20 +19,20 @@ public static class GroupAttestation
 
     public static JsonObject CreateGroupMessage(string pairingId, string senderId, DateTimeOffset timestamp, string signingDid, byte[] bundle)
     {
-        var body = PairingMessageBuilder.CreateTimestampedMessage(PairingMessageType.SyncRequest, pairingId, senderId, timestamp);
+        var body = PairingMessageBuilder.CreateTimestampedMessage(PairingMessageType.GroupAttestationRequest, pairingId, senderId, timestamp);
         body[Messages.X()] = signingDid;
         body[Messages.aY()] = Base64Url.EncodeToString(bundle);
         return body;
     }
 
     public static string GetGroupDigest(JsonObject message, string pairingId)
-        => PairingMessageBuilder.ExtractPairingId(message, PairingMessageType.SyncRespFetch, pairingId);
+        => PairingMessageBuilder.ExtractPairingId(message, PairingMessageType.GroupAttestationResponse, pairingId);
 
     public static JsonObject CreateGroupResponse(JsonObject request, string pairingId, SessionPublicKey sessionKey, KeyConfiguration configuration,
         AsymmetricCipherKeyPair keyPair, string signerId, DateTimeOffset timestamp, AttestationOptions options = null)
     {
         // Both the envelope and a non-empty signing DID are required; otherwise null.
-        string envelope = PairingMessageBuilder.ExtractPairingId(request, PairingMessageType.SyncRequest, pairingId);
+        string envelope = PairingMessageBuilder.ExtractPairingId(request, PairingMessageType.GroupAttestationRequest, pairingId);
         string signingDid = JsonNodeHelper.GetString(request, Messages.X());
         if (envelope is null || string.IsNullOrEmpty(signingDid))
             return null;
@@ -40,7 +40,7 @@ public static class GroupAttestation
         byte[] sig = WireMessages.ReadBase64Field(request, Messages.aY());
         // A missing bundle field still yields a status message, just without an attestation.
         string driftWire = sig is not null ? IssueFromBundle(sig, signingDid, configuration, options, keyPair, signerId, timestamp) : null;
-        return PairingMessageBuilder.CreateStatusMessage(PairingMessageType.SyncRespFetch, pairingId, envelope, timestamp, sessionKey,
+        return PairingMessageBuilder.CreateStatusMessage(PairingMessageType.GroupAttestationResponse, pairingId, envelope, timestamp, sessionKey,
             driftWire is null ? null : System.Text.Encoding.UTF8.GetBytes(driftWire), Messages.aZ());
     }
 

@@ -22,11 +22,11 @@ namespace Attestation
         {
             return bc.Messages.ac();
         }
-        private static A.KemKeyBase GenerateKemKey()
+        private static Crypto.KemKeyBase GenerateKemKey()
         {
             return new MlKemKey(MLKem.GenerateKey(KemAlgorithm));
         }
-        private static A.KemKeyBase ImportPrivateKemKey(string pem, string password)
+        private static Crypto.KemKeyBase ImportPrivateKemKey(string pem, string password)
         {
             var (label, data) = SplitPemLabelAndData(pem);
 
@@ -39,29 +39,29 @@ namespace Attestation
                 _ => MLKem.ImportPkcs8PrivateKey(data)
             });
         }
-        private static A.KemKeyBase ImportPublicKemKey(string pem)
+        private static Crypto.KemKeyBase ImportPublicKemKey(string pem)
         {
             return new MlKemKey(MLKem.ImportSubjectPublicKeyInfo(SplitPemLabelAndData(pem).data));
         }
-        private static (byte[] Ciphertext, byte[] SharedSecret) Encapsulate(A.KemKeyBase key)
+        private static (byte[] Ciphertext, byte[] SharedSecret) Encapsulate(Crypto.KemKeyBase key)
         {
             AsMlKemKey(key).Kem.Encapsulate(out var cipher, out var secret);
 
             return (cipher, secret);
         }
-        private static byte[] Decapsulate(A.KemKeyBase key, byte[] ciphertext)
+        private static byte[] Decapsulate(Crypto.KemKeyBase key, byte[] ciphertext)
         {
             return AsMlKemKey(key).Kem.Decapsulate(ciphertext);
         }
-        public static string ExportPublicKeyPem(A.KemKeyBase key)
+        public static string ExportPublicKeyPem(Crypto.KemKeyBase key)
         {
             return AsMlKemKey(key).Kem.ExportSubjectPublicKeyInfoPem();
         }
-        public static string ExportPrivateKeyPem(A.KemKeyBase key)
+        public static string ExportPrivateKeyPem(Crypto.KemKeyBase key)
         {
             return AsMlKemKey(key).Kem.ExportPkcs8PrivateKeyPem();
         }
-        private static string ExportEncryptedPrivateKeyWithPublicPem(A.KemKeyBase key, string password)
+        private static string ExportEncryptedPrivateKeyWithPublicPem(Crypto.KemKeyBase key, string password)
         {
             var kem = AsMlKemKey(key).Kem;
 
@@ -228,13 +228,13 @@ namespace Attestation
                 }
             }
 
-            return aesKey != null ? aesKey : throw new A.EnvelopeException(bc.Messages.aI());
+            return aesKey != null ? aesKey : throw new Crypto.DecryptionException(bc.Messages.aI());
         }
         public static byte[] RsaOaepDecrypt(Org.BouncyCastle.Crypto.AsymmetricKeyParameter privateKey, byte[] data)
         {
             // OAEP with SHA-256 for both hash and MGF1; it must match RsaOaepEncrypt and the .NET
             // OaepSHA256 padding used by WrapKeyCore.
-            var rsaCipher = new Org.BouncyCastle.Crypto.Encodings.OaepEncoding(new Org.BouncyCastle.Crypto.Engines.RsaEngine(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest());
+            var rsaCipher = new Org.BouncyCastle.Crypto.Encodings.OaepEncoding(new Org.BouncyCastle.Crypto.Engines.RsaEngine(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest(), null);
 
             rsaCipher.Init(false, privateKey);
 
@@ -287,7 +287,7 @@ namespace Attestation
         public static byte[] RsaOaepEncrypt(Org.BouncyCastle.Crypto.AsymmetricKeyParameter publicKey, byte[] data)
         {
             var key = (Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)publicKey;
-            var rsaCipher = new Org.BouncyCastle.Crypto.Encodings.OaepEncoding(new Org.BouncyCastle.Crypto.Engines.RsaEngine(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest());
+            var rsaCipher = new Org.BouncyCastle.Crypto.Encodings.OaepEncoding(new Org.BouncyCastle.Crypto.Engines.RsaEngine(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest(), null);
 
             rsaCipher.Init(true, key);
 
@@ -318,28 +318,28 @@ namespace Attestation
         /// Recipients with an ML-KEM key get the hybrid blob; others get plain RSA-OAEP. Output
         /// order follows the recipients.
         /// </summary>
-        public static System.Collections.Generic.List<byte[]> DecryptAllWrappedKeys(System.Collections.Generic.IEnumerable<A.KeyEntry> recipients, byte[] sessionKey)
+        public static System.Collections.Generic.List<byte[]> DecryptAllWrappedKeys(System.Collections.Generic.IEnumerable<KeyEntry> recipients, byte[] sessionKey)
         {
             var sessions = new System.Collections.Generic.List<byte[]>();
             foreach (var recipient in recipients)
             {
-                if (recipient.a() != null)
+                if (recipient.GetValue() != null)
                 {
-                    sessions.Add(WrapKey(ExportRsaPublicKeyDer(recipient.A()), recipient.a(), sessionKey));
+                    sessions.Add(WrapKey(ExportRsaPublicKeyDer(recipient.GetKey()), recipient.GetValue(), sessionKey));
                 }
                 else
                 {
-                    sessions.Add(RsaOaepEncrypt(ParseRsaPublicKeyPem(recipient.A()), sessionKey));
+                    sessions.Add(RsaOaepEncrypt(ParseRsaPublicKeyPem(recipient.GetKey()), sessionKey));
                 }
             }
             return sessions;
         }
-        internal static byte[] TryUnwrapAny(A.KeyConfiguration configuration,
+        internal static byte[] TryUnwrapAny(KeyConfiguration configuration,
                                 System.Collections.Generic.IEnumerable<byte[]> wrappedKeys,
-                                System.Collections.Generic.IEnumerable<A.KeyEntry> entries,
-                                A.AttestationOptions options,
-                                A.KeyProvider provider,
-                                System.Collections.Generic.IEnumerable<A.CertificateEntry> certificates,
+                                System.Collections.Generic.IEnumerable<KeyEntry> entries,
+                                AttestationOptions options,
+                                KeyProvider provider,
+                                System.Collections.Generic.IEnumerable<CertificateEntry> certificates,
                                 bool strict)
         {
             // The configured key, X25519 path and certificate provider are tried first; only if
@@ -348,11 +348,11 @@ namespace Attestation
             return TryUnwrapCore(configuration, wrappedKeys, provider, certificates, strict) ?? TryUnwrapWithKeys(options, entries, wrappedKeys);
         }
 
-        internal static byte[] TryUnwrapWithKeys(A.AttestationOptions options, System.Collections.Generic.IEnumerable<A.KeyEntry> entries, System.Collections.Generic.IEnumerable<byte[]> wrappedKeys)
+        internal static byte[] TryUnwrapWithKeys(AttestationOptions options, System.Collections.Generic.IEnumerable<KeyEntry> entries, System.Collections.Generic.IEnumerable<byte[]> wrappedKeys)
         {
             if (options == null || wrappedKeys == null || entries == null) return null;
 
-            foreach (var candidate in options.A(entries))
+            foreach (var candidate in options.ResolveRecipients(entries))
             {
                 var contentKeyFromTransports = TryUnwrapCore(candidate, wrappedKeys, null, null, false);
 
@@ -362,23 +362,23 @@ namespace Attestation
             return null;
         }
 
-        internal static byte[] TryUnwrapCore(A.KeyConfiguration configuration,
+        internal static byte[] TryUnwrapCore(KeyConfiguration configuration,
                                  System.Collections.Generic.IEnumerable<byte[]> wrappedKeys,
-                                 A.KeyProvider provider,
-                                 System.Collections.Generic.IEnumerable<A.CertificateEntry> certificates,
+                                 KeyProvider provider,
+                                 System.Collections.Generic.IEnumerable<CertificateEntry> certificates,
                                  bool strict)
         {
-            var allowX25519Unwrap = configuration?.e() == true;
+            var allowX25519Unwrap = configuration?.IsRevoked == true;
 
             // Each wrapped key is tried with the configured RSA private key; a failure on all of
             // them is swallowed here unless strict mode has no other path to fall back on.
-            if ((configuration != null ? ((A.IKeyHolder)configuration).A()?.Private : null) != null && wrappedKeys != null)
+            if ((configuration != null ? ((IKeyHolder)configuration).KeyPair?.Private : null) != null && wrappedKeys != null)
             {
                 try
                 {
-                    return RsaOaepDecryptAny(((A.IKeyHolder)configuration).A().Private, wrappedKeys);
+                    return RsaOaepDecryptAny(((IKeyHolder)configuration).KeyPair.Private, wrappedKeys);
                 }
-                catch (A.EnvelopeException)
+                catch (Crypto.DecryptionException)
                 {
                     // Rethrow only when strict and neither the X25519 path nor a provider could
                     // still produce a key; otherwise fall through to those.
@@ -392,7 +392,7 @@ namespace Attestation
                 {
                     // Only reached when the configuration allows X25519 unwrap; the first non-null
                     // result wins.
-                    var aesKey = configuration.A(wrappedKey, KeySize);
+                    var aesKey = configuration.DeriveKey(wrappedKey, KeySize);
 
                     if (aesKey != null) return aesKey;
                 }
@@ -404,7 +404,7 @@ namespace Attestation
                 // yields null.
                 foreach (var candidate in certificates ?? [])
                 {
-                    var aesKey = provider.A(candidate);
+                    var aesKey = provider.Serialize(candidate);
 
                     if (aesKey != null) return aesKey;
                 }
@@ -464,10 +464,10 @@ namespace Attestation
 
         private static void EnsureSupported()
         {
-            if (!IsMlKemSupported()) throw new A.MlKemUnavailableException(bc.Messages.ai());
+            if (!IsMlKemSupported()) throw new Crypto.CryptoException(bc.Messages.ai());
         }
 
-        public static A.KemKeyBase CreateKemKey()
+        public static Crypto.KemKeyBase CreateKemKey()
         {
             EnsureSupported();
             return GenerateKemKey();
@@ -499,7 +499,7 @@ namespace Attestation
         /// Wraps a content encryption key using RSA-OAEP key transport together with an
         /// ephemeral ML-KEM encapsulation and AES-GCM wrapping.
         /// </summary>
-        private static byte[] WrapKeyCore(byte[] rsaPublicKey, A.KemKeyBase mlKemKey, byte[] key)
+        private static byte[] WrapKeyCore(byte[] rsaPublicKey, Crypto.KemKeyBase mlKemKey, byte[] key)
         {
             EnsureSupported();
 
@@ -545,7 +545,7 @@ namespace Attestation
         /// <summary>
         /// Unwraps a content encryption key that was wrapped with an RSA‑OAEP / ML‑KEM / AES‑GCM
         /// construction.  The <paramref name="wrapped"/> buffer must follow the layout produced
-        /// by <see cref="WrapKeyCore(byte[], A.KemKeyBase, byte[])"/>.
+        /// by <see cref="WrapKeyCore(byte[], Crypto.KemKeyBase, byte[])"/>.
         /// </summary>
         /// <param name="rsaPrivateKey">The DER-encoded RSA private key of the recipient.</param>
         /// <param name="mlKemKey">The ML‑KEM private key of the recipient.</param>
@@ -555,7 +555,7 @@ namespace Attestation
         /// <exception cref="System.Security.Cryptography.CryptographicException">
         ///   Thrown when the buffer is malformed, is too short for the stored field lengths,
         ///   or when an integrity/authentication check fails.</exception>
-        public static byte[] UnwrapKey(byte[] rsaPrivateKey, A.KemKeyBase mlKemKey, byte[] wrapped, int keySizeInBytes = KeySize)
+        public static byte[] UnwrapKey(byte[] rsaPrivateKey, Crypto.KemKeyBase mlKemKey, byte[] wrapped, int keySizeInBytes = KeySize)
         {
             EnsureSupported();
 
@@ -627,7 +627,7 @@ namespace Attestation
         /// </summary>
         /// <param name="keyPair">ML-KEM key pair.</param>
         /// <param name="password">Password used to encrypt the private key.</param>
-        public static string ExportEncryptedKemKey(A.KemKeyBase keyPair, string password)
+        public static string ExportEncryptedKemKey(Crypto.KemKeyBase keyPair, string password)
         {
             return ExportEncryptedPrivateKeyWithPublicPem(keyPair, password);
         }
@@ -638,7 +638,7 @@ namespace Attestation
         /// </summary>
         /// <param name="pem">ML-KEM private key in PEM format.</param>
         /// <param name="password">Password used to decrypt the private key.</param>
-        public static A.KemKeyBase ImportKemKey(string pem, string password = null)
+        public static Crypto.KemKeyBase ImportKemKey(string pem, string password = null)
         {
             EnsureSupported();
             return ImportPrivateKemKey(pem, password);
@@ -910,12 +910,12 @@ namespace Attestation
             Console.WriteLine($"{bc.Messages.an()}{bc.Messages.aO()}{MLKem.IsSupported}{bc.Messages.ao()}{RuntimeInformation.FrameworkDescription}{bc.Messages.aP()}{bc.Messages.ap()}{RuntimeInformation.OSDescription}");
         }
 
-        private static MlKemKey AsMlKemKey(A.KemKeyBase key)
+        private static MlKemKey AsMlKemKey(Crypto.KemKeyBase key)
         {
             return (MlKemKey)key;
         }
 
-        private sealed class MlKemKey : A.KemKeyBase, IDisposable
+        private sealed class MlKemKey : Crypto.KemKeyBase, IDisposable
         {
             internal readonly System.Security.Cryptography.MLKem Kem;
 

@@ -44,7 +44,7 @@ public static class JsonSigner
         byte[] sig;
         // Disposing the RSA instance happens after SignData returns.
         using (var rsa = ((RsaSecurityKey)HybridKeyWrapper.ToRsaSecurityKey(keyPair)).Rsa)
-            sig = rsa.SignData(JsonCanonicalizer.A(encoded), HashAlgorithmName.SHA256, RSASignaturePadding.Pss);
+            sig = rsa.SignData(JsonCanonicalizer.Canonicalize(encoded), HashAlgorithmName.SHA256, RSASignaturePadding.Pss);
 
         content[Messages.aQ()] = new JsonObject { [Messages.aq()] = Base64Url.EncodeToString(sig) };
         return content;
@@ -77,7 +77,7 @@ public static class JsonSigner
         byte[] encoded, sig;
         try
         {
-            encoded = JsonCanonicalizer.A(JsonSerializer.SerializeToElement(signed_content));
+            encoded = JsonCanonicalizer.Canonicalize(JsonSerializer.SerializeToElement(signed_content));
             sig = Base64Url.DecodeFromChars(sigB64);
         }
         // Malformed base64url in the signature reads as unverified.

@@ -4,7 +4,7 @@ using System;
 using System.Buffers.Text;
 using System.IO;
 using System.Text.Json.Nodes;
-using A;
+using Crypto;
 using bc;
 using LanroRen.Core.Interco;
 using Envelope;
@@ -24,25 +24,25 @@ public static class PairingAttestation
     /// </summary>
     public static JsonObject CreateEpochMessage(string pairingId, string senderId, DateTimeOffset timestamp, byte[] payload, JsonObject drift)
     {
-        var body = PairingMessageBuilder.CreateTimestampedMessage(PairingMessageType.PairMessage, pairingId, senderId, timestamp);
+        var body = PairingMessageBuilder.CreateTimestampedMessage(PairingMessageType.EpochAttestationRequest, pairingId, senderId, timestamp);
         body[Messages.aY()] = Base64Url.EncodeToString(payload);
         body[Messages.m()] = drift?.DeepClone();
         return body;
     }
 
     public static string GetEpochDigest(JsonObject message, string pairingId)
-        => PairingMessageBuilder.ExtractPairingId(message, PairingMessageType.BusEvent, pairingId);
+        => PairingMessageBuilder.ExtractPairingId(message, PairingMessageType.EpochAttestationResponse, pairingId);
 
     public static JsonObject CreateEpochResponse(JsonObject request, string pairingId, SessionPublicKey sessionKey, KeyConfiguration configuration,
         AsymmetricCipherKeyPair keyPair, string signerId, DateTimeOffset timestamp, AttestationOptions options = null)
     {
         // A request that does not match the type or pairing id gives no response at all.
-        var envelope = PairingMessageBuilder.ExtractPairingId(request, PairingMessageType.PairMessage, pairingId);
+        var envelope = PairingMessageBuilder.ExtractPairingId(request, PairingMessageType.EpochAttestationRequest, pairingId);
         if (envelope is null) return null;
 
         byte[] sig = WireMessages.ReadBase64Field(request, Messages.aY());
         var driftNode = request[Messages.m()];
-        var unwrapper = KeyUnwrapper.A(keyPair, signerId,
+        var unwrapper = CertificateBundle.Create(keyPair, signerId,
             (driftNode as JsonObject)?.DeepClone().AsObject(), timestamp);
 
         byte[] driftWire = null;
@@ -58,9 +58,9 @@ public static class PairingAttestation
                 driftWire = custody.Decrypt(unwrapper);
             }
             // An unreadable blob leaves the response without the decrypted content.
-            catch (EnvelopeException) { }
+            catch (DecryptionException) { }
         }
 
-        return PairingMessageBuilder.CreateStatusMessage(PairingMessageType.BusEvent, pairingId, envelope, timestamp, sessionKey, driftWire, Messages.ay());
+        return PairingMessageBuilder.CreateStatusMessage(PairingMessageType.EpochAttestationResponse, pairingId, envelope, timestamp, sessionKey, driftWire, Messages.ay());
     }
 }

@@ -1,7 +1,7 @@
 using System.Buffers.Text;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
-using A;
+using Crypto;
 using bc;
 using LanroRen.Core.Interco;
 using Envelope;
@@ -42,7 +42,7 @@ public static class PairingMessageBuilder
 
         // The request list is added after the envelope so that the envelope fields come first in
         // the message.
-        JsonObject message = CreateTimestampedMessage(PairingMessageType.Request, userId, keyCommitment, expiresAt);
+        JsonObject message = CreateTimestampedMessage(PairingMessageType.KeyRequest, userId, keyCommitment, expiresAt);
         message[Messages.BB()] = requests;
         return message;
     }
@@ -60,7 +60,7 @@ public static class PairingMessageBuilder
     {
         // A null id means the message failed the type, version or user check, so nothing below
         // runs on it.
-        string requestId = ExtractPairingId(message, PairingMessageType.Request, userId);
+        string requestId = ExtractPairingId(message, PairingMessageType.KeyRequest, userId);
         JsonArray blocks;
 
         if (requestId != null)
@@ -86,7 +86,7 @@ public static class PairingMessageBuilder
             results.Add(CreateKeyResult(block.AsObject(), sessionPublicKey, configuration, options));
         }
 
-        JsonObject paired = CreateTimestampedMessage(PairingMessageType.KeyResults, userId, requestId, expiresAt);
+        JsonObject paired = CreateTimestampedMessage(PairingMessageType.KeyResponse, userId, requestId, expiresAt);
         paired[Messages.Bc()] = results;
 
         // The whole result list is signed with the post-quantum key pair after it is complete.
@@ -101,7 +101,7 @@ public static class PairingMessageBuilder
         JsonObject result = new()
         {
             [Messages.Ba()] = JsonNodeHelper.GetString(message, Messages.Ba()),
-            [Messages.BD()] = DecryptionResult.A(recipients),
+            [Messages.BD()] = Crypto.Attestation.BuildHashArray(recipients),
         };
 
         // A null commitment means none of the recipient keys could open the key, so only the
@@ -110,7 +110,7 @@ public static class PairingMessageBuilder
 
         if (keyCommitment == null)
         {
-            result[Messages.Bd()] = PairingMessages.WireName(KeyStatus.KeyUnavailable);
+            result[Messages.Bd()] = PairingMessages.WireName(KeyStatus.Denied);
             return result;
         }
 
@@ -126,7 +126,7 @@ public static class PairingMessageBuilder
         }
 
         // The ok status is set only after the sealed value has been written.
-        result[Messages.Bd()] = PairingMessages.WireName(KeyStatus.Ok);
+        result[Messages.Bd()] = PairingMessages.WireName(KeyStatus.Granted);
         return result;
     }
 
@@ -145,7 +145,7 @@ public static class PairingMessageBuilder
         return recipients;
     }
 
-    /// <summary>A timestamped message with its payload sealed to the session key; a null payload gives the KeyUnavailable status.</summary>
+    /// <summary>A timestamped message with its payload sealed to the session key; a null payload gives the Denied status.</summary>
     internal static JsonObject CreateStatusMessage(
         PairingMessageType type, string sessionId, string requestId, DateTimeOffset now,
         SessionPublicKey sessionPublicKey, byte[] keyCommitment, string aad)
@@ -153,7 +153,7 @@ public static class PairingMessageBuilder
         JsonObject message = CreateTimestampedMessage(type, sessionId, requestId, now);
         // The status and the presence of a payload both follow from the same null check, so they
         // cannot disagree.
-        message[Messages.Bd()] = keyCommitment == null ? PairingMessages.WireName(KeyStatus.KeyUnavailable) : PairingMessages.WireName(KeyStatus.Ok);
+        message[Messages.Bd()] = keyCommitment == null ? PairingMessages.WireName(KeyStatus.Denied) : PairingMessages.WireName(KeyStatus.Granted);
 
         if (keyCommitment != null)
         {

@@ -83,7 +83,7 @@ public class PairingProtocol : IPairingProtocol
     {
         // The inner message carries the envelope fields as well, so after decryption it can be
         // checked with the same type and session test as any other message.
-        JsonObject inner = WireMessages.CreateMessage(PairingMessageType.PairingBlock, sessionId);
+        JsonObject inner = WireMessages.CreateMessage(PairingMessageType.Block, sessionId);
         inner[Messages.Bb()] = content.SessionId;
         inner[Messages.Bf()] = content.Code;
         inner[Messages.BG()] = Base64Url.EncodeToString(content.SigningCertificate);
@@ -95,7 +95,7 @@ public class PairingProtocol : IPairingProtocol
 
         // The outer envelope holds only the type and session id in clear; EncryptPayload adds the
         // sealed inner message to it.
-        JsonObject message = WireMessages.CreateMessage(PairingMessageType.PairingBlock, sessionId);
+        JsonObject message = WireMessages.CreateMessage(PairingMessageType.Block, sessionId);
         // The associated data ties the ciphertext to this session id, so a block sealed for one
         // session fails to open under another.
         SessionKeyCrypto.EncryptPayload(message, sessionPublicKey, JsonSerializer.SerializeToUtf8Bytes(inner), Aad(sessionId));
@@ -170,7 +170,7 @@ public class PairingProtocol : IPairingProtocol
     /// <inheritdoc />
     public JsonObject Confirmation(AsymmetricCipherKeyPair cs1, string sessionId, string requestId, string csig, string results, DateTimeOffset expiresAt)
     {
-        JsonObject message = WireMessages.CreateMessage(PairingMessageType.Confirmation, sessionId);
+        JsonObject message = WireMessages.CreateMessage(PairingMessageType.Confirmed, sessionId);
         message[Messages.Bb()] = requestId;
         message[Messages.Bl()] = csig;
         message[Messages.BM()] = results;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Envelope;
-using A;
+using Crypto;
 using Attestation;
 
 namespace Attestation
@@ -13,17 +13,17 @@ namespace Attestation
     internal sealed class ProtectedKeyStore : SecretSource, IDisposable
     {
         private readonly KeyEntry[] _certs;
-        private readonly KeyUnwrapper decOpt;
+        private readonly CertificateBundle decOpt;
         private List<byte[]> dsArrayBytes = null;
         private byte[] _wk = null;
 
-        public ProtectedKeyStore(KeyEntry[] certs, KeyUnwrapper dopt)
+        public ProtectedKeyStore(KeyEntry[] certs, CertificateBundle dopt)
         {
             _certs = certs;
             this.decOpt = dopt;
         }
 
-        public byte[] GenerateKey()
+        public byte[] CreateKey()
         {
             this._wk = HybridKeyWrapper.GenerateAesKey();
             return this._wk;
@@ -34,28 +34,28 @@ namespace Attestation
         }
 
         /// <summary>
-        /// LoadBlobs needs the certificates from the constructor; GetEntries returns null-derived
+        /// SetKey needs the certificates from the constructor; GetHeaderEntries returns null-derived
         /// output until it has run.
         /// </summary>
-        public void LoadBlobs(byte[] wk)
+        public void SetKey(byte[] wk)
         {
             this.dsArrayBytes = HybridKeyWrapper.DecryptAllWrappedKeys(this._certs, wk);
         }
 
-        public IReadOnlyList<KeyValuePair<string, byte[]>> GetEntries()
+        public IReadOnlyList<KeyValuePair<string, byte[]>> GetHeaderEntries()
         {
             return ZipArchiveExtensions.BuildPayloadEntries(this.dsArrayBytes, _certs);
         }
 
         /// <summary>
         /// Returns null when no unwrapper was given; otherwise the entries are processed with the
-        /// key from the last GenerateKey call.
+        /// key from the last CreateKey call.
         /// </summary>
-        public byte[] Unwrap(IReadOnlyList<KeyValuePair<string, byte[]>> entries)
+        public byte[] WrapPayloadKey(IReadOnlyList<KeyValuePair<string, byte[]>> entries)
         {
             if (decOpt is not null)
                 return
-                    DecryptionResult.A(entries, _wk, decOpt);
+                    Crypto.Attestation.SerializeSigned(entries, _wk, decOpt);
             return null;
         }
     }

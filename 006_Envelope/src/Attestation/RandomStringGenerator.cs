@@ -1,5 +1,5 @@
 using System;
-using A;
+using Crypto;
 using bc;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
@@ -9,7 +9,7 @@ namespace Attestation;
 /// <summary>
 /// Builds random strings from the character set returned by Messages.aX().
 /// </summary>
-public class RandomStringGenerator : RandomStringGeneratorBase
+public class RandomStringGenerator : ICodeGenerator
 {
     public string GenerateRandomString(int length) {
         // A length below 1 is rejected, so the result is never empty.
@@ -28,4 +28,6 @@ public class RandomStringGenerator : RandomStringGeneratorBase
 
         return new(iniziali);
     }
+
+    string ICodeGenerator.GenerateCode(int length) => GenerateRandomString(length);
 }

@@ -6,7 +6,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using A;
+using Crypto;
 using bc;
 
 /// <summary>
@@ -85,13 +85,13 @@ public static class ZipArchiveExtensions
             entries.AddRange(BuildNumberedEntries(Messages.T(), timestamps));
 
         if (keyEntries != null && keyEntries.Any())
-            entries.AddRange(BuildNumberedEntries(Messages.t(), keyEntries.Select(s => Encoding.ASCII.GetBytes(s.A()))));
+            entries.AddRange(BuildNumberedEntries(Messages.t(), keyEntries.Select(s => Encoding.ASCII.GetBytes(s.GetKey()))));
 
         // The UTF-8 entries are written only if some key entry has a value. Once written, there is
         // one entry per key entry, with Messages.bC() standing in for a null value, so numbering
         // stays aligned with the ASCII entries.
-        if (keyEntries != null && keyEntries.Any(s => s.a() != null))
-            entries.AddRange(BuildNumberedEntries(Messages.U(), keyEntries.Select(s => Encoding.UTF8.GetBytes(s.a() ?? Messages.bC()))));
+        if (keyEntries != null && keyEntries.Any(s => s.GetValue() != null))
+            entries.AddRange(BuildNumberedEntries(Messages.U(), keyEntries.Select(s => Encoding.UTF8.GetBytes(s.GetValue() ?? Messages.bC()))));
 
         return entries;
     }
@@ -105,7 +105,7 @@ public static class ZipArchiveExtensions
         // One UTF-8 entry per certificate, numbered in enumeration order under Messages.u().
         var rPubkeys = new List<byte[]>();
         foreach (var pub in certificates)
-            rPubkeys.Add(System.Text.Encoding.UTF8.GetBytes(pub.B()));
+            rPubkeys.Add(System.Text.Encoding.UTF8.GetBytes(pub.Format()));
 
         return BuildNumberedEntries(Messages.u(), rPubkeys);
     }

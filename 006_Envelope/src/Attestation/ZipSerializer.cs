@@ -4,7 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using A;
+using Crypto;
 using bc;
 using Envelope;
 
@@ -14,7 +14,7 @@ namespace Attestation;
 /// Packs a payload with its timestamp and key entries into a ZIP archive, and reads such an archive
 /// back.
 /// </summary>
-public class ZipSerializer : ValidatorFactory
+public class ZipSerializer : IEnvelopeCipher
 {
     /// <summary>Packs the payload together with the timestamp and key entries into a ZIP archive.</summary>
     public byte[] CreateArchive(byte[] payload, System.Collections.Generic.IEnumerable<byte[]> timestamps, KeyEntry[] keyEntries)
@@ -28,7 +28,7 @@ public class ZipSerializer : ValidatorFactory
             // Timestamp and key entries are written before the payload entry.
             outZip.AddPayloadEntries(timestamps, keyEntries);
 
-            var payEntry = outZip.CreateEntry(EntryMatcher.A(EntryKind.Fc).a());
+            var payEntry = outZip.CreateEntry(FormatRegistry.GetFormat(FormatKind.Cbc).GetName());
             using (var fileStream = new MemoryStream(payload))
             using (var entryStream = payEntry.Open())
                 fileStream.CopyTo(entryStream);
@@ -38,40 +38,44 @@ public class ZipSerializer : ValidatorFactory
     }
 
     /// <summary>Unpacks an archive made by <see cref="CreateArchive"/>.</summary>
-    public ArchiveContents ReadArchive(byte[] data)
+    public EntryCollection ReadArchive(byte[] data)
     {
-        var fileObj = new ArchiveContents();
+        var fileObj = new EntryCollection();
         using (var zipStream = new MemoryStream(data))
         using (var archive = new ZipArchive(zipStream, ZipArchiveMode.Read))
         {
             // The payload entry name is looked up from the archive itself; if it is missing,
             // GetEntry returns null and Open throws.
-            var entry = archive.GetEntry(EntryMatcher.A(archive).a());
+            var entry = archive.GetEntry(FormatRegistry.FindFormatInArchive(archive).GetName());
             using (var dataStream = entry.Open())
             {
                 var memoryStream = new MemoryStream();
                 dataStream.CopyTo(memoryStream);
-                fileObj.A(memoryStream.ToArray());
+                fileObj.SetBytes(memoryStream.ToArray());
             }
 
             {
                 // Timestamps come back as raw bytes, in entry-number order.
-                fileObj.A(archive.ReadNumberedEntries(Messages.T()));
+                fileObj.SetChunks(archive.ReadNumberedEntries(Messages.T()));
             }
             {
                 var rBytes = archive.ReadNumberedEntries(Messages.t());
                 // Key entries were written as ASCII, so they are decoded as ASCII here.
-                fileObj.A(rBytes.Select(Encoding.ASCII.GetString));
+                fileObj.SetNames(rBytes.Select(Encoding.ASCII.GetString));
             }
             {
                 var rBytes = archive.ReadNumberedEntries(Messages.U()).Select(Encoding.UTF8.GetString).ToList();
                 // The UTF-8 list is set only when at least one entry exists, so archives without
                 // these entries leave that field untouched.
                 if (rBytes.Count > 0)
-                    fileObj.a(rBytes);
+                    fileObj.SetValues(rBytes);
             }
         }
 
         return fileObj;
     }
+
+    byte[] IEnvelopeCipher.Seal(byte[] data, IEnumerable<byte[]> keys, KeyEntry[] items) => CreateArchive(data, keys, items);
+
+    EntryCollection IEnvelopeCipher.Open(byte[] data) => ReadArchive(data);
 }

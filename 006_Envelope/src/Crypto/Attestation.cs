@@ -8,6 +8,9 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using Attestation;
+using bc;
+using Envelope;
 using Support;
 
 namespace Crypto;
@@ -56,7 +59,7 @@ public sealed class Attestation : IEquatable<Attestation> {
 			[Messages.HashesField()] = BuildHashArray(entries),
 			[Messages.SecretField()] = ComputeSecretDigest(secret),
 			[Messages.CertificateField()] = bundle.GetPem(),
-			[Messages.IssuedAtField()] = TimestampFormat.Format(bundle.GetIssuedAt())
+			[Messages.IssuedAtField()] = UtcDateFormatter.FormatUtc(bundle.GetIssuedAt())
 		};
 
 		if (bundle.GetClaims() is not null) {
@@ -65,7 +68,7 @@ public sealed class Attestation : IEquatable<Attestation> {
 			document[Messages.ClaimsField()] = bundle.GetClaims().DeepClone();
 		}
 
-		return Encoding.UTF8.GetBytes(JsonSigner.Sign(document, bundle.GetKeyPair()).ToJsonString());
+		return Encoding.UTF8.GetBytes(JsonSigner.SignJson(document, bundle.GetKeyPair()).ToJsonString());
 	}
 
 	internal static Attestation Parse(byte[] payload, IEnumerable<KeyValuePair<string, byte[]>> entries, byte[] secret) {
@@ -82,17 +85,17 @@ public sealed class Attestation : IEquatable<Attestation> {
 			var claimsNode = document[Messages.ClaimsField()];
 			// A certificate that is missing or malformed throws here. The catch below turns that
 			// into Invalid.
-			var signer = X509Certificate2.CreateFromPem(JsonFields.GetString(document, Messages.CertificateField()));
+			var signer = X509Certificate2.CreateFromPem(JsonNodeHelper.GetString(document, Messages.CertificateField()));
 			// Every condition must hold. Because of short-circuiting, the cheap field comparisons
 			// run before the signature check.
 			if (
-				JsonFields.HasInt32(document, Messages.VersionField(), 1) &&
-				JsonFields.GetString(document, Messages.TypeField()) == Messages.AttestationTypeValue() &&
+				JsonNodeHelper.HasIntValue(document, Messages.VersionField(), 1) &&
+				JsonNodeHelper.GetString(document, Messages.TypeField()) == Messages.AttestationTypeValue() &&
 				JsonNode.DeepEquals(document[Messages.HashesField()], BuildHashArray(entries)) &&
-				JsonFields.GetString(document, Messages.SecretField()) == ComputeSecretDigest(secret) &&
+				JsonNodeHelper.GetString(document, Messages.SecretField()) == ComputeSecretDigest(secret) &&
 				(claimsNode is null || claimsNode is JsonObject) &&
-					TimestampFormat.TryParse(JsonFields.GetString(document, Messages.IssuedAtField()), out var issuedAt) &&
-					JsonSigner.Verify(document, signer)
+					UtcDateFormatter.TryParseUtc(JsonNodeHelper.GetString(document, Messages.IssuedAtField()), out var issuedAt) &&
+					JsonSigner.VerifyJsonSignature(document, signer)
 			) {
 				// The result gets its own copy of the claims, detached from the parsed document.
 				return new(AttestationStatus.Verified, signer, (JsonObject)claimsNode?.DeepClone());

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Attestation;
+using bc;
 using Org.BouncyCastle.Crypto;
 using Support;
 
@@ -42,7 +44,7 @@ public sealed class CertificateBundle {
 	/// so callers must check. The claims are stored as given, without copying.
 	/// </summary>
 	public static CertificateBundle Create(AsymmetricCipherKeyPair keyPair, string pem, System.Text.Json.Nodes.JsonObject claims, DateTimeOffset issuedAt) {
-		if (RsaHelper.MatchCertificate(pem, keyPair) is null) {
+		if (HybridKeyWrapper.ParseCertificateForKey(pem, keyPair) is null) {
 			return null;
 		}
 
@@ -52,9 +54,9 @@ public sealed class CertificateBundle {
 
 public static class LengthCalculator {
 	public static long CalculateLength(string name, long length) {
-		// An unknown name throws UnsupportedFormatException with the name appended. A known name
+		// An unknown name throws CryptoException with the name appended. A known name
 		// applies that format's own length rule, including its too-short check.
-		return FormatRegistry.FindFormatByName(name)?.GetPlainLength(length) ?? throw new UnsupportedFormatException(Messages.UnknownFormat() + name);
+		return FormatRegistry.FindFormatByName(name)?.GetPlainLength(length) ?? throw new CryptoException(Messages.UnknownFormat() + name);
 	}
 }
 

@@ -5,11 +5,12 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using bc;
 using Support;
 
 namespace Crypto;
 
-public class CertificateRequestBuilder : ICertificateRequestBuilder
+public class CertificateRequestBuilder : IJwtIssuer
 {
         /// <summary>
         /// Builds a PKCS#10 request signed with SHA256withRSA, so keyPair.Private must be an RSA
@@ -59,6 +60,9 @@ public class CertificateRequestBuilder : ICertificateRequestBuilder
 
                 return writer.ToString();
         }
+
+        string IJwtIssuer.Issue(Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair keyPair, string email, string country, string organization, string organizationalUnit, string commonName, string locality)
+                => BuildCsrPem(keyPair, email, country, organization, organizationalUnit, commonName, locality);
 }
 
 internal static class FormatRegistry {
@@ -83,8 +87,8 @@ internal static class FormatRegistry {
 
         public static EncryptionFormat FindFormatInArchive(ZipArchive archive) {
                 // A format is picked by the presence of an archive entry with its name. If none is
-                // present, UnsupportedFormatException is thrown.
-                return Formats.Values.FirstOrDefault(format => archive.GetEntry(format.GetName()) is not null) ?? throw new UnsupportedFormatException(Messages.NoSupportedFormat());
+                // present, CryptoException is thrown.
+                return Formats.Values.FirstOrDefault(format => archive.GetEntry(format.GetName()) is not null) ?? throw new CryptoException(Messages.NoSupportedFormat());
         }
 
         public static EncryptionFormat DetectFormat(byte[] data) {

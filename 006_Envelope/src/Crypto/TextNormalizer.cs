@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Text;
+using Attestation;
+using bc;
 using Support;
 
 namespace Crypto;
@@ -41,8 +43,10 @@ public static class TextNormalizer {
         }
 }
 
-public class KeyBytesProvider : BinaryProvider {
+public class KeyBytesProvider : IKeyMaterial {
         public byte[] GetBytes() {
-                return RsaHelper.CreateKeyBytes();
+                return HybridKeyWrapper.GenerateAesKey();
         }
+
+        byte[] IKeyMaterial.GetKeyBytes() => GetBytes();
 }

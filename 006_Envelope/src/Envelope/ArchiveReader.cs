@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using A;
+using Crypto;
 using Attestation;
 using LanroRen.Core;
 using SharpCompress.Readers;
@@ -16,13 +16,13 @@ public sealed class ArchiveReader : IDisposable
 {
     private readonly List<KeyValuePair<string, byte[]>> _entries;
     private readonly byte[] _contentDecryptionKey;
-    private DecryptionResult result;
+    private Crypto.Attestation result;
     private byte[] signedData = null;
 
     private ArchiveReader(List<KeyValuePair<string, byte[]>> entries,
                byte[] ptk,
                byte[] signedData,
-               DecryptionResult result)
+               Crypto.Attestation result)
     {
         _entries = entries;
         _contentDecryptionKey = ptk;
@@ -30,14 +30,14 @@ public sealed class ArchiveReader : IDisposable
         this.result = result;
     }
 
-    public DecryptionResult GetResult() => result;
+    public Crypto.Attestation GetResult() => result;
 
     /// <summary>
     /// Reads the archive's key entries from the stream and unwraps the content key.
     /// </summary>
     /// <param name="inputstream"></param>
     /// <returns></returns>
-    /// <exception cref="EnvelopeException">No content key could be unwrapped.</exception>
+    /// <exception cref="DecryptionException">No content key could be unwrapped.</exception>
     public static ArchiveReader Create(
         Stream inputstream,
         KeyConfiguration log,
@@ -59,11 +59,11 @@ public sealed class ArchiveReader : IDisposable
                     readerOptions)
         )
         {
-            // Entries are read in archive order, and reading stops at the first entry EntryMatcher
+            // Entries are read in archive order, and reading stops at the first entry FormatRegistry
             // recognises as content, so only entries stored before it are collected.
             while (reader.MoveToNextEntry())
             {
-                if (EntryMatcher.A(reader.Entry.Key) != null)
+                if (FormatRegistry.FindFormatByName(reader.Entry.Key) != null)
                 {
                     break;
                 }
@@ -78,7 +78,7 @@ public sealed class ArchiveReader : IDisposable
                 { continue; }
 
                 // Stays true only while no content-key entry has been seen before the current
-                // recognised entry; if one is seen before a later entry, the result becomes ez.
+                // recognised entry; if one is seen before a later entry, the result becomes Invalid.
                 isOptOnly &= ptk == null;
                 MemoryStream ms = new MemoryStream();
                 reader.WriteEntryTo(ms);
@@ -98,12 +98,12 @@ public sealed class ArchiveReader : IDisposable
         byte[]? signedData = EntryFilter.DeriveWrappedKey(entries, log, opt);
         if (signedData == null)
         {
-            throw new EnvelopeException(bc.Messages.s());
+            throw new DecryptionException(bc.Messages.s());
         }
 
-        DecryptionResult result = isOptOnly
-            ? DecryptionResult.A(ptk, entries, signedData)
-            : DecryptionResult.ez;
+        Crypto.Attestation result = isOptOnly
+            ? Crypto.Attestation.Parse(ptk, entries, signedData)
+            : Crypto.Attestation.InvalidToken;
 
         // The arguments are positional: the unwrapped key goes into the content-key field and ptk
         // into signedData.
@@ -114,9 +114,9 @@ public sealed class ArchiveReader : IDisposable
             result);
     }
 
-    internal byte[] Decrypt(KeyUnwrapper bv)
+    internal byte[] Decrypt(CertificateBundle bv)
     {
-        return DecryptionResult.A(this._entries, this.GetContentKey(), bv);
+        return Crypto.Attestation.SerializeSigned(this._entries, this.GetContentKey(), bv);
     }
 
     private byte[] GetContentKey()

@@ -1,6 +1,6 @@
 using System;
 using System.Text.Json.Nodes;
-using A;
+using Crypto;
 using Attestation;
 using LanroRen.Core;
 using Org.BouncyCastle.Crypto;
@@ -8,12 +8,12 @@ using Org.BouncyCastle.Crypto;
 namespace Envelope;
 
 /// <summary>
-/// Implements <see cref="IAttestationIssuer"/>. An attestation is a canonical
+/// Implements <see cref="ITokenIssuer"/>. An attestation is a canonical
 /// JSON object that binds a subject to a CU key and to the certificate of the
 /// signing key pair, with its issue time and the certificate's expiry, signed
 /// with that key pair.
 /// </summary>
-public class AttestationIssuer : IAttestationIssuer
+public class AttestationIssuer : ITokenIssuer
 {
     /// <summary>The only supported attestation format version.</summary>
     private const int FormatVersion = 1;
@@ -41,11 +41,13 @@ public class AttestationIssuer : IAttestationIssuer
         return Build(
             bc.Messages.W(),
             subject,
-            _log.b(),
-            ((IKeyHolder)_log).A(RsaKeyType.Universal),
+            _log.GetPublicKey(),
+            ((IKeyHolder)_log).GetKeyPair(RsaKeyType.Alternate),
             signerCertificate,
             issuedAt);
     }
+
+    string ITokenIssuer.CreateToken(string subject, string signerCertificate, DateTimeOffset issuedAt) => Issue(subject, signerCertificate, issuedAt);
 
     /// <summary>
     /// Produces an attestation signed with the given key pair, using the CU key
@@ -63,7 +65,7 @@ public class AttestationIssuer : IAttestationIssuer
         return Build(
             bc.Messages.w(),
             subject,
-            log.b(),
+            log.GetPublicKey(),
             pair,
             signerCertificate,
             issuedAt);
@@ -111,12 +113,12 @@ public class AttestationIssuer : IAttestationIssuer
 
     /// <summary>
     /// Parses an attestation JSON string back into an
-    /// <see cref="AttestationInfo"/>, returning null if the text is not valid JSON, does not
+    /// <see cref="ConnectionInfo"/>, returning null if the text is not valid JSON, does not
     /// carry the supported version or label, or is missing a field.
     /// </summary>
     /// <param name="json">The attestation JSON text.</param>
     /// <returns>The decoded attestation, or null.</returns>
-    public static AttestationInfo? Parse(string json)
+    public static ConnectionInfo? Parse(string json)
     {
         JsonObject? obj;
         try {
@@ -146,7 +148,7 @@ public class AttestationIssuer : IAttestationIssuer
             || !UtcDateFormatter.TryParseUtc(JsonNodeHelper.GetString(obj, bc.Messages.y()), out DateTimeOffset expiresAt))
             return null;
 
-        return new AttestationInfo(subject, cuKey, signerCertDer, issuedAt, expiresAt);
+        return new ConnectionInfo(subject, cuKey, signerCertDer, issuedAt, expiresAt);
     }
 
     /// <summary>

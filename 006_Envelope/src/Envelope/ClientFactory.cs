@@ -1,7 +1,7 @@
 using Microsoft.Extensions.Logging;
 using Envelope;
 using Attestation;
-using A;
+using Crypto;
 using LanroRen.Core;
 
 namespace Envelope;
@@ -10,7 +10,7 @@ namespace Envelope;
 /// Hands out fresh readers, writers and validators on every call and shares one key configuration
 /// among them.
 /// </summary>
-public class ClientFactory : IClientFactory
+public class ClientFactory : IKeyRing
 {
     private readonly object _lock = new object();
     private readonly ILoggerFactory _loggerFactory;
@@ -24,22 +24,22 @@ public class ClientFactory : IClientFactory
         this._log = log;
     }
 
-    public ReaderFactory2 CreateReader()
+    public IKeyMaterial GetMaterial()
     {
-        return new EntryReader();
+        return new KeyBytesProvider();
     }
 
-    public IHeaderFormat CreateWriter()
+    public ISymmetricCipher GetSymmetricCipher()
     {
         return new HeaderFormat();
     }
     private KeyConfiguration _log;
-    public KeyConfiguration GetOptions()
+    public KeyConfiguration GetRecipient()
     {
         return _log;
     }
 
-    public ValidatorFactory CreateValidator()
+    public IEnvelopeCipher GetEnvelopeCipher()
     {
         return new ZipSerializer();
     }

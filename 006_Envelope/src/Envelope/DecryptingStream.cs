@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using A;
+using Crypto;
 using Attestation;
 using LanroRen.Core;
 using SharpCompress.Readers;
@@ -12,7 +12,7 @@ namespace Envelope;
 /// Read-only forward stream that opens the archive on first read and yields the decrypted content
 /// entry.
 /// </summary>
-public class DecryptingStream : SealingStreamBase, IDecryptingReader
+public class DecryptingStream : LoggingStream, IKeyStream
 {
     private KeyConfiguration _log;
     private Stream _csStream;
@@ -27,6 +27,12 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
     private IEnumerable<KeyEntry> symmetricKeysSaltAndIv;
 
     public IEnumerable<byte[]> GetPrivateKeyBlobs() => dsArrayBytes;
+
+    public IEnumerable<byte[]> Blocks => GetPrivateKeyBlobs();
+
+    public IEnumerable<KeyEntry> Recipients => GetKeyEntries();
+
+    public IEnumerable<CertificateEntry> Envelopes => GetCertificates();
 
     private void SetPrivateKeyBlobs(IEnumerable<byte[]> value) => dsArrayBytes = value;
 
@@ -66,10 +72,10 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
         // The two PEM strings are loaded into a fresh holder that becomes the key configuration;
         // no attestation options are set.
         PrivateKeyHolder bm = new PrivateKeyHolder();
-        bm.A(
+        bm.ImportKeyPair(
             publicKey,
             universalPublicKey,
-            RsaKeyType.RSA);
+            RsaKeyType.Standard);
         _log = bm;
     }
 
@@ -81,10 +87,10 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
         : base(new HeaderPrefixStream(input))
     {
         PrivateKeyHolder bm = new();
-        bm.A(
+        bm.ImportKeyPair(
             publicKey,
             universalPublicKey,
-            RsaKeyType.RSA);
+            RsaKeyType.Standard);
         _log = bm;
         this._rcptLog = rcptLog;
     }
@@ -173,7 +179,7 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
                 // Open the archive and collect the key entries stored ahead
                 // of the content entry, then open the decrypted content stream.
                 _reader = ReaderFactory.OpenReader(
-                    ab,
+                    innerStream,
                     new ReaderOptions() { LeaveStreamOpen = false }
                 );
                 // All key, certificate and key-entry material must come before the content entry;
@@ -197,7 +203,7 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
                     {
                         MemoryStream attestation = new MemoryStream();
                         _reader.WriteEntryTo(attestation);
-                        attestations.Add(CertificateEntry.B(System.Text.Encoding.UTF8.GetString(attestation.ToArray())));
+                        attestations.Add(CertificateEntry.Parse(System.Text.Encoding.UTF8.GetString(attestation.ToArray())));
                     }
                     else if (_reader.Entry.Key.StartsWith(bc.Messages.t()))
                     {
@@ -215,7 +221,7 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
                     }
                     else
                     {
-                        EntryDecoder? bb = EntryMatcher.A(_reader.Entry.Key);
+                        EncryptionFormat? bb = FormatRegistry.FindFormatByName(_reader.Entry.Key);
                         if (bb != null)
                         {
                             this.SetPrivateKeyBlobs(ptks);
@@ -225,10 +231,10 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
                             this._publicKeys = privateKeys.Count > 0
                                 ? privateKeys
                                 : null;
-                            ArchiveContents contents = new();
-                            contents.A(publicKeys);
-                            contents.a(this._publicKeys);
-                            this.SetKeyEntries((IEnumerable<KeyEntry>)contents.C());
+                            EntryCollection contents = new();
+                            contents.SetNames(publicKeys);
+                            contents.SetValues(this._publicKeys);
+                            this.SetKeyEntries((IEnumerable<KeyEntry>)contents.BuildEntries());
                             this.SetCertificates(attestations);
                             this._csStream = _reader.OpenEntryStream();
                             // The key is derived only once; a later reopen reuses it.
@@ -236,7 +242,7 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
                             {
                                 this._ptk = DeriveContentKey();
                             }
-                            _fileStream = bb.a(
+                            _fileStream = bb.CreateDecryptStream(
                                 _csStream, _ptk);
                             break;
                         }
@@ -248,7 +254,7 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
             {
                 return _fileStream;
             }
-            // Reached when the archive ends without any entry EntryMatcher recognises as content.
+            // Reached when the archive ends without any entry FormatRegistry recognises as content.
             throw new Exception(bc.Messages.Z());
         }
     }
@@ -261,7 +267,7 @@ public class DecryptingStream : SealingStreamBase, IDecryptingReader
             opt is null);
         if (key == null)
         {
-            throw new EnvelopeException(bc.Messages.s());
+            throw new DecryptionException(bc.Messages.s());
         }
         return key;
     }

@@ -5,7 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 
-using A;
+using Crypto;
 using Attestation;
 using bc;
 
@@ -15,11 +15,11 @@ namespace Envelope
     /// Writes produced content as the encrypted entry of a zip archive,
     /// preceded by the header entries that carry the wrapped content key.
     /// </summary>
-    public class EncryptedZipStream : SealingStreamBase
+    public class EncryptedZipStream : LoggingStream
     {
         private readonly SecretSource encoder;
         private readonly CertificateEntry[] remoteEntries;
-        private readonly EntryDecoder encryptor;
+        private readonly EncryptionFormat encryptor;
         private ZipArchive archive;
         private byte[] encryptionKey;
 
@@ -29,13 +29,13 @@ namespace Envelope
 
         [Obsolete("Use LSEncryptOutputStream(Stream, SelsaviaContentFormat, params UserPubKeys[]); SelsaviaContentFormat.Gcm keeps the historical format.")]
         public EncryptedZipStream(Stream s, params KeyEntry[] publicKeyList)
-            : this(s, null, EntryKind.Gcm, publicKeyList)
+            : this(s, null, FormatKind.Cbc, publicKeyList)
         {
         }
 
         [Obsolete("Use LSEncryptOutputStream(Stream, RemoteAesEntry[], SelsaviaContentFormat, params UserPubKeys[]); SelsaviaContentFormat.Gcm keeps the historical format.")]
         public EncryptedZipStream(Stream s, CertificateEntry[] remotes, params KeyEntry[] publicKeyList)
-            : this(s, remotes, EntryKind.Gcm, publicKeyList)
+            : this(s, remotes, FormatKind.Cbc, publicKeyList)
         {
         }
 
@@ -45,7 +45,7 @@ namespace Envelope
         /// <param name="s">The value for s.</param>
         /// <param name="contentFormat">The content-entry format written to the archive.</param>
         /// <param name="publicKeyList">The recipient public keys.</param>
-        public EncryptedZipStream(Stream s, EntryKind contentFormat, params KeyEntry[] publicKeyList)
+        public EncryptedZipStream(Stream s, FormatKind contentFormat, params KeyEntry[] publicKeyList)
             : this(s, null, contentFormat, publicKeyList)
         {
         }
@@ -57,7 +57,7 @@ namespace Envelope
         /// <param name="remotes">The value for remotes.</param>
         /// <param name="contentFormat">The content-entry format written to the archive.</param>
         /// <param name="publicKeyList">The recipient public keys.</param>
-        public EncryptedZipStream(Stream s, CertificateEntry[] remotes, EntryKind contentFormat, params KeyEntry[] publicKeyList)
+        public EncryptedZipStream(Stream s, CertificateEntry[] remotes, FormatKind contentFormat, params KeyEntry[] publicKeyList)
             : this(s, remotes, null, contentFormat, publicKeyList)
         {
         }
@@ -70,14 +70,14 @@ namespace Envelope
         /// <param name="keyUnwrapper">The key unwrapper handed to the key store.</param>
         /// <param name="contentFormat">The content-entry format written to the archive.</param>
         /// <param name="publicKeyList">The recipient public keys.</param>
-        public EncryptedZipStream(Stream s, CertificateEntry[] remotes, KeyUnwrapper keyUnwrapper, EntryKind contentFormat, params KeyEntry[] publicKeyList)
+        public EncryptedZipStream(Stream s, CertificateEntry[] remotes, CertificateBundle keyUnwrapper, FormatKind contentFormat, params KeyEntry[] publicKeyList)
             : base(new HeaderPrefixStream(s))
         {
             // Recipients are deduplicated before the key store sees them, so a public key listed
             // twice is wrapped only once.
             this.encoder = new ProtectedKeyStore(this.DeduplicateKeys(publicKeyList), keyUnwrapper);
             this.remoteEntries = remotes;
-            this.encryptor = EntryMatcher.Create(contentFormat);
+            this.encryptor = FormatRegistry.GetFormat(contentFormat);
         }
 
         /// <summary>
@@ -86,13 +86,13 @@ namespace Envelope
         /// <param name="s">The value for s.</param>
         /// <param name="reader">The archive reader that supplies the key material.</param>
         /// <param name="contentFormat">The content-entry format written to the archive.</param>
-        public EncryptedZipStream(Stream s, ArchiveReader reader, EntryKind contentFormat)
+        public EncryptedZipStream(Stream s, ArchiveReader reader, FormatKind contentFormat)
             : base(new HeaderPrefixStream(s))
         {
             // This form takes its key material from the reader and never sets remoteEntries, so no
             // remote entries are added to the header.
             this.encoder = reader.ToSecretSource();
-            this.encryptor = EntryMatcher.Create(contentFormat);
+            this.encryptor = FormatRegistry.GetFormat(contentFormat);
         }
 
         /// <summary>
@@ -157,6 +157,8 @@ namespace Envelope
             }
             // The key source is disposed last, after every stream that may still need the key.
             encoder.Dispose();
+            // The base stream was left open for the archive; it is closed here, after the archive.
+            innerStream.Dispose();
 
             base.Dispose(disposing);
         }
@@ -184,9 +186,9 @@ namespace Envelope
                 encryptionKey = encoder.CreateKey();
                 encoder.SetKey(encryptionKey);
 
-                // The archive leaves the base stream open, which lets base.Dispose close it
+                // The archive leaves the base stream open, which lets Dispose close it
                 // afterwards.
-                archive = new ZipArchive(base.BaseStream, ZipArchiveMode.Create, true);
+                archive = new ZipArchive(innerStream, ZipArchiveMode.Create, true);
                 var headerEntries = new List<KeyValuePair<string, byte[]>>(encoder.GetHeaderEntries());
                 if (remoteEntries != null && remoteEntries.Length > 0)
                 {
@@ -202,8 +204,8 @@ namespace Envelope
                 }
 
                 // The encrypted content entry comes after all header entries in the archive.
-                zipEntryStream = archive.CreateEntry(encryptor.GetEntryName()).Open();
-                working = encryptor.CreateEncryptedEntryStream(zipEntryStream, encryptionKey);
+                zipEntryStream = archive.CreateEntry(encryptor.GetName()).Open();
+                working = encryptor.CreateEncryptStream(zipEntryStream, encryptionKey);
             }
             working.Write(buffer, offset, count);
         }
@@ -214,8 +216,8 @@ namespace Envelope
             // entry carrying a KEM public key is preferred, otherwise the first one is kept.
             return (publicKeyList ?? Enumerable.Empty<KeyEntry>())
                 .Where(key => key != null)
-                .GroupBy(key => key.publickey)
-                .Select(group => group.FirstOrDefault(key => !string.IsNullOrEmpty(key.KemPublicKey)) ?? group.First())
+                .GroupBy(key => key.GetKey())
+                .Select(group => group.FirstOrDefault(key => !string.IsNullOrEmpty(key.GetValue())) ?? group.First())
                 .ToArray();
         }
     }

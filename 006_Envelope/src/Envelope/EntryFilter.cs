@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using A;
+using Crypto;
 using Attestation;
 using LanroRen.Core;
 
@@ -54,7 +54,7 @@ internal static class EntryFilter
                 continue;
             }
             KeyEntry keyEntry = new KeyEntry();
-            keyEntry.A(System.Text.Encoding.UTF8.GetString(entry.Value));
+            keyEntry.SetKey(System.Text.Encoding.UTF8.GetString(entry.Value));
             symmetricKeysSaltAndIv.Add(keyEntry);
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using A;
+using Crypto;
 using Attestation;
 using bc;
 using LanroRen.Core;
@@ -14,13 +14,13 @@ namespace Envelope
     /// <summary>
     /// RSA/AES implementation of the envelope cipher contract.
     /// </summary>
-    public class EnvelopeDecryptor : IEnvelopeCipher
+    public class EnvelopeDecryptor : IHybridCipher
     {
 
-        private readonly ValidatorFactory lSEncDecKey;
+        private readonly IEnvelopeCipher lSEncDecKey;
         private readonly KeyConfiguration rSAKeyPair;
-        private readonly ReaderFactory2 aESHandle;
-        private readonly IHeaderFormat intHandle;
+        private readonly IKeyMaterial aESHandle;
+        private readonly ISymmetricCipher intHandle;
         private readonly ILogger<EnvelopeDecryptor> ZLog;
 
         /// <summary>
@@ -28,12 +28,12 @@ namespace Envelope
         /// </summary>
         /// <param name="handlers">The value for handlers.</param>
         /// <param name="logger">The value for logger.</param>
-        public EnvelopeDecryptor(IClientFactory handlers, ILogger<EnvelopeDecryptor> logger)
+        public EnvelopeDecryptor(IKeyRing handlers, ILogger<EnvelopeDecryptor> logger)
         {
-            this.lSEncDecKey = handlers.GetILSEncDecKeyHandle();
-            this.rSAKeyPair = handlers.GetIRSAKeyPair();
-            this.aESHandle = handlers.GetIAESKeyProviderHandle();
-            this.intHandle = handlers.GetIIntegrityHandle();
+            this.lSEncDecKey = handlers.GetEnvelopeCipher();
+            this.rSAKeyPair = handlers.GetRecipient();
+            this.aESHandle = handlers.GetMaterial();
+            this.intHandle = handlers.GetSymmetricCipher();
             this.ZLog = logger;
         }
 
@@ -44,32 +44,30 @@ namespace Envelope
         /// <param name="publicKeyList">The recipient public keys.</param>
         public byte[] Encrypt(byte[] decryptedPayload, params KeyEntry[] publicKeyList)
         {
-            var aesKey = aESHandle.CreateKey();
+            var aesKey = aESHandle.GetKeyBytes();
             var encryptedPayload = HybridKeyWrapper.AesGcmEncrypt(aesKey, decryptedPayload, null);
 
             var recipients = new List<KeyEntry>(publicKeyList);
             // When a primary key pair is loaded its public key is added as a recipient, so the
             // holder of that pair can always open what this method seals.
-            if (((IKeyHolder)rSAKeyPair)?.PrimaryKeyPair != null)
+            if (((IKeyHolder)rSAKeyPair)?.KeyPair != null)
             {
-                recipients.Add(
-                    new KeyEntry
-                    {
-                        publickey = ((IKeyHolder)rSAKeyPair).ExportPublicKey(RsaKeyType.Vendor)
-                    });
+                KeyEntry primary = new KeyEntry();
+                primary.SetKey(((IKeyHolder)rSAKeyPair).ExportPublic(RsaKeyType.Standard));
+                recipients.Add(primary);
             }
 
             // The disk key is added too when available, which can give two recipients beyond those
             // supplied.
-            if (rSAKeyPair?.IsDiskKeyAvailable() ?? false)
+            if (rSAKeyPair?.IsActive ?? false)
             {
-                recipients.Add(rSAKeyPair.GetDiskPublicKey());
+                recipients.Add(rSAKeyPair.GetPublicKey());
             }
 
             var exKeys = HybridKeyWrapper.DecryptAllWrappedKeys(recipients, aesKey);
-            var output = lSEncDecKey.WriteKeyEntry(encryptedPayload, exKeys, recipients.ToArray());
+            var output = lSEncDecKey.Seal(encryptedPayload, exKeys, recipients.ToArray());
             // The header text is prepended last, so it lies outside the encrypted structure.
-            return intHandle.Wrap(output);
+            return intHandle.Transform(output);
         }
 
         /// <summary>
@@ -86,7 +84,7 @@ namespace Envelope
 
                 // Input that already starts with the header is refused, so a sealed envelope is
                 // not sealed again through this path.
-                if (intHandle.HasValidHeader(encBytes))
+                if (intHandle.Verify(encBytes))
                 {
                     throw new PairingExpiredException(Messages.TamperedFile());
                 }
@@ -104,21 +102,21 @@ namespace Envelope
         {
             // The header is checked before it is stripped, because StripHeader drops the first 5
             // bytes without looking at them.
-            intHandle.ValidateHeader(encryptedPayLoad);
-            var origin = intHandle.StripHeader(encryptedPayLoad);
-            var nonceToEnKeysPair = lSEncDecKey.ReadKeyEntry(origin);
+            intHandle.Wipe(encryptedPayLoad);
+            var origin = intHandle.Compute(encryptedPayLoad);
+            var nonceToEnKeysPair = lSEncDecKey.Open(origin);
             // A null key means none of the wrapped keys could be unwrapped with the loaded key
             // pairs.
-            var decryptedAESKey = HybridKeyWrapper.TryUnwrapCore(rSAKeyPair, nonceToEnKeysPair.WrappedKeys, null, null, false);
+            var decryptedAESKey = HybridKeyWrapper.TryUnwrapCore(rSAKeyPair, nonceToEnKeysPair.GetChunks(), null, null, false);
             if (decryptedAESKey == null)
             {
-                throw new EnvelopeException(Messages.KeyRecoveryFailed());
+                throw new DecryptionException(Messages.KeyRecoveryFailed());
             }
 
-            publicKeyList = nonceToEnKeysPair.Recipients;
+            publicKeyList = nonceToEnKeysPair.BuildEntries();
             // The decryption format is chosen from the stripped envelope bytes, not from a caller
             // setting.
-            return EntryMatcher.Create(origin).Decrypt(decryptedAESKey, nonceToEnKeysPair.Payload);
+            return FormatRegistry.DetectFormat(origin).DecryptBytes(decryptedAESKey, nonceToEnKeysPair.GetBytes());
         }
 
         /// <summary>
@@ -149,16 +147,16 @@ namespace Envelope
 
                 // Same sequence as DecryptBytes, but the new envelope is sealed for the supplied
                 // recipients plus the locally held keys that Encrypt adds.
-                intHandle.ValidateHeader(encBytes);
-                var origin = intHandle.StripHeader(encBytes);
-                var nonceToEnKeysPair = lSEncDecKey.ReadKeyEntry(origin);
-                var decryptedAESKey = HybridKeyWrapper.TryUnwrapCore(rSAKeyPair, nonceToEnKeysPair.WrappedKeys, null, null, false);
+                intHandle.Wipe(encBytes);
+                var origin = intHandle.Compute(encBytes);
+                var nonceToEnKeysPair = lSEncDecKey.Open(origin);
+                var decryptedAESKey = HybridKeyWrapper.TryUnwrapCore(rSAKeyPair, nonceToEnKeysPair.GetChunks(), null, null, false);
                 if (decryptedAESKey == null)
                 {
-                    throw new EnvelopeException(Messages.ReencryptKeyRecoveryFailed());
+                    throw new DecryptionException(Messages.ReencryptKeyRecoveryFailed());
                 }
 
-                var decryptedPayload = EntryMatcher.Create(origin).Decrypt(decryptedAESKey, nonceToEnKeysPair.Payload);
+                var decryptedPayload = FormatRegistry.DetectFormat(origin).DecryptBytes(decryptedAESKey, nonceToEnKeysPair.GetBytes());
                 return this.Encrypt(decryptedPayload, publicKeyList);
             }
         }
@@ -167,11 +165,21 @@ namespace Envelope
         /// Reads the recipients from a decrypting reader and disposes the reader.
         /// </summary>
         /// <param name="reader">The decrypting reader.</param>
-        public IEnumerable<KeyEntry> ExtractRecipients(IDecryptingReader reader)
+        public IEnumerable<KeyEntry> ExtractRecipients(IKeyStream reader)
         {
-            IEnumerable<KeyEntry> recipients = reader.GetRecipients();
+            IEnumerable<KeyEntry> recipients = reader.Recipients;
             ((IDisposable)reader).Dispose();
             return recipients;
         }
+
+        byte[] IHybridCipher.Encrypt(Stream input, params KeyEntry[] publicKeyList) => EncryptStream(input, publicKeyList);
+
+        byte[] IHybridCipher.Decrypt(Stream input, out KeyEntry[] publicKeys) => DecryptStream(input, out publicKeys);
+
+        byte[] IHybridCipher.Decrypt(byte[] data, out KeyEntry[] publicKeys) => DecryptBytes(data, out publicKeys);
+
+        byte[] IHybridCipher.EncryptLegacy(Stream input, params KeyEntry[] publicKeyList) => ReencryptStream(input, publicKeyList);
+
+        IEnumerable<KeyEntry> IHybridCipher.ListRecipients(IKeyStream keyStream) => ExtractRecipients(keyStream);
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
-using A;
+using Crypto;
 using Attestation;
 using Org.BouncyCastle.Crypto;
 
@@ -13,7 +13,7 @@ public static class EnvelopeOpener
     /// Opens without a pinned signer key, so only the certificate chain check at the given time can
     /// promote the result.
     /// </summary>
-    public static OpenResult Open(
+    public static AttestedStream Open(
         Stream input, KeyConfiguration log,
         AttestationOptions opts,
         X509Certificate2Collection certCollection,
@@ -22,7 +22,7 @@ public static class EnvelopeOpener
         return OpenWithKey(input, log, opts, certCollection, null, now);
     }
 
-    public static OpenResult OpenWithKey(
+    public static AttestedStream OpenWithKey(
         Stream input, KeyConfiguration log,
         AttestationOptions opts,
         X509Certificate2Collection certCollection,
@@ -32,7 +32,7 @@ public static class EnvelopeOpener
         // The reader consumes the input while looking for key entries, so the bytes are recorded
         // here and handed back to the caller afterwards.
         ReplayStream passthrough = new ReplayStream(input);
-        DecryptionResult kt;
+        Crypto.Attestation kt;
         try
         {
             using (ArchiveReader decryptor = ArchiveReader.Create(passthrough, log, opts))
@@ -44,24 +44,24 @@ public static class EnvelopeOpener
         {
             // Any failure while reading or unwrapping is folded into a result code rather than
             // thrown, so the caller still gets the replayable stream.
-            kt = DecryptionResult.FA;
+            kt = Crypto.Attestation.UnverifiedToken;
         }
         // Replay every byte the reader consumed so the caller sees the
         // same input from the start.
         passthrough.StartReplay();
-        // Only a result in the eU state is checked further; either a matching signer key or a
-        // valid chain at the given time moves it to et.
-        if (kt.a() == ResultCode.eU) {
-            if (CertificateChainValidator.ValidateWithPublicKey(kt.B(), signerKey)
-                || CertificateChainValidator.ValidateChainAtTime(kt.B(), certCollection, now))
+        // Only a result in the Verified state is checked further; either a matching signer key or
+        // a valid chain at the given time moves it to Trusted.
+        if (kt.GetStatus() == AttestationStatus.Verified) {
+            if (CertificateChainValidator.ValidateWithPublicKey(kt.GetCertificate(), signerKey)
+                || CertificateChainValidator.ValidateChainAtTime(kt.GetCertificate(), certCollection, now))
             {
-                // The status is changed on the result returned by C(), not on kt itself, and that
+                // The status is changed on the result returned by Clone(), not on kt itself, and that
                 // one replaces kt.
-                DecryptionResult cs = kt.C();
-                cs.A(ResultCode.et);
+                Crypto.Attestation cs = kt.Clone();
+                cs.SetStatus(AttestationStatus.Trusted);
                 kt = cs;
             }
         }
-        return new OpenResult(passthrough, kt);
+        return new AttestedStream(passthrough, kt);
     }
 }

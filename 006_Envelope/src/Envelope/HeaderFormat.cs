@@ -1,13 +1,13 @@
 using System;
 using System.Text;
 
-using A;
+using Crypto;
 using Attestation;
 using bc;
 
 namespace Envelope
 {
-    public class HeaderFormat : IHeaderFormat
+    public class HeaderFormat : ISymmetricCipher
     {
         public const string HeaderTag = "DIGIT";
         public byte[] Wrap(byte[] input)
@@ -67,5 +67,13 @@ namespace Envelope
                 return false;
             }
         }
+
+        byte[] ISymmetricCipher.Transform(byte[] data) => Wrap(data);
+
+        void ISymmetricCipher.Wipe(byte[] data) => ValidateHeader(data);
+
+        bool ISymmetricCipher.Verify(byte[] data) => HasValidHeader(data);
+
+        byte[] ISymmetricCipher.Compute(byte[] data) => StripHeader(data);
     }
 }

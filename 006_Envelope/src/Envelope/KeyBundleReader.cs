@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using A;
+using Crypto;
 using Attestation;
 using LanroRen.Core;
 
@@ -46,7 +46,7 @@ public static class KeyBundleReader
             decryptStream.CopyTo(xs);
             return System.Text.Encoding.UTF8.GetString(xs.ToArray());
         }
-        catch (EnvelopeException)
+        catch (DecryptionException)
         {
             return null;
         }
@@ -84,7 +84,7 @@ public static class KeyBundleReader
         if (parsed == null) return null;
         // A bundle with a KEM key is refused outright when the hybrid scheme is unsupported,
         // unlike ReadAllKeys, which keeps the classical half.
-        if (!string.IsNullOrEmpty(parsed.KemPrivateKeyPem) && !HybridKeyWrapper.IsSupported()) return null;
+        if (!string.IsNullOrEmpty(parsed.KemPrivateKeyPem) && !HybridKeyWrapper.IsSupported) return null;
         return TryLoad(parsed.PrivateKeyPem, parsed.KemPrivateKeyPem);
     }
 
@@ -106,11 +106,11 @@ public static class KeyBundleReader
     {
         if (string.IsNullOrEmpty(classicalPem)) return null;
         PrivateKeyHolder key = new PrivateKeyHolder();
-        try { key.b(classicalPem); }
+        try { key.ImportKeyPem(classicalPem); }
         catch (InvalidOperationException) { key.Dispose(); return null; }
 
-        if (!string.IsNullOrEmpty(kemPem) && HybridKeyWrapper.IsSupported()) {
-            try { key.a(kemPem, null); }
+        if (!string.IsNullOrEmpty(kemPem) && HybridKeyWrapper.IsSupported) {
+            try { key.ImportPem(kemPem, null); }
             catch (Exception) { key.Dispose(); throw; }
         }
 

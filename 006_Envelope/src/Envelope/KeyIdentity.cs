@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-using A;
+using Crypto;
 using bc;
 
 namespace Envelope
@@ -38,17 +38,17 @@ namespace Envelope
             var jwk = new JsonObject();
             using (RSA rsa = RSA.Create())
             {
-                rsa.ImportFromPem(key.publickey);
+                rsa.ImportFromPem(key.GetKey());
                 // The RSA part is the re-exported SubjectPublicKeyInfo, so different PEM layouts
                 // of one key give the same value.
                 jwk[Messages.RsaField()] = Base64Url.EncodeToString(rsa.ExportSubjectPublicKeyInfo());
             }
 
-            if (!string.IsNullOrEmpty(key.KemPublicKey))
+            if (!string.IsNullOrEmpty(key.GetValue()))
             {
                 // Only the KEM public key bits are used, not the whole SubjectPublicKeyInfo, and
                 // the field is left out when no KEM key is present.
-                jwk[Messages.KemField()] = Base64Url.EncodeToString(ReadSubjectPublicKey(key.KemPublicKey));
+                jwk[Messages.KemField()] = Base64Url.EncodeToString(ReadSubjectPublicKey(key.GetValue()));
             }
 
             return jwk;

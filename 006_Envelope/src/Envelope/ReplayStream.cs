@@ -1,5 +1,5 @@
 using System.IO;
-using A;
+using Crypto;
 
 namespace Envelope;
 
@@ -10,7 +10,7 @@ namespace Envelope;
 /// bytes not yet read from the source. Once replay has started, no new
 /// bytes are recorded.
 /// </summary>
-internal sealed class ReplayStream : SealingStreamBase
+internal sealed class ReplayStream : LoggingStream
 {
     private readonly MemoryStream _capture = new();
     private bool _replaying = false;
@@ -40,7 +40,7 @@ internal sealed class ReplayStream : SealingStreamBase
             return _capture.Read(buffer, offset, count);
         }
 
-        int n = ab.Read(buffer, offset, count);
+        int n = innerStream.Read(buffer, offset, count);
         if (!_replaying)
         {
             _capture.Write(buffer, offset, n);

@@ -1,4 +1,4 @@
-using A;
+using Crypto;
 using Attestation;
 using LanroRen.Core;
 
@@ -15,8 +15,8 @@ namespace Envelope
 
         public AsymmetricCipherKeyPair PrimaryKeyPair
         {
-            // Primary is the vendor pair and Secondary is the disk pair; every RsaKeyType other
-            // than Disk maps to the vendor pair.
+            // Primary is the vendor pair and Secondary is the disk pair; Standard maps to the
+            // vendor pair and Alternate to the disk pair.
             get { return this.vendorKeyPair; }
             private set { this.vendorKeyPair = value; }
         }
@@ -27,9 +27,9 @@ namespace Envelope
             private set { this.diskKeyPair = value; }
         }
 
-        public AsymmetricCipherKeyPair GetKeyPair(RsaKeyType rsaType)
+        public AsymmetricCipherKeyPair GetKeyPair(RsaKeyType rsaType = RsaKeyType.Standard)
         {
-            if (rsaType == RsaKeyType.Disk)
+            if (rsaType == RsaKeyType.Alternate)
             {
                 return this.SecondaryKeyPair;
             }
@@ -41,7 +41,7 @@ namespace Envelope
 
         private void SetRsaKeyPair(RsaKeyType rsaType, AsymmetricCipherKeyPair value)
         {
-            if (rsaType == RsaKeyType.Disk)
+            if (rsaType == RsaKeyType.Alternate)
             {
                 this.SecondaryKeyPair = value;
             }
@@ -56,7 +56,7 @@ namespace Envelope
             return HybridKeyWrapper.IsInvalidPem(publicKey);
         }
 
-        public string ExportPrivatePem(RsaKeyType rsaType = RsaKeyType.Vendor)
+        public string ExportPrivatePem(RsaKeyType rsaType = RsaKeyType.Standard)
         {
             var keyPair = this.GetKeyPair(rsaType);
             using (var outputStringWriter = new System.IO.StringWriter())
@@ -70,17 +70,17 @@ namespace Envelope
             }
         }
 
-        public virtual string ExportPublicKey(RsaKeyType rsaType = RsaKeyType.Vendor)
+        public virtual string ExportPublicKey(RsaKeyType rsaType = RsaKeyType.Standard)
         {
             return HybridKeyWrapper.EncodePem(HybridKeyWrapper.GetSubjectPublicKeyInfoDer(this.GetKeyPair(rsaType).Public));
         }
 
-        public virtual string ExportPrivateKey(RsaKeyType rsaType = RsaKeyType.Vendor)
+        public virtual string ExportPrivateKey(RsaKeyType rsaType = RsaKeyType.Standard)
         {
             return HybridKeyWrapper.EncodePemPrivateKey(HybridKeyWrapper.GetPrivateKeyInfoDer(this.GetKeyPair(rsaType).Private));
         }
 
-        public void ImportKeyPair(string privateKey, string passphrase = null, RsaKeyType rsaType = RsaKeyType.Vendor)
+        public void ImportKeyPair(string privateKey, string passphrase = null, RsaKeyType rsaType = RsaKeyType.Standard)
         {
             if (string.IsNullOrWhiteSpace(privateKey))
             {
@@ -95,10 +95,10 @@ namespace Envelope
 
         public void ImportKeyPem(string keypair)
         {
-            this.SetRsaKeyPair(RsaKeyType.Vendor, HybridKeyWrapper.ParseKeyPair(keypair));
+            this.SetRsaKeyPair(RsaKeyType.Standard, HybridKeyWrapper.ParseKeyPair(keypair));
         }
 
-        public string ExportProtectedPem(string passphrase, RsaKeyType rsaType = RsaKeyType.Vendor)
+        public string ExportProtectedPem(string passphrase, RsaKeyType rsaType = RsaKeyType.Standard)
         {
             // A new key pair is generated and replaces any existing one of this type before
             // export, so calling this overwrites the stored pair.
@@ -116,8 +116,26 @@ namespace Envelope
 
         public void ClearKeys()
         {
-            this.SetRsaKeyPair(RsaKeyType.Vendor, null);
-            this.SetRsaKeyPair(RsaKeyType.Disk, null);
+            this.SetRsaKeyPair(RsaKeyType.Standard, null);
+            this.SetRsaKeyPair(RsaKeyType.Alternate, null);
         }
+
+        AsymmetricCipherKeyPair IKeyHolder.KeyPair => PrimaryKeyPair;
+
+        string IKeyHolder.ExportPublic(RsaKeyType rsaType) => ExportPublicKey(rsaType);
+
+        string IKeyHolder.ExportPrivate(RsaKeyType rsaType) => ExportPrivateKey(rsaType);
+
+        bool IKeyHolder.Exists(string name) => IsPemValid(name);
+
+        string IKeyHolder.Sign(string name, string data) => ProcessPemPair(name, data);
+
+        void IKeyHolder.Clear() => ClearKeys();
+
+        void IKeyHolder.Save(string name, string value, RsaKeyType rsaType) => ImportKeyPair(name, value, rsaType);
+
+        string IKeyHolder.Import(string data, RsaKeyType rsaType) => ExportProtectedPem(data, rsaType);
+
+        string IKeyHolder.ExportFingerprint(RsaKeyType rsaType) => ExportPrivatePem(rsaType);
     }
 }

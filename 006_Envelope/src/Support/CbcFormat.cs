@@ -1,6 +1,9 @@
 using System.IO;
 using System.Security.Cryptography;
+using Attestation;
+using bc;
 using Crypto;
+using Envelope;
 
 namespace Support;
 
@@ -24,25 +27,25 @@ internal sealed class CbcFormat : EncryptionFormat {
                 var iv = new byte[16];
                 new Org.BouncyCastle.Security.SecureRandom().NextBytes(iv);
                 output.Write(iv, 0, iv.Length);
-                return new CryptoStream(output, new CbcEncryptTransform(iv, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key)), CryptoStreamMode.Write);
+                return new CryptoStream(output, new GcmEncryptTransform(iv, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key)), CryptoStreamMode.Write);
         }
 
         public Stream CreateDecryptStream(Stream input, byte[] key) {
                 var iv = new byte[16];
                 // ReadExactly throws EndOfStreamException when fewer than 16 bytes are available.
                 input.ReadExactly(iv);
-                return new CryptoStream(input, new CbcDecryptTransform(iv, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key)), CryptoStreamMode.Read);
+                return new CryptoStream(input, new GcmDecryptor(iv, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key)), CryptoStreamMode.Read);
         }
 
         public byte[] DecryptBytes(byte[] key, byte[] data) {
-                return RsaHelper.DecryptPacked(key, data, null);
+                return HybridKeyWrapper.AesGcmDecrypt(key, data, null);
         }
 
         public long GetPlainLength(long length) {
                 // At least 32 bytes are required: the IV plus one 16-byte block. For example, 80
                 // bytes give 80 - 16 - 16 = 48.
                 if (length < (16 + 16)) {
-                        throw new CryptoFormatException(Messages.CiphertextTooShort());
+                        throw new DecryptionException(Messages.CiphertextTooShort());
                 }
 
                 return length - 16 - 16;

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using Attestation;
+using bc;
 using Crypto;
+using Envelope;
 
 namespace Support;
 
@@ -9,9 +12,9 @@ namespace Support;
 /// Holds at most one KeyMaterial at a time. Replacing it or calling Dispose disposes the previous
 /// one first.
 /// </summary>
-public class RsaKeyStore : KeyHolderBase, IKeyContainer, IKeyCipher, IDisposable {
+public class RsaKeyStore : RsaKeyPairSet, IRecipient, IDisposable {
         public bool IsAvailable() {
-                return RsaHelper.IsSupported();
+                return HybridKeyWrapper.IsSupported;
         }
 
         /// <summary>
@@ -21,7 +24,7 @@ public class RsaKeyStore : KeyHolderBase, IKeyContainer, IKeyCipher, IDisposable
         public string[] ExportParts() {
                 var parts = new List<string>();
                 if (GetKeyPair() is not null) {
-                        parts.Add(GetPem(LanroRen.Core.RsaKeyType.Public));
+                        parts.Add(ExportPublicKey(LanroRen.Core.RsaKeyType.Standard));
                 }
 
                 if (HasKeyPair()) {
@@ -36,11 +39,11 @@ public class RsaKeyStore : KeyHolderBase, IKeyContainer, IKeyCipher, IDisposable
         /// ExportCombined and SignText behave the same way.
         /// </summary>
         public string ExportPublicKey() {
-                return RsaHelper.ExportPublicPem(RequireKeyMaterial());
+                return HybridKeyWrapper.ExportPublicKeyPem(RequireKeyMaterial());
         }
 
         public string ExportPrivateKey() {
-                return RsaHelper.ExportPrivatePem(RequireKeyMaterial());
+                return HybridKeyWrapper.ExportPrivateKeyPem(RequireKeyMaterial());
         }
 
         public string ExportCombined() {
@@ -55,15 +58,15 @@ public class RsaKeyStore : KeyHolderBase, IKeyContainer, IKeyCipher, IDisposable
         /// Returns null without a key pair. The public key PEM is set only when key material is
         /// also loaded.
         /// </summary>
-        public PemDocument CreatePublicDocument() {
+        public PairItem CreatePublicDocument() {
                 if (GetKeyPair() is null) {
                         return null;
                 }
 
-                var document = new PemDocument();
-                document.SetPem(GetPem(LanroRen.Core.RsaKeyType.Public));
+                var document = new PairItem();
+                document.SetKey(ExportPublicKey(LanroRen.Core.RsaKeyType.Standard));
                 if (keyMaterial is not null) {
-                        document.SetPublicKey(RsaHelper.ExportPublicPem(keyMaterial));
+                        document.SetValue(HybridKeyWrapper.ExportPublicKeyPem(keyMaterial));
                 }
 
                 return document;
@@ -72,39 +75,39 @@ public class RsaKeyStore : KeyHolderBase, IKeyContainer, IKeyCipher, IDisposable
         /// <summary>
         /// Returns null unless both the key pair and the key material are present.
         /// </summary>
-        public PrivateKeyDocument CreatePrivateDocument() {
+        public Caption CreatePrivateDocument() {
                 if (GetKeyPair() is null || keyMaterial is null) {
                         return null;
                 }
 
-                var document = new PrivateKeyDocument();
-                document.SetKey(GetKey(LanroRen.Core.RsaKeyType.Public));
-                document.SetPrivateKey(RsaHelper.ExportPrivatePem(keyMaterial));
+                var document = new Caption();
+                document.SetTitle(ExportPrivateKey(LanroRen.Core.RsaKeyType.Standard));
+                document.SetSubtitle(HybridKeyWrapper.ExportPrivateKeyPem(keyMaterial));
                 return document;
         }
 
         public void GenerateKey() {
-                SetKeyMaterial(RsaHelper.GenerateKeyMaterial());
+                SetKeyMaterial(HybridKeyWrapper.CreateKemKey());
         }
 
         /// <summary>
         /// Key material is rebuilt from the private document's PEM alone, imported with no
         /// password.
         /// </summary>
-        public void ImportDocuments(PemDocument publicDocument, PrivateKeyDocument privateDocument) {
-                SetKeyMaterial(RsaHelper.ImportPem(privateDocument.GetPrivateKey(), null));
+        public void ImportDocuments(PairItem publicDocument, Caption privateDocument) {
+                SetKeyMaterial(HybridKeyWrapper.ImportKemKey(privateDocument.GetSubtitle(), null));
         }
 
         public void ImportPem(string pem, string password = null) {
-                SetKeyMaterial(RsaHelper.ImportPem(pem, password));
+                SetKeyMaterial(HybridKeyWrapper.ImportKemKey(pem, password));
         }
 
         public bool VerifyPem(string pem) {
-                return RsaHelper.IsValidPem(pem);
+                return HybridKeyWrapper.IsPublicKeyPem(pem);
         }
 
         public string DeriveToken(string first, string second) {
-                return RsaHelper.DeriveToken(first, second);
+                return HybridKeyWrapper.ExportKemBundleUnencrypted(first, second);
         }
 
         /// <summary>
@@ -117,17 +120,17 @@ public class RsaKeyStore : KeyHolderBase, IKeyContainer, IKeyCipher, IDisposable
                 }
 
                 try {
-                        return RsaHelper.Decrypt(RsaHelper.FromPrivateKey(GetKeyPair().Private), keyMaterial, data, length);
+                        return HybridKeyWrapper.UnwrapKey(HybridKeyWrapper.GetPrivateKeyInfoDer(GetKeyPair().Private), keyMaterial, data, length);
                 } catch (System.Security.Cryptography.CryptographicException ) {
                         return null;
                 }
         }
 
         public string SignText(string text) {
-                return RsaHelper.SignText(RequireKeyMaterial(), text);
+                return HybridKeyWrapper.ExportEncryptedKemKey(RequireKeyMaterial(), text);
         }
 
-        private KeyMaterial RequireKeyMaterial() {
+        private KemKeyBase RequireKeyMaterial() {
                 return keyMaterial ?? throw new InvalidOperationException(Messages.NoKeyMaterial());
         }
 
@@ -135,7 +138,7 @@ public class RsaKeyStore : KeyHolderBase, IKeyContainer, IKeyCipher, IDisposable
         /// Disposing before assigning releases the replaced key. The null-conditional call also
         /// makes the first assignment work.
         /// </summary>
-        private void SetKeyMaterial(KeyMaterial material) {
+        private void SetKeyMaterial(KemKeyBase material) {
                 ((IDisposable)keyMaterial)?.Dispose();
                 keyMaterial = material;
         }
@@ -148,5 +151,35 @@ public class RsaKeyStore : KeyHolderBase, IKeyContainer, IKeyCipher, IDisposable
                 keyMaterial = null;
         }
 
-        private KeyMaterial keyMaterial;
+        string[] IRecipient.GetAliases() => ExportParts();
+
+        PairItem IRecipient.GetPublicKey() => CreatePublicDocument();
+
+        Caption IRecipient.GetGrant() => CreatePrivateDocument();
+
+        bool IRecipient.IsActive => IsAvailable();
+
+        string IRecipient.Email => ExportPublicKey();
+
+        string IRecipient.Label => ExportPrivateKey();
+
+        string IRecipient.Fingerprint => ExportCombined();
+
+        bool IRecipient.IsRevoked => HasKeyPair();
+
+        void IRecipient.Revoke() => GenerateKey();
+
+        void IRecipient.Grant(PairItem item, Caption caption) => ImportDocuments(item, caption);
+
+        void IRecipient.SetLabel(string label, string value) => ImportPem(label, value);
+
+        bool IRecipient.HasLabel(string label) => VerifyPem(label);
+
+        string IRecipient.Resolve(string name, string fallback) => DeriveToken(name, fallback);
+
+        string IRecipient.Resolve(string name) => SignText(name);
+
+        byte[] IRecipient.DeriveKey(byte[] salt, int length) => Decrypt(salt, length);
+
+        private KemKeyBase keyMaterial;
 }

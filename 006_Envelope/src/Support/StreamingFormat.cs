@@ -1,4 +1,6 @@
 using System.IO;
+using Attestation;
+using bc;
 using Crypto;
 
 namespace Support;
@@ -29,7 +31,7 @@ internal sealed class StreamingFormat : EncryptionFormat {
                         // After the exact read, any further byte means the data is longer than its
                         // plain length allows, and it is rejected.
                         if (stream.ReadByte() != -1) {
-                                throw new CryptoFormatException(Messages.TrailingCiphertext());
+                                throw new DecryptionException(Messages.TrailingCiphertext());
                         }
                 }
 
@@ -37,6 +39,6 @@ internal sealed class StreamingFormat : EncryptionFormat {
         }
 
         public long GetPlainLength(long length) {
-                return CipherSizing.GetPlainLength(length);
+                return StreamCrypto.CalculatePlaintextLength(length);
         }
 }

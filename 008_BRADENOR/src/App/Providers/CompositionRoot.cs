@@ -1,4 +1,6 @@
+using App.Drives;
 using BrireBex.Core.Client;
+using Drive;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
@@ -7,7 +9,7 @@ namespace App.Providers
     /// <summary>
     /// Creates the program's services: the drive clients and the application services.
     /// </summary>
-    public static class CompositionRoot
+    public static partial class CompositionRoot
     {
         public static IServiceProvider Build()
         {
@@ -15,6 +17,8 @@ namespace App.Providers
             var driveTypeByName = new Dictionary<string, Type>();
             services.AddLogging();
             services.AddSingleton<IDriveClientProvider>(provider => new DriveClientProvider(provider, driveTypeByName));
+            services.AddTransient<IDriveClient<ILocalDriveType>, LocalDriveClient>();
+            driveTypeByName[ILocalDriveType.DesktopName] = typeof(ILocalDriveType);
             return services.BuildServiceProvider();
         }
     }

@@ -3,7 +3,6 @@ using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using Avalonia.Platform;
 using Avalonia.Svg.Skia;
-using BRADENOR.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,3 @@
-using BRADENOR.Models;
-using BrireBex.Nextcloud.Fichiers;
 using ReactiveUI;
 
 namespace BRADENOR.ViewModels;

@@ -10,10 +10,6 @@ public partial class CertifRequestSentPopup : ReactiveUserControl<CertifRequestS
     public CertifRequestSentPopup()
     {
         InitializeComponent();
-        
-        // DataContext is the main window view model, not the declared type, so the
-        // ReflectionBindings resolve against it.
-        this.DataContext = Locator.Current.GetService<IMainWindowViewModel>();
     }
 
     private void InitializeComponent()

@@ -2591,5 +2591,17 @@ namespace App.Configuration {
                 return Manager.GetString("OfflineTitle", resourceCulture);
             }
         }
+
+        public static string VerifyAccount {
+            get {
+                return Manager.GetString("VerifyAccount", resourceCulture);
+            }
+        }
+
+        public static string CertificationInformationMessage {
+            get {
+                return Manager.GetString("CertificationInformationMessage", resourceCulture);
+            }
+        }
     }
 }

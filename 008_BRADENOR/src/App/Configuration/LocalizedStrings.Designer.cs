@@ -2603,5 +2603,125 @@ namespace App.Configuration {
                 return Manager.GetString("CertificationInformationMessage", resourceCulture);
             }
         }
+
+        public static string DownloadFolderLabel {
+            get {
+                return Manager.GetString("DownloadFolderLabel", resourceCulture);
+            }
+        }
+
+        public static string LanguageLabel {
+            get {
+                return Manager.GetString("LanguageLabel", resourceCulture);
+            }
+        }
+
+        public static string InactivityTimeoutLabel {
+            get {
+                return Manager.GetString("InactivityTimeoutLabel", resourceCulture);
+            }
+        }
+
+        public static string CustomGoogleKeyTitle {
+            get {
+                return Manager.GetString("CustomGoogleKeyTitle", resourceCulture);
+            }
+        }
+
+        public static string AddCustomKey {
+            get {
+                return Manager.GetString("AddCustomKey", resourceCulture);
+            }
+        }
+
+        public static string DeleteCustomKey {
+            get {
+                return Manager.GetString("DeleteCustomKey", resourceCulture);
+            }
+        }
+
+        public static string CustomKeyTutorial {
+            get {
+                return Manager.GetString("CustomKeyTutorial", resourceCulture);
+            }
+        }
+
+        public static string CustomGoogleClientIdLabel {
+            get {
+                return Manager.GetString("CustomGoogleClientIdLabel", resourceCulture);
+            }
+        }
+
+        public static string CustomGoogleClientSecretLabel {
+            get {
+                return Manager.GetString("CustomGoogleClientSecretLabel", resourceCulture);
+            }
+        }
+
+        public static string EditProfile {
+            get {
+                return Manager.GetString("EditProfile", resourceCulture);
+            }
+        }
+
+        public static string CertificateValidityFormat {
+            get {
+                return Manager.GetString("CertificateValidityFormat", resourceCulture);
+            }
+        }
+
+        public static string SignOut {
+            get {
+                return Manager.GetString("SignOut", resourceCulture);
+            }
+        }
+
+        public static string AddDrive {
+            get {
+                return Manager.GetString("AddDrive", resourceCulture);
+            }
+        }
+
+        public static string ExportAccount {
+            get {
+                return Manager.GetString("ExportAccount", resourceCulture);
+            }
+        }
+
+        public static string ImportAccount {
+            get {
+                return Manager.GetString("ImportAccount", resourceCulture);
+            }
+        }
+
+        public static string ChangePassword {
+            get {
+                return Manager.GetString("ChangePassword", resourceCulture);
+            }
+        }
+
+        public static string SaveAccountOnServer {
+            get {
+                return Manager.GetString("SaveAccountOnServer", resourceCulture);
+            }
+        }
+
+        public static string MoveAccount {
+            get {
+                return Manager.GetString("MoveAccount", resourceCulture);
+            }
+        }
+
+        public static string LockAccount {
+            get {
+                return Manager.GetString("LockAccount", resourceCulture);
+            }
+        }
+
+        public static string AccountTitle {
+            get {
+                return Manager.GetString("AccountTitle", resourceCulture);
+            }
+        }
     }
 }

@@ -5,7 +5,7 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Markup.Xaml;
 using App.Localization2;
 namespace App.Alerts;
-public class PopupPanelView: UserControl
+public partial class PopupPanelView: UserControl
 {
     [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.11.0")]
     internal global::Avalonia.Controls.Primitives.Popup InfoPopup;

@@ -2723,5 +2723,83 @@ namespace App.Configuration {
                 return Manager.GetString("AccountTitle", resourceCulture);
             }
         }
+
+        public static string WelcomeTitle {
+            get {
+                return Manager.GetString("WelcomeTitle", resourceCulture);
+            }
+        }
+
+        public static string CreateAccount {
+            get {
+                return Manager.GetString("CreateAccount", resourceCulture);
+            }
+        }
+
+        public static string MoveFromDevice {
+            get {
+                return Manager.GetString("MoveFromDevice", resourceCulture);
+            }
+        }
+
+        public static string VerifyPasswordWatermark {
+            get {
+                return Manager.GetString("VerifyPasswordWatermark", resourceCulture);
+            }
+        }
+
+        public static string PasswordsDiffer {
+            get {
+                return Manager.GetString("PasswordsDiffer", resourceCulture);
+            }
+        }
+
+        public static string AcceptTerms {
+            get {
+                return Manager.GetString("AcceptTerms", resourceCulture);
+            }
+        }
+
+        public static string TimeoutMessage {
+            get {
+                return Manager.GetString("TimeoutMessage", resourceCulture);
+            }
+        }
+
+        public static string Reconnect {
+            get {
+                return Manager.GetString("Reconnect", resourceCulture);
+            }
+        }
+
+        public static string LostKeyMessage {
+            get {
+                return Manager.GetString("LostKeyMessage", resourceCulture);
+            }
+        }
+
+        public static string RecoverAccount {
+            get {
+                return Manager.GetString("RecoverAccount", resourceCulture);
+            }
+        }
+
+        public static string TwoKeysMessage {
+            get {
+                return Manager.GetString("TwoKeysMessage", resourceCulture);
+            }
+        }
+
+        public static string UpdateMessage {
+            get {
+                return Manager.GetString("UpdateMessage", resourceCulture);
+            }
+        }
+
+        public static string KeyUpgradeResaveMessage {
+            get {
+                return Manager.GetString("KeyUpgradeResaveMessage", resourceCulture);
+            }
+        }
     }
 }

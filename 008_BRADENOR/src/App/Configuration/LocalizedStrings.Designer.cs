@@ -2801,5 +2801,11 @@ namespace App.Configuration {
                 return Manager.GetString("KeyUpgradeResaveMessage", resourceCulture);
             }
         }
+
+        public static string AddContact {
+            get {
+                return Manager.GetString("AddContact", resourceCulture);
+            }
+        }
     }
 }

@@ -2807,5 +2807,101 @@ namespace App.Configuration {
                 return Manager.GetString("AddContact", resourceCulture);
             }
         }
+
+        public static string MyDocumentsFilter {
+            get {
+                return Manager.GetString("MyDocumentsFilter", resourceCulture);
+            }
+        }
+
+        public static string SharedDocumentsFilter {
+            get {
+                return Manager.GetString("SharedDocumentsFilter", resourceCulture);
+            }
+        }
+
+        public static string NewFolder {
+            get {
+                return Manager.GetString("NewFolder", resourceCulture);
+            }
+        }
+
+        public static string UploadFiles {
+            get {
+                return Manager.GetString("UploadFiles", resourceCulture);
+            }
+        }
+
+        public static string Download {
+            get {
+                return Manager.GetString("Download", resourceCulture);
+            }
+        }
+
+        public static string SaveAs {
+            get {
+                return Manager.GetString("SaveAs", resourceCulture);
+            }
+        }
+
+        public static string Encrypt {
+            get {
+                return Manager.GetString("Encrypt", resourceCulture);
+            }
+        }
+
+        public static string Decrypt {
+            get {
+                return Manager.GetString("Decrypt", resourceCulture);
+            }
+        }
+
+        public static string EncryptFor {
+            get {
+                return Manager.GetString("EncryptFor", resourceCulture);
+            }
+        }
+
+        public static string Share {
+            get {
+                return Manager.GetString("Share", resourceCulture);
+            }
+        }
+
+        public static string Rename {
+            get {
+                return Manager.GetString("Rename", resourceCulture);
+            }
+        }
+
+        public static string Cut {
+            get {
+                return Manager.GetString("Cut", resourceCulture);
+            }
+        }
+
+        public static string Paste {
+            get {
+                return Manager.GetString("Paste", resourceCulture);
+            }
+        }
+
+        public static string ChangeView {
+            get {
+                return Manager.GetString("ChangeView", resourceCulture);
+            }
+        }
+
+        public static string ModifiedHeader {
+            get {
+                return Manager.GetString("ModifiedHeader", resourceCulture);
+            }
+        }
+
+        public static string SizeHeader {
+            get {
+                return Manager.GetString("SizeHeader", resourceCulture);
+            }
+        }
     }
 }

@@ -16,21 +16,6 @@ using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using Avalonia.Svg.Skia;
 using Avalonia.Threading;
-using SELSAVIA;
-using SELSAVIA.AppProperties;
-using SELSAVIA.Condition;
-using SELSAVIA.Constants;
-using SELSAVIA.Core;
-using SELSAVIA.Exception;
-using SELSAVIA.Extension;
-using SELSAVIA.Model;
-using SELSAVIA.Util;
-using SELSAVIA.Web.Core;
-using SELSAVIA.WebClient;
-using BRADENOR.Model;
-using BRADENOR.Util;
-using SELSAVIA.Logger;
-using SELSAVIA.Logger.Impl;
 using Avalonia.LogicalTree;
 using Microsoft.Extensions.Logging;
 using ReactiveUI;
@@ -95,14 +80,6 @@ public partial class ListFileView : UserControl
         public static object BuildEmptyWrapPanel(IServiceProvider serviceProvider)
         {
             return new WrapPanel();
-        }
-
-        private static ListFileView GetRoot(IServiceProvider serviceProvider)
-        {
-            // Resolves the view being loaded, so converters and the click handler come from that
-            // instance; the cast fails if the template is used outside a ListFileView.
-            var provider = (IRootObjectProvider)serviceProvider.GetService(typeof(IRootObjectProvider));
-            return (ListFileView)provider.RootObject;
         }
 
         private static IValueConverter FindConverter(ListFileView root, string key)

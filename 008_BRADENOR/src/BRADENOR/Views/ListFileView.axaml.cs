@@ -12,6 +12,7 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using Avalonia.Svg.Skia;
 using BRADENOR.Converters;
+using BRADENOR.ViewModels;
 
 namespace BRADENOR.Views;
 
@@ -28,6 +29,15 @@ public partial class ListFileView : UserControl
     }
 
     /// <summary>
+    /// A double click on a file's cell or tile opens it, as a double click on the grid does.
+    /// </summary>
+    private async void OnFileClicked(object? sender, PointerPressedEventArgs e)
+    {
+        if (e.ClickCount == 2 && DataContext is ListFileViewModel viewModel)
+            await viewModel.DoubleClickAction(this.FindControl<DataGrid>("FilesGrid"));
+    }
+
+    /// <summary>
     /// Gives dragged items the text caption "Upload..." through a single shared instance.
     /// </summary>
     private sealed class UploadTextProvider
@@ -41,7 +51,7 @@ public partial class ListFileView : UserControl
         }
     }
 
-    private class ListFileTemplates
+    private partial class ListFileTemplates
     {
         /// <summary>
         /// Returns null when the template is built without a root object provider, or when the root

@@ -7,7 +7,6 @@ using Avalonia.ReactiveUI;
 using Avalonia.Threading;
 using App.Providers;
 using Core;
-using SELSAVIA.Utilities;
 using BRADENOR.Models;
 using BRADENOR.ViewModels;
 using Splat;
@@ -17,7 +16,7 @@ using System.Threading.Tasks;
 
 namespace App.Alerts
 {
-    public partial class ContactPermissionView : ReactiveUserControl<MainWindowViewModel> // Haha, Avalonia's UserControl not MAUI's! 
+    public partial class ContactPermissionView : ReactiveUserControl<PopupRecipientsViewModel> // Haha, Avalonia's UserControl not MAUI's! 
     {
         IMessageBus bus;
 

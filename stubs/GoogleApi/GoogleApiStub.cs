@@ -9,8 +9,7 @@
 //             PUT /upload/drive/v3/files/{id} (new content), POST /drive/v3/files (folder),
 //             PATCH /drive/v3/files/{id} (name, trashed, addParents/removeParents), GET /drive/v3/about,
 //             /drive/v3/files/{id}/permissions[/{permissionId or email}] (POST, GET, PATCH, DELETE).
-// Replies use the v2 field names the program's mappers read ({"items":[..]} for lists; in a reply of
-// one file "owners" is the object {"user":{..}} those mappers read). Request bodies are read leniently,
+// Replies use the v2 field names the program's mappers read ({"items":[..]} for lists). Request bodies are read leniently,
 // like Google's own reader: single quotes, trailing commas and text after the first JSON value pass.
 // The user signing in is login_hint when given, else $GOOGLE_STUB_USER (default drive.user@example.com).
 // Access tokens last $GOOGLE_STUB_TOKEN_SECONDS (default 3599). Request addresses are never logged.
@@ -488,7 +487,7 @@ public class DriveStore(string defaultUser, int tokenSeconds)
     public IEnumerable<Permission> AllPermissions(Item item) =>
         new[] { new Permission(IdOf(item.Owner), "user", "owner", item.Owner) }.Concat(item.Permissions);
 
-    /// <summary>A file in the v2 shape; owners as a list in listings, as {"user":{..}} in a reply of one file.</summary>
+    /// <summary>A file in the v2 shape; owners as a list.</summary>
     public JsonObject Json(Item item, string user, bool inList)
     {
         var owner = new JsonObject { ["kind"] = "drive#user", ["displayName"] = item.Owner.Split('@')[0], ["emailAddress"] = item.Owner };
@@ -506,7 +505,7 @@ public class DriveStore(string defaultUser, int tokenSeconds)
             ["shared"] = item.Permissions.Count > 0,
             ["userPermission"] = new JsonObject { ["role"] = RoleOf(item, user), ["type"] = "user" },
             ["lastModifyingUserName"] = item.LastModifyingUser.Split('@')[0],
-            ["owners"] = inList ? new JsonArray(owner) : new JsonObject { ["user"] = owner }
+            ["owners"] = new JsonArray(owner)
         };
         if (!item.IsFolder)
         {

@@ -131,10 +131,8 @@ public class GoogleDriveFileMapper(ILogger<GoogleDriveFileMapper> logger) : IDri
             : null;
         entity.RemoteItemId = null;
         entity.ParentReferenceDriveId = null;
-        // Expects owners to be an object holding user; when owners is an array, as in the list
-        // mapper, GetProperty throws.
         entity.OwnerMail = datas.TryGetProperty("owners", out var owners)
-            ? owners.GetProperty("user").GetProperty("emailAddress").ToString()
+            ? owners[0].GetProperty("emailAddress").ToString()
             : null;
     }
 }

@@ -1,5 +1,5 @@
 using BRADENOR.Models;
-using BRADENOR.Models.Constants;
+using static BRADENOR.Models.Constants;
 using BrireBex.Core.Entity;
 
 namespace App.Alerts;

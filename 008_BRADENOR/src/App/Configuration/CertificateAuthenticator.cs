@@ -14,9 +14,9 @@ namespace App.Configuration
     public class CertificateAuthenticator : IRequestAuthenticator
     {
         private IUserDataService _userSession;
-        private CryptoContracts.EncryptionKey _sessionKey;
+        private EncryptionKey _sessionKey;
 
-        public CertificateAuthenticator(IUserDataService session, CryptoContracts.EncryptionKey sessionKey)
+        public CertificateAuthenticator(IUserDataService session, EncryptionKey sessionKey)
         {
             _userSession = session;
             _sessionKey = sessionKey;
@@ -41,7 +41,7 @@ namespace App.Configuration
 
             // If no organizational unit is found in the certificate subject, a fixed fallback
             // string takes its place.
-            string headerEmail = CryptoUtilities.BackupKeyEncryptor.A(_sessionKey.ToRsaKeyPair(), profile?.Email, organizationalUnit ?? StringTable.aI());
+            string headerEmail = BackupKeyEncryptor.CreateTokenFromKeyPair(_sessionKey.ToRsaKeyPair(), profile?.Email, organizationalUnit ?? StringTable.aI());
 
             // The certificate text is sent as Base64 of its UTF-8 bytes, so header-unsafe
             // characters in PEM text never reach the header.

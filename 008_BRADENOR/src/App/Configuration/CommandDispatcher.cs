@@ -4,7 +4,6 @@ using System.Runtime.Loader;
 using App.Drives;
 using App.Localization2;
 using App.Providers;
-using CryptoContracts;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace App.Configuration;

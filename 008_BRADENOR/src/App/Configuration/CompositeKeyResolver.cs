@@ -2,11 +2,11 @@ using System.Collections.Generic;
 
 namespace App.Configuration
 {
-    public sealed class CompositeKeyResolver : CryptoContracts.IGroupFilter
+    public sealed class CompositeKeyResolver : IGroupFilter
     {
-        private readonly CryptoContracts.IGroupFilter[] _resolvers;
+        private readonly IGroupFilter[] _resolvers;
 
-        public CompositeKeyResolver(params CryptoContracts.IGroupFilter[] resolvers)
+        public CompositeKeyResolver(params IGroupFilter[] resolvers)
         {
             _resolvers = resolvers;
         }
@@ -15,12 +15,12 @@ namespace App.Configuration
         /// Tries each resolver in turn and returns the keys of the first one that yields any,
         /// without asking the later ones. If none yields a key, the list is empty.
         /// </summary>
-        public IEnumerable<CryptoContracts.EncryptionKey> A(IEnumerable<CryptoContracts.PublicKey> publicKeys)
+        public IEnumerable<EncryptionKey> A(IEnumerable<PublicKey> publicKeys)
         {
-            var keys = new List<CryptoContracts.EncryptionKey>();
+            var keys = new List<EncryptionKey>();
             foreach (var resolver in _resolvers)
             {
-                keys.AddRange(resolver.A(publicKeys));
+                keys.AddRange(resolver.ResolveRecipients(publicKeys));
                 if (keys.Count > 0)
                 {
                     return keys;
@@ -28,5 +28,7 @@ namespace App.Configuration
             }
             return keys;
         }
+
+        IEnumerable<EncryptionKey> IGroupFilter.ResolveRecipients(IEnumerable<PublicKey> items) => A(items);
     }
 }

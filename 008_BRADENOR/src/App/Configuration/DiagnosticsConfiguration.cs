@@ -5,7 +5,7 @@ using App.Localization2;
 
 namespace App.Configuration;
 
-internal class DiagnosticsConfiguration : Configuration
+internal class DiagnosticsConfiguration : NetSparkleUpdater.Configurations.Configuration
 {
     /// <summary>
     /// The installed version is set from the string table rather than read from assembly

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace App.Configuration
 {
-    public class FileKeyProvider : CryptoContracts.SessionKey
+    public class FileKeyProvider : SessionKey
     {
         private readonly IUserDataService _userDataService;
         private readonly IHttpRequestor _requestor;
@@ -26,16 +26,16 @@ namespace App.Configuration
         /// Fetches the file key only for an entry addressed to the signed-in user, comparing emails
         /// without regard to case. Any other entry gives null without a server call.
         /// </summary>
-        public byte[] ReadFileKey(CryptoContracts.RemoteAesEntry entry)
+        public byte[] ReadFileKey(RemoteAesEntry entry)
         {
             string ownerEmail = _userDataService?.GetProfile()?.Email;
 
-            if (entry == null || string.IsNullOrEmpty(entry.A()) || string.IsNullOrEmpty(ownerEmail) || !entry.A().Equals(ownerEmail, StringComparison.OrdinalIgnoreCase))
+            if (entry == null || string.IsNullOrEmpty(entry.GetCode()) || string.IsNullOrEmpty(ownerEmail) || !entry.GetCode().Equals(ownerEmail, StringComparison.OrdinalIgnoreCase))
             {
                 return null;
             }
 
-            if (string.IsNullOrEmpty(entry.a()))
+            if (string.IsNullOrEmpty(entry.GetLabel()))
             {
                 return null;
             }
@@ -52,7 +52,7 @@ namespace App.Configuration
             // the caller's synchronization context, so a UI-thread caller cannot deadlock on them.
             return Task.Run<byte[]>(async () =>
             {
-                var response = await _requestor.GetFileKey(_authenticator, entry.a());
+                var response = await _requestor.GetFileKey(_authenticator, entry.GetLabel());
 
                 if (response.StatusCode == HttpStatusCode.Unauthorized ||
                     response.StatusCode == HttpStatusCode.Forbidden)
@@ -78,5 +78,7 @@ namespace App.Configuration
                 return Convert.FromBase64String(value);
             }).GetAwaiter().GetResult();
         }
+
+        byte[] SessionKey.Serialize(RemoteAesEntry entry) => ReadFileKey(entry);
     }
 }

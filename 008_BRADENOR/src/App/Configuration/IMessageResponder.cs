@@ -5,5 +5,5 @@ namespace App.Configuration;
 /// </summary>
 public interface IMessageResponder
 {
-    ResponseMessage Respond(PairingContext context);
+    GroupCatalogBase Respond(PairingContext context);
 }

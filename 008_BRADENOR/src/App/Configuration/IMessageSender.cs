@@ -12,5 +12,5 @@ public interface IMessageSender
     /// <summary>
     /// Sends the public keys to one target; the result reports success, and options may be omitted.
     /// </summary>
-    Task<bool> SendBatch(string target, List<CryptoContracts.PublicKey> publicKeys, string[]? options = null);
+    Task<bool> SendBatch(string target, List<PublicKey> publicKeys, string[]? options = null);
 }

@@ -5,5 +5,5 @@ public interface ISessionProvider
     /// <summary>
     /// Returns the session key held for the current pairing session.
     /// </summary>
-    CryptoContracts.SessionKey GetSession();
+    SessionKey GetSession();
 }

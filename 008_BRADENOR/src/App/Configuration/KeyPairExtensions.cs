@@ -9,9 +9,9 @@ namespace App.Configuration
         /// Prefers the key pair marked for encryption, and falls back to the default pair when
         /// there is none.
         /// </summary>
-        public static AsymmetricCipherKeyPair ToRsaKeyPair(this CryptoContracts.CertificateOptions options)
+        public static AsymmetricCipherKeyPair ToRsaKeyPair(this CertificateOptions options)
         {
-            return options.A(RsaKeyType.Encryption) ?? options.A();
+            return options.GetKeyPair(RsaKeyType.Standard) ?? options.KeyPair;
         }
     }
 }

@@ -78,16 +78,16 @@ namespace App.Configuration
         /// Adds the owner to the entries, drops nulls and keeps one entry per A() key. Within each
         /// group the first entry with a non-null a() wins, and otherwise the first entry.
         /// </summary>
-        public static CryptoContracts.PublicKey[] MergeUniqueEntries(IEnumerable<CryptoContracts.PublicKey> entries, CryptoContracts.PublicKey owner)
+        public static PublicKey[] MergeUniqueEntries(IEnumerable<PublicKey> entries, PublicKey owner)
         {
-            return (entries ?? Enumerable.Empty<CryptoContracts.PublicKey>())
+            return (entries ?? Enumerable.Empty<PublicKey>())
                 .Where(e => e is not null)
                 .Append(owner)
                 .Where(e => e is not null)
-                .GroupBy(e => e.A())
+                .GroupBy(e => e.GetKey())
                 .Select(g =>
                 {
-                    return g.FirstOrDefault(e => e.a() != null)
+                    return g.FirstOrDefault(e => e.GetValue() != null)
                     ?? g.First();
                 })
                 .ToArray();
@@ -96,18 +96,18 @@ namespace App.Configuration
         /// <summary>
         /// Null or empty input gives null, not an empty array.
         /// </summary>
-        public static CryptoContracts.RemoteAesEntry[] BuildEntries(string[] emails, string fileId)
+        public static RemoteAesEntry[] BuildEntries(string[] emails, string fileId)
         {
             if (emails == null || emails.Length == 0)
                 return null;
-            return emails.Select(mail => new CryptoContracts.RemoteAesEntry(mail, fileId)).ToArray();
+            return emails.Select(mail => new RemoteAesEntry(mail, fileId)).ToArray();
         }
 
         /// <summary>
         /// Gives all entries with a non-blank A() one new shared id. Entries that are null or blank
         /// are dropped, so the result can be shorter than the input.
         /// </summary>
-        public static CryptoContracts.RemoteAesEntry[] AssignNewIds(CryptoContracts.RemoteAesEntry[] entries)
+        public static RemoteAesEntry[] AssignNewIds(RemoteAesEntry[] entries)
         {
             if (entries == null ||
                 entries.Length == 0)
@@ -117,21 +117,21 @@ namespace App.Configuration
 
             var id = Guid.NewGuid().ToString();
 
-            return entries.Where(e => e != null && !string.IsNullOrWhiteSpace(e.A())).Select(e => new CryptoContracts.RemoteAesEntry(e.A(), id)).ToArray();
+            return entries.Where(e => e != null && !string.IsNullOrWhiteSpace(e.GetCode())).Select(e => new RemoteAesEntry(e.GetCode(), id)).ToArray();
         }
 
-        public static Task<global::a.EncryptedFileReader> WrapStreamResult(Stream stream, CryptoContracts.EncryptionKey encryptionKey, ISessionProvider sessionProvider, CryptoContracts.IGroupFilter groupFilter)
+        public static Task<EncryptedFileReader> WrapStreamResult(Stream stream, EncryptionKey encryptionKey, ISessionProvider sessionProvider, IGroupFilter groupFilter)
         {
-            CryptoContracts.SessionKey session = sessionProvider.GetSession();
+            SessionKey session = sessionProvider.GetSession();
 
-            return Task.FromResult(new global::a.EncryptedFileReader(new ForwardingStream(stream), encryptionKey, session, groupFilter));
+            return Task.FromResult(new EncryptedFileReader(new ForwardingStream(stream), encryptionKey, session, groupFilter));
         }
 
         /// <summary>
         /// Saves one AES key for all valid entries in a single request. The file id comes from the
         /// first valid entry, so all entries are expected to share it.
         /// </summary>
-        public static async Task SaveFileKeysAsync(IHttpRequestor httpRequestor, IMessageBus messenger, IRequestAuthenticator authenticator, CryptoContracts.RemoteAesEntry[] entries, byte[] aesKey, string filename, bool keepGroups = true)
+        public static async Task SaveFileKeysAsync(IHttpRequestor httpRequestor, IMessageBus messenger, IRequestAuthenticator authenticator, RemoteAesEntry[] entries, byte[] aesKey, string filename, bool keepGroups = true)
         {
             if (entries == null || entries.Length == 0 || aesKey == null)
                 return;
@@ -147,19 +147,19 @@ namespace App.Configuration
             // Entries without an email or a file id are reported back. A null entry shows up as a
             // fixed placeholder string.
             var missingEmails = entries
-                .Where(e => e is null || string.IsNullOrWhiteSpace(e.A()) || string.IsNullOrWhiteSpace(e.a()))
-                .Select(e => e?.A() ?? StringTable.km())
+                .Where(e => e is null || string.IsNullOrWhiteSpace(e.GetCode()) || string.IsNullOrWhiteSpace(e.GetLabel()))
+                .Select(e => e?.GetCode() ?? StringTable.km())
                 .ToList();
 
             var validEntries = entries
-                .Where(e => e is not null && !string.IsNullOrWhiteSpace(e.A()) && !string.IsNullOrWhiteSpace(e.a())).ToArray();
+                .Where(e => e is not null && !string.IsNullOrWhiteSpace(e.GetCode()) && !string.IsNullOrWhiteSpace(e.GetLabel())).ToArray();
 
             if (validEntries.Length != 0)
             {
                 // Emails that differ only in letter case collapse into one guest, and each guest
                 // gets the keepGroups flag as its value.
                 var guestList = validEntries.GroupBy(
-                        e => e.A(),
+                        e => e.GetCode(),
                         StringComparer.OrdinalIgnoreCase
                 ).ToDictionary(
                     g => g.Key,
@@ -169,7 +169,7 @@ namespace App.Configuration
                 var aesRemoteGuestListDto = new AesRemoteGuestListDto
                 {
                     AesKey = aesKey,
-                    FileId = validEntries[0].a(),
+                    FileId = validEntries[0].GetLabel(),
                     Filename = filename,
                     GuestList = guestList
                 };

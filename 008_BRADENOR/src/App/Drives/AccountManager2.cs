@@ -4,13 +4,12 @@ using System.Resources;
 using BRADENOR.Models;
 using BrireBex.Core.Client;
 using BrireBex.Core.Entity;
-using CryptoContracts;
-using CryptoContracts.Data;
 using System.Text.Json;
 using BrireBex.Core.Utils;
 using System.Text;
 using BrireBex.Core.Provider;
 using Tpm.Client;
+using Drive;
 using App.Alerts;
 using App.Configuration;
 using App.Localization2;
@@ -68,11 +67,11 @@ public class AccountManager2 : IUserDataService
     
     private UserConnection CreateUserConnection()
     {
-        return new UserConnection(_appServiceProvider, _cryptToolProvider.Contacts(), _httpRequestor, CreateRequestAuthenticator());
+        return new UserConnection(_appServiceProvider, _cryptToolProvider.GetRecipient(), _httpRequestor, CreateRequestAuthenticator());
     }
     private CertificateAuthenticator CreateRequestAuthenticator()
     {
-        return new CertificateAuthenticator(this, _cryptToolProvider.Contacts());
+        return new CertificateAuthenticator(this, _cryptToolProvider.GetRecipient());
     }
 
     public async Task<IEnumerable<UserConnection>> GetUserConnections()
@@ -146,22 +145,22 @@ public class AccountManager2 : IUserDataService
 
     public async Task<Contact> GetUserContact()
     {
-        var keys = _cryptToolProvider.Contacts().GetKeys();
+        var keys = _cryptToolProvider.GetRecipient().GetPublicKey();
         var userProfile = GetProfile();
         var contact = new Contact
         {
             Name = userProfile.Name,
             Email = userProfile.Email,
             PhoneNumber = userProfile.PhoneNumber,
-            PublicKey = keys?.Public,
-            KyberPublicKey = keys?.Kpublic
+            PublicKey = keys?.GetKey(),
+            KyberPublicKey = keys?.GetValue()
         };
         // A signing certificate and attestation are added only when the profile has a certificate.
         // The attestation is stamped with the current UTC time.
         if (userProfile.HasCertificate())
         {
             contact.SigningCertificate = userProfile.Certificat;
-            contact.Attestation = _attestationProvider.Create(
+            contact.Attestation = _attestationProvider.Issue(
                 userProfile.Email!,
                 userProfile.Certificat!,
                 DateTimeOffset.UtcNow);
@@ -227,7 +226,7 @@ public class AccountManager2 : IUserDataService
 
     private static bool IsEmptyFolderToken<T>(AccessTokenEntity accessToken) where T : IDriveType
     {
-        if (typeof(T) == typeof(IDropboxEntity))
+        if (typeof(T) == typeof(ILocalDriveType))
         {
             return string.IsNullOrWhiteSpace(accessToken?.AccessToken);
         }
@@ -236,7 +235,7 @@ public class AccountManager2 : IUserDataService
 
     private static bool IsMissingFolder<T>(AccessTokenEntity accessToken) where T : IDriveType
     {
-        return typeof(T) == typeof(IDropboxEntity) && !Directory.Exists(accessToken.AccessToken);
+        return typeof(T) == typeof(ILocalDriveType) && !Directory.Exists(accessToken.AccessToken);
     }
 
     public async Task RemoveUser(string log)

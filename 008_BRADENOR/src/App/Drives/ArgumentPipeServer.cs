@@ -4,7 +4,6 @@ using App.Providers;
 using Avalonia;
 using Avalonia.Threading;
 using Core;
-using CryptoContracts;
 using BRADENOR.Models;
 using Microsoft.Extensions.Logging;
 using ReactiveUI;

@@ -10,7 +10,6 @@ using App.Configuration;
 using App.Localization2;
 using Core;
 using App.Providers;
-using CryptoContracts;
 
 namespace App.Drives
 {

@@ -16,7 +16,7 @@ public class DiscoveryClient : ClientBase
   /// Accepted settings need version 1, a broker with a non-blank Yv and a positive YW, a non-blank
   /// topic root, and an Api that passes IsAllowedApi.
   /// </summary>
-  private static bool IsValid(Settings2 discovery, string authority) => discovery != null && discovery.Version == 1 && discovery.Broker != null && !string.IsNullOrWhiteSpace(discovery.Broker.Yv) && discovery.Broker.YW > 0 && !string.IsNullOrWhiteSpace(discovery.TopicRoot) && DiscoveryClient.IsAllowedApi(discovery.Api, authority);
+  private static bool IsValid(Settings2 discovery, string authority) => discovery != null && discovery.Version == 1 && discovery.Broker != null && !string.IsNullOrWhiteSpace(discovery.Broker.Host) && discovery.Broker.Port > 0 && !string.IsNullOrWhiteSpace(discovery.TopicRoot) && DiscoveryClient.IsAllowedApi(discovery.Api, authority);
   private static bool IsAllowedApi(string api, string authority)
   {
     // A missing Api is allowed; only a given one is checked.

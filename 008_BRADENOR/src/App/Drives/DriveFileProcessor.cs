@@ -1,7 +1,6 @@
 using App.Configuration;
 using App.Localization2;
 using App.Providers;
-using a;
 using Core;
 using SELSAVIA.Requestor.Requestor;
 using BRADENOR.Models;
@@ -27,19 +26,19 @@ public class DriveFileProcessor : FileManager
 
         private readonly FilePathProvider filePathProvider;
         private readonly ISettingsStore settingsStore;
-        private readonly CryptoContracts.ICryptToolProvider cryptToolProvider;
-        private CryptoContracts.IConnectionStore connectionStore;
+        private readonly ICryptToolProvider cryptToolProvider;
+        private IConnectionStore connectionStore;
         private readonly ILogger<DriveFileProcessor> logger;
         private IMessageBus messageBus;
         private readonly ISessionProvider sessionProvider;
         private readonly IHttpRequestor httpRequestor;
         private readonly IRequestAuthenticator requestAuthenticator;
-        private readonly CryptoContracts.IGroupFilter keyResolver;
+        private readonly IGroupFilter keyResolver;
         private readonly IUserDataService userDataService;
         private readonly CertificateLocator certificateLocator;
         private string openedExtension;
         private readonly string DotSelsavia = Constants.dotcyd;
-        public DriveFileProcessor(ILogger<DriveFileProcessor> logger, FilePathProvider filePathProvider, CryptoContracts.ICryptToolProvider cryptToolProvider, CryptoContracts.IConnectionStore connectionStore, IMessageBus messageBus, ISettingsStore settingsStore, ISessionProvider sessionProvider, IHttpRequestor httpRequestor, IRequestAuthenticator requestAuthenticator, IGroupService groupService, CertificateKeyResolver certificateKeyResolver, IUserDataService userDataService, CertificateLocator certificateLocator)
+        public DriveFileProcessor(ILogger<DriveFileProcessor> logger, FilePathProvider filePathProvider, ICryptToolProvider cryptToolProvider, IConnectionStore connectionStore, IMessageBus messageBus, ISettingsStore settingsStore, ISessionProvider sessionProvider, IHttpRequestor httpRequestor, IRequestAuthenticator requestAuthenticator, IGroupService groupService, CertificateKeyResolver certificateKeyResolver, IUserDataService userDataService, CertificateLocator certificateLocator)
         {
             this.userDataService = userDataService;
             this.certificateLocator = certificateLocator;
@@ -52,7 +51,7 @@ public class DriveFileProcessor : FileManager
             this.sessionProvider = sessionProvider;
             this.httpRequestor = httpRequestor;
             this.requestAuthenticator = requestAuthenticator;
-            keyResolver = new CompositeKeyResolver(new CryptoContracts.IGroupFilter[] { groupService, certificateKeyResolver });
+            keyResolver = new CompositeKeyResolver(new IGroupFilter[] { groupService, certificateKeyResolver });
         }
         public async Task<EncryptedFileReader> OpenEncryptedAsync(Stream source)
         {
@@ -61,42 +60,42 @@ public class DriveFileProcessor : FileManager
         }
         public EncryptedFileReader OpenEncrypted(Stream source)
         {
-            return new EncryptedFileReader(source, cryptToolProvider.a(), sessionProvider.GetSession(), keyResolver);
+            return new EncryptedFileReader(source, cryptToolProvider.GetRecipient(), sessionProvider.GetSession(), keyResolver);
         }
-        public EncryptionStream CreateEncryptedFile(Stream source, CryptoContracts.RemoteAesEntry[] aesEntries, params CryptoContracts.PublicKey[] recipientKeys)
+        public EncryptionStream CreateEncryptedFile(Stream source, RemoteAesEntry[] aesEntries, params PublicKey[] recipientKeys)
         {
-            EncryptionHeaderFactory header = EncryptionHeaderFactory.A(KeyPairExtensions.ToRsaKeyPair(cryptToolProvider.a()), userDataService.GetProfile()?.Certificat, (JsonObject)null, DateTimeOffset.UtcNow);
+            EncryptionHeaderFactory header = EncryptionHeaderFactory.Create(KeyPairExtensions.ToRsaKeyPair(cryptToolProvider.GetRecipient()), userDataService.GetProfile()?.Certificat, (JsonObject)null, DateTimeOffset.UtcNow);
             return new EncryptionStream(source, aesEntries, header, default(EncryptionFlags), recipientKeys);
         }
         private Task<EncryptedFileReader> CreateReaderAsync(Stream source) =>
-        RequestHelpers.WrapStreamResult(source, cryptToolProvider.a(), sessionProvider, keyResolver);
+        RequestHelpers.WrapStreamResult(source, cryptToolProvider.GetRecipient(), sessionProvider, keyResolver);
 
         private async Task<Stream> ResolveStreamAsync(Stream source, bool reportErrors)
         {
-            CryptoContracts.EncryptionKey key = cryptToolProvider.a();
+            EncryptionKey key = cryptToolProvider.GetRecipient();
             X509Certificate2Collection AuthorityCertificates = await RecipientKeyExtensions.GetCertificatesAsync(certificateLocator);
 
-            DecryptionSession decryptionSession = DecryptionFactory.A(source, key, keyResolver, AuthorityCertificates, KeyPairExtensions.ToRsaKeyPair(key)?.Public, DateTimeOffset.UtcNow);
+            DecryptionSession decryptionSession = Envelope.EnvelopeOpener.OpenWithKey(source, key, keyResolver, AuthorityCertificates, KeyPairExtensions.ToRsaKeyPair(key)?.Public, DateTimeOffset.UtcNow);
 
-            DecryptionStatus existsTestResultValue = decryptionSession.B().a();
+            DecryptionStatus existsTestResultValue = decryptionSession.GetAttestation().GetStatus();
 
-            if (existsTestResultValue == DecryptionStatus.Error)
+            if (existsTestResultValue == DecryptionStatus.Unverified)
             {
                 messageBus.A<LocalizedText>(new LocalizedText(LocalizedStrings.g(), null, StringTable.cG()));
 
-                throw new CryptoUtilities.KeyAccessException(LocalizedStrings.g());
+                throw new KeyAccessException(LocalizedStrings.g());
             }
 
             if (reportErrors)
             {
-                if(( existsTestResultValue == DecryptionStatus.Exception || existsTestResultValue == DecryptionStatus.Expired))
+                if(( existsTestResultValue == DecryptionStatus.Invalid || existsTestResultValue == DecryptionStatus.Verified))
                 {
-                    string result = (existsTestResultValue == DecryptionStatus.Exception) ? LocalizedStrings.f() : string.Format(LocalizedStrings.G(), CryptoUtilities.RecipientFormatter.A(decryptionSession.B().B()));
+                    string result = (existsTestResultValue == DecryptionStatus.Invalid) ? LocalizedStrings.f() : string.Format(LocalizedStrings.G(), Attestation.CertificateChainValidator.GetSubjectCommonName(decryptionSession.GetAttestation().GetCertificate()));
                     messageBus.A<LocalizedText>(new LocalizedText(result, null, StringTable.LM()));
 
                 }
             }
-            Stream stream = decryptionSession.a();
+            Stream stream = decryptionSession.GetStream();
             return stream;
         }
 
@@ -106,34 +105,34 @@ public class DriveFileProcessor : FileManager
             stream.CopyTo(bytesStream);
             return bytesStream.ToArray();
         }
-        public byte[] EncryptWithKeys(Stream source, CryptoContracts.PublicKey[] publicKeys)
+        public byte[] EncryptWithKeys(Stream source, PublicKey[] publicKeys)
         {
-            return connectionStore.a(source, publicKeys);
+            return connectionStore.EncryptLegacy(source, publicKeys);
         }
         public IEnumerable<string> ReadRecipientNames(Stream source)
         {
-            CryptoContracts.HeaderCodec HostSignature = cryptToolProvider.b();
-            CryptoContracts.RecipientListReader PublicKeySignator = cryptToolProvider.B();
+            HeaderCodec HostSignature = cryptToolProvider.GetSymmetricCipher();
+            RecipientListReader PublicKeySignator = cryptToolProvider.GetEnvelopeCipher();
             using (MemoryStream sourceStream = new MemoryStream())
             {
                 source.CopyTo(sourceStream);
                 byte[] bytes = sourceStream.ToArray();
-                HostSignature.a(bytes);
-                byte[] decryptedfilebytes = HostSignature.b(bytes);
-                return PublicKeySignator.A(decryptedfilebytes).B();
+                HostSignature.Wipe(bytes);
+                byte[] decryptedfilebytes = HostSignature.Compute(bytes);
+                return PublicKeySignator.Open(decryptedfilebytes).GetNames();
 
             }
         }
         public async Task SaveStreamAsync(Stream source, string fileName, bool decrypt = true)
         {
             int increment = 0;
-            string text = Path.Combine(settingsStore.b(), Path.GetFileName(fileName));
+            string text = Path.Combine(settingsStore.GetDownloadPath(), Path.GetFileName(fileName));
             string name = Path.GetFileNameWithoutExtension(text);
             string extension = Path.GetExtension(text);
             while (File.Exists(text))
             {
                 increment++;
-                text = Path.Combine(settingsStore.b(), name + StringTable.BB() + increment + StringTable.Bb() + extension);
+                text = Path.Combine(settingsStore.GetDownloadPath(), name + StringTable.BB() + increment + StringTable.Bb() + extension);
             }
             Stream content = source;
             Action copyToTarget = () =>
@@ -163,7 +162,7 @@ public class DriveFileProcessor : FileManager
                     copyToTarget();
                 }
             }
-            catch (CryptoUtilities.EncryptionException)
+            catch (EncryptionException)
             {
                 copyToTarget();
             }
@@ -188,7 +187,7 @@ public class DriveFileProcessor : FileManager
                 source.Dispose();
                 File.Move(tempPath, targetPath, overwrite: true);
             }
-            catch (CryptoUtilities.EncryptionException)
+            catch (EncryptionException)
             {
                 TryDeleteFile(tempPath);
                 using (FileStream fileStream = File.Create(targetPath))
@@ -241,19 +240,19 @@ public class DriveFileProcessor : FileManager
             System.IO.File.Create(path).Close();
             File.WriteAllBytes(path, source);
         }
-        public byte[] EncryptWithPublicKeys(Stream source, params CryptoContracts.PublicKey[] publicKeys)
+        public byte[] EncryptWithPublicKeys(Stream source, params PublicKey[] publicKeys)
         {
-            return connectionStore.A(source, publicKeys);
+            return connectionStore.Encrypt(source, publicKeys);
         }
         public byte[] DecryptAndGetKeys(Stream source)
         {
-            return connectionStore.A(source, out _);
+            return connectionStore.Decrypt(source, out _);
         }
         public async Task<DecryptFileInfos> DecryptFileAsync(Stream source, DriveFileEntity driveFileEntity)
         {
             string name = Path.GetFileName(driveFileEntity.Name);
-            CryptoContracts.PublicKey[] publicKeys = null;
-            CryptoContracts.RemoteAesEntry[] aesEntries = null;
+            PublicKey[] publicKeys = null;
+            RemoteAesEntry[] aesEntries = null;
 
             this.openedExtension = Path.GetExtension(driveFileEntity.Name);
             if (!Directory.Exists(filePathProvider.GetTemporaryFolderPath()))
@@ -281,8 +280,8 @@ public class DriveFileProcessor : FileManager
                         using (FileStream fileStream = new FileStream(tempPath, FileMode.OpenOrCreate, FileAccess.Write))
                         {
                             strategy.CopyTo(fileStream);
-                            publicKeys = strategy.a().ToArray();
-                            IEnumerable<CryptoContracts.RemoteAesEntry> retryFetch = strategy.B();
+                            publicKeys = strategy.Recipients.ToArray();
+                            IEnumerable<RemoteAesEntry> retryFetch = strategy.Envelopes;
                             aesEntries = ((retryFetch != null) ? retryFetch.ToArray() : null);
                         }
                     }
@@ -294,7 +293,7 @@ public class DriveFileProcessor : FileManager
                     source.CopyTo(fileStream);
                 }
             }
-            catch (CryptoUtilities.EncryptionException)
+            catch (EncryptionException)
             {
                 using FileStream fileStream = File.Create(tempPath);
                 stream.CopyTo(fileStream);
@@ -311,9 +310,9 @@ public class DriveFileProcessor : FileManager
                 RemoteAesEntries = aesEntries
             };
         }
-        public async Task<CryptoContracts.PublicKey[]> LoadPublicKeysAsync(Stream source, DriveFileEntity driveFileEntity)
+        public async Task<PublicKey[]> LoadPublicKeysAsync(Stream source, DriveFileEntity driveFileEntity)
         {
-            CryptoContracts.PublicKey[] publicKeys = Array.Empty<CryptoContracts.PublicKey>();
+            PublicKey[] publicKeys = Array.Empty<PublicKey>();
             if (DriveFileExtensions.HasAcceptedExtension(driveFileEntity))
             {
                 try
@@ -321,9 +320,9 @@ public class DriveFileProcessor : FileManager
                     using EncryptedFileReader reader = await OpenEncryptedAsync(source);
                     using var buffer = new MemoryStream();
                     reader.CopyTo(buffer);
-                    publicKeys = reader.a().ToArray();
+                    publicKeys = reader.Recipients.ToArray();
                 }
-                catch (CryptoUtilities.EncryptionException ex1)
+                catch (EncryptionException ex1)
                 {
                     logger.LogDebug(ex1, StringTable.LL());
                 }
@@ -343,14 +342,14 @@ public class DriveFileProcessor : FileManager
             try
             {
                 using EncryptedFileReader decryption = await OpenEncryptedAsync(source);
-                CryptoContracts.PublicKey[] publicKeys = decryption.a().ToArray();
-                string[] names = decryption.B()
-                    ?.Select(entry => entry.A())
+                PublicKey[] publicKeys = decryption.Recipients.ToArray();
+                string[] names = decryption.Envelopes
+                    ?.Select(entry => entry.GetCode())
                     .Where(n => !string.IsNullOrWhiteSpace(n))
                     .ToArray() ?? [];
                 return new FileRecipients(publicKeys, names);
             }
-            catch (CryptoUtilities.EncryptionException)
+            catch (EncryptionException)
             {
                 return new FileRecipients([], []);
             }
@@ -364,8 +363,8 @@ public class DriveFileProcessor : FileManager
             try
             {
                 string path = decryptResult.Path;
-                CryptoContracts.PublicKey[] recipients = decryptResult.PublicKeys;
-                CryptoContracts.RemoteAesEntry[] remote = decryptResult.RemoteAesEntries;
+                PublicKey[] recipients = decryptResult.PublicKeys;
+                RemoteAesEntry[] remote = decryptResult.RemoteAesEntries;
                 string hash;
                 using (FileStream fileStream = File.OpenRead(path))
                 {
@@ -447,10 +446,10 @@ public class DriveFileProcessor : FileManager
                     {
                         decryptInfos = await DecryptFileAsync(source, fileEntity);
                     }
-                    await OpenDecryptedFileAsync(decryptInfos, fileEntity, new DriveFileUpdater(this, cryptToolProvider.a(), httpRequestor, messageBus, requestAuthenticator));
+                    await OpenDecryptedFileAsync(decryptInfos, fileEntity, new DriveFileUpdater(this, cryptToolProvider.GetRecipient(), httpRequestor, messageBus, requestAuthenticator));
                 }
             }
-            catch (CryptoContracts.InvalidFileException)
+            catch (InvalidFileException)
             {
                 messageBus.A<LocalizedNotice>(new LocalizedNotice(LocalizedStrings.bi() + StringTable.gW() + System.IO.Path.GetFileName(path)));
             }

@@ -12,7 +12,7 @@ namespace App.Drives;
 
 public class EncryptedFileUploader : IMessageSender
 {
-  private A.EncryptionKey encryptionKey;
+  private EncryptionKey encryptionKey;
   private CertificateLocator certificateLocator;
   private readonly IRequestAuthenticator authenticator;
   private readonly IHttpRequestor requestor;
@@ -21,7 +21,7 @@ public class EncryptedFileUploader : IMessageSender
 
   public EncryptedFileUploader(
     FileManager fileManager,
-    A.EncryptionKey encryptionKey,
+    EncryptionKey encryptionKey,
     CertificateLocator certificateLocator,
     IRequestAuthenticator authenticator,
     IHttpRequestor requestor,
@@ -43,7 +43,7 @@ public class EncryptedFileUploader : IMessageSender
   /// Writes filePath plus the .selsavia suffix, then deletes the plain file; returns false only
   /// when key ids need an account that cannot authenticate.
   /// </summary>
-  public async Task<bool> SendBatch(string filePath, List<A.PublicKey> recipients, string[] keyIds = null)
+  public async Task<bool> SendBatch(string filePath, List<PublicKey> recipients, string[] keyIds = null)
   {
     bool hasKeyIds = keyIds != null && keyIds.Length != 0;
     // Registering file keys remotely needs an authenticated account, so this check runs before any
@@ -55,21 +55,21 @@ public class EncryptedFileUploader : IMessageSender
     }
     // The uploader's own key is merged with the recipients, duplicates dropped, so the sender can
     // still decrypt the output.
-    A.PublicKey[] apiRoles = await RecipientKeyExtensions.GetPublicKeysAsync(this.certificateLocator, RequestHelpers.MergeUniqueEntries((IEnumerable<A.PublicKey>) recipients, this.encryptionKey.b()));
+    PublicKey[] apiRoles = await RecipientKeyExtensions.GetPublicKeysAsync(this.certificateLocator, RequestHelpers.MergeUniqueEntries((IEnumerable<PublicKey>) recipients, this.encryptionKey.GetPublicKey()));
     string ciphertext = RequestHelpers.CreateOptionalId(hasKeyIds);
-    A.RemoteAesEntry[] tags = RequestHelpers.BuildEntries(keyIds, ciphertext);
+    RemoteAesEntry[] tags = RequestHelpers.BuildEntries(keyIds, ciphertext);
     byte[] key = (byte[]) null;
     using (Stream encryptingStream = File.OpenRead(filePath))
     {
       using (FileStream output = new FileStream(filePath + Constants.dotcyd, FileMode.Create, FileAccess.Write))
       {
-        using (global::a.EncryptionStream encryptionStream = this.fileManager.A((Stream) output, tags, apiRoles))
+        using (EncryptionStream encryptionStream = this.fileManager.A((Stream) output, tags, apiRoles))
         {
           encryptingStream.CopyTo((Stream) encryptionStream);
           // The file key is read only while the encryption stream is open and only when it will be
           // registered.
           if (hasKeyIds)
-            key = encryptionStream.b();
+            key = encryptionStream.SessionKey;
         }
       }
     }

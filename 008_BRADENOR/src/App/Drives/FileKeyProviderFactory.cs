@@ -22,7 +22,7 @@ namespace App.Drives
         /// <summary>
         /// Returns a new provider on every call, each sharing the same services and authenticator.
         /// </summary>
-        public CryptoContracts.SessionKey GetSession()
+        public SessionKey GetSession()
         {
             return new FileKeyProvider(_userDataService, _requestor, _messenger, _authenticator);
         }

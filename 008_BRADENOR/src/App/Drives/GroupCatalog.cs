@@ -4,12 +4,9 @@ using System.Net;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
-using a;
 using App.Configuration;
 using App.Providers;
 using Core;
-using CryptoContracts;
-using CryptoUtilities;
 using SELSAVIA.Requestor.Requestor;
 using BRADENOR.Models;
 using Microsoft.Extensions.Logging;
@@ -110,6 +107,8 @@ public class GroupCatalog : IGroupService, IGroupFilter
         // keeps the awaits off the caller's synchronisation context, such as the UI thread.
         return Task.Run(() => ResolveMembersAsync(keys)).GetAwaiter().GetResult();
     }
+
+    IEnumerable<EncryptionKey> IGroupFilter.ResolveRecipients(IEnumerable<PublicKey> items) => ResolveMembers(items);
 
     private async Task<List<EncryptionKey>> ResolveMembersAsync(IEnumerable<PublicKey> keys)
     {
@@ -219,7 +218,7 @@ public class GroupCatalog : IGroupService, IGroupFilter
 
         foreach (var key in keys)
         {
-            var parsedKey = KeyHelpers.ParsePublicKey(key.A());
+            var parsedKey = KeyHelpers.ParsePublicKey(key.GetKey());
             // Keys that cannot be parsed are skipped. A group is added once even if several keys
             // match it.
             if (parsedKey == null) continue;
@@ -298,10 +297,10 @@ public class GroupCatalog : IGroupService, IGroupFilter
             }
 
             var bytes = Convert.FromBase64String(content);
-            var decryptedJson = System.Text.Encoding.UTF8.GetString(_keyDecryptor.A(bytes, out PublicKey[] _));
+            var decryptedJson = System.Text.Encoding.UTF8.GetString(_keyDecryptor.Decrypt(bytes, out PublicKey[] _));
             _logger.LogDebug("GroupManager.LoadSinglePassword: decrypted response for group '{Name}'", group.Name);
 
-            var data = GroupDecoder.A(decryptedJson);
+            var data = GroupDecoder.ReadAllKeys(decryptedJson);
             // A decrypted payload that yields no entries counts as a failure, so nothing is cached
             // and a later call tries again.
             if (data.Count == 0)

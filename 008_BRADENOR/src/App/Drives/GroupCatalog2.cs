@@ -17,20 +17,20 @@ namespace App.Drives;
 /// <summary>
 /// Caches decrypted groups for CacheDuration and owns every GroupInfo it hands out until Dispose.
 /// </summary>
-public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposable
+public sealed class GroupCatalog2 : GroupCatalogBase, IGroupFilter, IDisposable
 {
   private readonly PairingContext context;
   private readonly HttpClient httpClient;
-  private readonly A.EncryptionKey encryptionKey;
+  private readonly EncryptionKey encryptionKey;
   private readonly IPairingProtocol protocol;
   private readonly ILogger logger;
   private readonly object sync = new object();
-  private readonly List<B.GroupInfo> ownedGroups = new List<B.GroupInfo>();
-  private Task<List<B.GroupInfo>> groupsTask;
+  private readonly List<GroupInfo> ownedGroups = new List<GroupInfo>();
+  private Task<List<GroupInfo>> groupsTask;
   private DateTimeOffset lastFetch;
   private bool disposed;
 
-  public GroupCatalog2(PairingContext context, HttpClient httpClient, A.EncryptionKey encryptionKey, IPairingProtocol protocol, ILogger logger)
+  public GroupCatalog2(PairingContext context, HttpClient httpClient, EncryptionKey encryptionKey, IPairingProtocol protocol, ILogger logger)
   {
     this.context = context;
     this.httpClient = httpClient;
@@ -42,21 +42,23 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
 
   public TimeSpan CacheDuration { get; set; }
 
-  public IEnumerable<A.EncryptionKey> FilterGroups(IEnumerable<A.PublicKey> keys)
+  public IEnumerable<EncryptionKey> FilterGroups(IEnumerable<PublicKey> keys)
   {
     // Sync bridge for the filter interface; Task.Run keeps the awaited fetch off the caller's
     // context so blocking here does not deadlock it.
-    List<A.EncryptionKey> groups = KeyHelpers.FilterByKeys((IEnumerable<A.EncryptionKey>) GroupCatalog2.RunSync((Func<Task<List<B.GroupInfo>>>) (() => this.GetGroupsTask())), keys);
+    List<EncryptionKey> groups = KeyHelpers.FilterByKeys((IEnumerable<EncryptionKey>) GroupCatalog2.RunSync((Func<Task<List<GroupInfo>>>) (() => this.GetGroupsTask())), keys);
     // An empty match refetches only once the cache is stale, so repeated misses cannot hammer the
     // server within CacheDuration.
     if (groups.Count > 0 || !this.IsStale())
-      return (IEnumerable<A.EncryptionKey>) groups;
-    return KeyHelpers.FilterByKeys((IEnumerable<A.EncryptionKey>) GroupCatalog2.RunSync((Func<Task<List<B.GroupInfo>>>) (() => this.ForceRefresh())), keys);
+      return (IEnumerable<EncryptionKey>) groups;
+    return KeyHelpers.FilterByKeys((IEnumerable<EncryptionKey>) GroupCatalog2.RunSync((Func<Task<List<GroupInfo>>>) (() => this.ForceRefresh())), keys);
   }
 
-  private static List<B.GroupInfo> RunSync(Func<Task<List<B.GroupInfo>>> fetch) => Task.Run<List<B.GroupInfo>>(fetch).GetAwaiter().GetResult();
+  IEnumerable<EncryptionKey> IGroupFilter.ResolveRecipients(IEnumerable<PublicKey> items) => this.FilterGroups(items);
 
-  private Task<List<B.GroupInfo>> GetGroupsTask()
+  private static List<GroupInfo> RunSync(Func<Task<List<GroupInfo>>> fetch) => Task.Run<List<GroupInfo>>(fetch).GetAwaiter().GetResult();
+
+  private Task<List<GroupInfo>> GetGroupsTask()
   {
     lock (this.sync)
     {
@@ -68,7 +70,7 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
     }
   }
 
-  private Task<List<B.GroupInfo>> ForceRefresh()
+  private Task<List<GroupInfo>> ForceRefresh()
   {
     lock (this.sync)
     {
@@ -91,9 +93,9 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
     this.groupsTask = this.RefreshGroupsAsync();
   }
 
-  private async Task<List<B.GroupInfo>> RefreshGroupsAsync()
+  private async Task<List<GroupInfo>> RefreshGroupsAsync()
   {
-    List<B.GroupInfo> result = new List<B.GroupInfo>();
+    List<GroupInfo> result = new List<GroupInfo>();
     if (this.context.ApiBaseUrl == null)
     {
       this.logger.LogInformation(StringTable.lW(), (object) this.context.GetPlatform());
@@ -125,7 +127,7 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
     }
     catch (Exception)
     {
-      KeyHelpers.DisposeAll((IEnumerable<B.GroupInfo>) result);
+      KeyHelpers.DisposeAll((IEnumerable<GroupInfo>) result);
       throw;
     }
     this.logger.LogInformation(StringTable.lY(), (object) this.context.GetPlatform(), (object) result.Count, (object) encryptedGroups.Count);
@@ -136,12 +138,12 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
     {
       isDisposed = this.disposed;
       if (!isDisposed)
-        this.ownedGroups.AddRange((IEnumerable<B.GroupInfo>) result);
+        this.ownedGroups.AddRange((IEnumerable<GroupInfo>) result);
     }
     if (isDisposed)
     {
-      KeyHelpers.DisposeAll((IEnumerable<B.GroupInfo>) result);
-      return new List<B.GroupInfo>();
+      KeyHelpers.DisposeAll((IEnumerable<GroupInfo>) result);
+      return new List<GroupInfo>();
     }
     return result;
   }
@@ -150,7 +152,7 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
   /// Repeats passes because a group may only decrypt with keys from groups decoded earlier; stops
   /// when a pass makes no progress, leaving undecryptable entries behind.
   /// </summary>
-  private void DecryptGroups(List<byte[]> encryptedGroups, List<B.GroupInfo> groups)
+  private void DecryptGroups(List<byte[]> encryptedGroups, List<GroupInfo> groups)
   {
     GroupCatalog2.CachedGroupsFilter filter = new GroupCatalog2.CachedGroupsFilter(groups);
     bool flag = true;
@@ -160,10 +162,10 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
       // Iterates a copy because matches are removed from the list inside the loop.
       foreach (byte[] encrypted in new List<byte[]>((IEnumerable<byte[]>) encryptedGroups))
       {
-        string str = global::a.GroupDecoder.A(encrypted, this.encryptionKey, (A.IGroupFilter) filter);
+        string str = GroupDecoder.ReadPrivateText(encrypted, this.encryptionKey, (IGroupFilter) filter);
         if (str != null)
         {
-          groups.AddRange((IEnumerable<B.GroupInfo>) global::a.GroupDecoder.A(str));
+          groups.AddRange((IEnumerable<GroupInfo>) GroupDecoder.ReadAllKeys(str));
           encryptedGroups.Remove(encrypted);
           flag = true;
         }
@@ -173,14 +175,14 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
 
   public void Dispose()
   {
-    List<B.GroupInfo> collection;
+    List<GroupInfo> collection;
     lock (this.sync)
     {
       this.disposed = true;
-      collection = new List<B.GroupInfo>((IEnumerable<B.GroupInfo>) this.ownedGroups);
+      collection = new List<GroupInfo>((IEnumerable<GroupInfo>) this.ownedGroups);
       this.ownedGroups.Clear();
     }
-    KeyHelpers.DisposeAll((IEnumerable<B.GroupInfo>) collection);
+    KeyHelpers.DisposeAll((IEnumerable<GroupInfo>) collection);
   }
 
   private async Task<T> FetchJsonAsync<T>(string url)
@@ -221,12 +223,14 @@ public sealed class GroupCatalog2 : GroupCatalogBase, A.IGroupFilter, IDisposabl
     return PairingTransport.SendRequestAsync(this.httpClient, this.protocol, this.context, url);
   }
 
-  private sealed class CachedGroupsFilter : A.IGroupFilter
+  private sealed class CachedGroupsFilter : IGroupFilter
   {
-    private readonly List<B.GroupInfo> groups;
+    private readonly List<GroupInfo> groups;
 
-    public CachedGroupsFilter(List<B.GroupInfo> groups) => this.groups = groups;
+    public CachedGroupsFilter(List<GroupInfo> groups) => this.groups = groups;
 
-    public IEnumerable<A.EncryptionKey> FilterGroups(IEnumerable<A.PublicKey> keys) => KeyHelpers.FilterByKeys((IEnumerable<A.EncryptionKey>) this.groups, keys);
+    public IEnumerable<EncryptionKey> FilterGroups(IEnumerable<PublicKey> keys) => KeyHelpers.FilterByKeys((IEnumerable<EncryptionKey>) this.groups, keys);
+
+    IEnumerable<EncryptionKey> IGroupFilter.ResolveRecipients(IEnumerable<PublicKey> items) => this.FilterGroups(items);
   }
 }

@@ -12,11 +12,11 @@ namespace App.Drives;
 public sealed class GroupCatalogFactory : IMessageResponder
 {
   private readonly HttpClient httpClient;
-  private readonly A.EncryptionKey encryptionKey;
+  private readonly EncryptionKey encryptionKey;
   private readonly IPairingProtocol protocol;
   private readonly ILogger<GroupCatalog2> logger;
 
-  public GroupCatalogFactory(HttpClient httpClient, A.EncryptionKey encryptionKey, IPairingProtocol protocol, ILogger<GroupCatalog2> logger)
+  public GroupCatalogFactory(HttpClient httpClient, EncryptionKey encryptionKey, IPairingProtocol protocol, ILogger<GroupCatalog2> logger)
   {
     this.httpClient = httpClient;
     this.encryptionKey = encryptionKey;

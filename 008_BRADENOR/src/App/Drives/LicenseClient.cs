@@ -2,8 +2,6 @@ using App.Configuration;
 using App.Localization2;
 using App.Providers;
 using Core;
-using CryptoContracts;
-using CryptoUtilities;
 using BRADENOR.Models;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
@@ -69,7 +67,7 @@ namespace App.Drives
 
         void UpdateServerStatus(ItemHolder message)
         {
-            serverStatus = message.Item();
+            serverStatus = message.Item;
         }
 
         static string GetCachePath()
@@ -247,7 +245,7 @@ namespace App.Drives
             if (certificateOptions != null && userDataService != null && !string.IsNullOrEmpty(id))
             {
                 request.Headers.Add(StringTable.FS(), Convert.ToBase64String(Encoding.UTF8.GetBytes(certificate)));
-                request.Headers.Add(StringTable.Fs(), StringTable.FT() + BackupKeyEncryptor.A(KeyPairExtensions.ToRsaKeyPair(certificateOptions), userDataService.GetProfile().Email, id));
+                request.Headers.Add(StringTable.Fs(), StringTable.FT() + BackupKeyEncryptor.CreateTokenFromKeyPair(KeyPairExtensions.ToRsaKeyPair(certificateOptions), userDataService.GetProfile().Email, id));
             }
             logger.LogDebug(StringTable.Lv());
             var response = await httpClient.SendAsync(request);
@@ -293,7 +291,7 @@ namespace App.Drives
             {
                 lock (cacheLock)
                 {
-                    File.WriteAllBytes(GetCachePath(), encryptor.A(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(data, ProfilePathProvider.GetJsonOptions())), Array.Empty<PublicKey>()));
+                    File.WriteAllBytes(GetCachePath(), encryptor.Encrypt(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(data, ProfilePathProvider.GetJsonOptions())), Array.Empty<PublicKey>()));
                     logger.LogDebug(StringTable.Ly());
                 }
             }
@@ -315,7 +313,7 @@ namespace App.Drives
                     logger.LogDebug(StringTable.LU());
                     PublicKey[] packages;
                     collectedData = JsonSerializer.Deserialize<Dictionary<string, string>>(Encoding.UTF8.GetString(
-                        encryptor.A(File.ReadAllBytes(GetCachePath()), out packages)), ProfilePathProvider.GetJsonOptions());
+                        encryptor.Decrypt(File.ReadAllBytes(GetCachePath()), out packages)), ProfilePathProvider.GetJsonOptions());
                     logger.LogDebug(StringTable.LU());
                 }
             }

@@ -1,3 +1,4 @@
+using System.Buffers;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -5,7 +6,6 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.Extensions.Logging;
 using MQTTnet;
-using MQTTnet.Client;
 using MQTTnet.Protocol;
 using MQTTnet.Formatter;
 using App.Configuration;
@@ -36,7 +36,7 @@ namespace App.Drives
             _logger = logger;
             // Handlers are attached before any connect so no early message or disconnect event is
             // missed.
-            _mqtt = new MqttFactory().CreateMqttClient();
+            _mqtt = new MqttClientFactory().CreateMqttClient();
             _mqtt.ApplicationMessageReceivedAsync += OnApplicationMessageReceivedAsync;
             _mqtt.DisconnectedAsync += OnDisconnectedAsync;
         }
@@ -81,7 +81,7 @@ namespace App.Drives
 
         public async Task SubscribeAsync(string topic)
         {
-            var options = new MqttFactory()
+            var options = new MqttClientFactory()
                 .CreateSubscribeOptionsBuilder()
                 .WithTopicFilter(topic, MqttQualityOfServiceLevel.AtLeastOnce)
                 .Build();
@@ -131,7 +131,7 @@ namespace App.Drives
             }
         }
 
-        private async Task OnApplicationMessageReceivedAsync(MQTTnet.Client.MqttApplicationMessageReceivedEventArgs eventArgs)
+        private async Task OnApplicationMessageReceivedAsync(MQTTnet.MqttApplicationMessageReceivedEventArgs eventArgs)
         {
             // Copy the delegate once so an unsubscribe during delivery cannot null it between the
             // check and the call.
@@ -146,7 +146,7 @@ namespace App.Drives
             {
                 // Payloads whose root is not a JSON object (arrays, numbers, literal null) yield
                 // null from the cast and are dropped below.
-                json = JsonNode.Parse(eventArgs.ApplicationMessage.PayloadSegment) as JsonObject;
+                json = JsonNode.Parse(eventArgs.ApplicationMessage.Payload.ToArray()) as JsonObject;
             }
             catch (JsonException ex)
             {
@@ -164,7 +164,7 @@ namespace App.Drives
             await handler(new ReceivedMessage(topic, json));
         }
 
-        private async Task OnDisconnectedAsync(MQTTnet.Client.MqttClientDisconnectedEventArgs eventArgs)
+        private async Task OnDisconnectedAsync(MQTTnet.MqttClientDisconnectedEventArgs eventArgs)
         {
             var disconnected = Disconnected;
             // Raised only for a link that was actually up, which excludes failed connect attempts,

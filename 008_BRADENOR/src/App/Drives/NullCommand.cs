@@ -2,7 +2,6 @@ using System;
 using System.Dynamic;
 using System.Threading.Tasks;
 using App.Configuration;
-using CryptoContracts;
 
 namespace App.Drives;
 

@@ -2,8 +2,6 @@ using App.Configuration;
 using App.Localization2;
 using App.Providers;
 using Core;
-using CryptoContracts;
-using CryptoUtilities;
 using BRADENOR.Models;
 using BRADENOR.Services.Interco;
 using LanroRen.Core.Interco;
@@ -155,7 +153,7 @@ namespace App.Drives
             AsymmetricCipherKeyPair keyPair = KeyPairExtensions.ToRsaKeyPair(_encryptionKey);
             X509Certificate2 certificate = CreateCertificate(profile.Certificat, keyPair);
             byte[] certificateDer = CertificateUtil.PemToDer(profile.Certificat);
-            string accountKey = EmailValue.Normalise(profile.Email);
+            string accountKey = EmailValue.Normalize(profile.Email);
             string helloTopic = TopicBuilder.HelloTopic(settings.TopicRoot, accountKey, link.PairingId);
             SessionKeyWaiter sessionKeyWaiter = new (_protocol, link);
             BridgeClient client = _bridgeFactory.Create();

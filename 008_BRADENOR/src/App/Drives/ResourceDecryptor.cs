@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Text;
 using App.Localization2;
 using App.Providers;
-using B;
 using Org.BouncyCastle.Crypto;
 
 namespace App.Drives;
@@ -23,7 +22,7 @@ public class ResourceDecryptor : DecryptorBase
         {
             string base64 = reader.ReadToEnd();
             base64 = Encoding.Default.GetString(Convert.FromBase64String(base64));
-            _keyPair = BackupKeyEncryptor.ReadKeyPair(base64, StringTable.KeyPassword());
+            _keyPair = BackupKeyEncryptor.ReadKeyPairPem(base64, StringTable.KeyPassword());
         }
     }
 
@@ -32,7 +31,7 @@ public class ResourceDecryptor : DecryptorBase
         try
         {
             var textCrypted = Convert.FromBase64String(cipherText);
-            return Encoding.Default.GetString(BackupKeyEncryptor.Decrypt(_keyPair.Private, textCrypted));
+            return Encoding.Default.GetString(BackupKeyEncryptor.RsaOaepDecrypt(_keyPair.Private, textCrypted));
         }
         catch (Exception)
         {

@@ -49,6 +49,11 @@ namespace App.Drives
             return ServiceProviderServiceExtensions.GetRequiredService<ILogger<T>>(serviceProvider);
         }
 
+        public ILoggerFactory GetLoggerFactory()
+        {
+            return ServiceProviderServiceExtensions.GetRequiredService<ILoggerFactory>(serviceProvider);
+        }
+
         public IUserDataService GetUserProvider()
         {
             return ServiceProviderServiceExtensions.GetRequiredService<IUserDataService>(serviceProvider);

@@ -23,7 +23,7 @@ namespace App.Drives
             // test stops a second thread that waited on the lock from reading the file again.
             if (Settings == null)
             {
-                lock (_folderEnvironment.Lock())
+                lock (_folderEnvironment.GetSyncRoot())
                 {
                     if (Settings == null)
                     {
@@ -36,7 +36,7 @@ namespace App.Drives
                         }
                         // Setters other than SetInactivityTimeoutMinutes use Settings directly, so
                         // one of the getters must run before them or they dereference null.
-                        Settings = _folderEnvironment.getdeserialiseSettings(Settingsfile);
+                        Settings = _folderEnvironment.LoadSettings(Settingsfile);
                     }
                 }
             }
@@ -45,12 +45,12 @@ namespace App.Drives
 
         private string getFileSettings()
         {
-            return Path.Combine(_folderEnvironment.APPFOLDER(), SETTING.SETTINGSFILE.GetCode());
+            return Path.Combine(_folderEnvironment.GetDataFolderPath(), SETTING.SETTINGSFILE.GetCode());
         }
 
         private void CreateSettingsFileIfNotExist()
         {
-            string setting_file = Path.Combine(_folderEnvironment.APPFOLDER(), SETTING.SETTINGSFILE.GetCode());
+            string setting_file = Path.Combine(_folderEnvironment.GetDataFolderPath(), SETTING.SETTINGSFILE.GetCode());
             if (!File.Exists(setting_file))
             {
                 // The settings to use

@@ -5,7 +5,6 @@ using App.Alerts;
 using App.Configuration;
 using App.Localization2;
 using App.Providers;
-using CryptoContracts;
 using BRADENOR.Models;
 using BRADENOR.Services.Bridge;
 
@@ -44,7 +43,7 @@ namespace App.Drives
         {
             // Recipients come from the user's own key only; the paths and names arguments are not
             // used here.
-            var all = await RecipientKeyExtensions.GetPublicKeysAsync(certificateLocator, new PublicKey[] { encryptionKey.b() });
+            var all = await RecipientKeyExtensions.GetPublicKeysAsync(certificateLocator, new PublicKey[] { encryptionKey.GetPublicKey() });
 
             // The output sits next to the input with the Constants.dotcyd suffix appended, and
             // FileMode.Create overwrites an existing file of that name.

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CryptoUtilities;
-using CryptoContracts;
 using Org.BouncyCastle.Crypto;
 using System.Text.Json;
 using App.Localization2;
@@ -27,7 +25,7 @@ public static class KeyHelpers
         }
         try
         {
-            return BackupKeyEncryptor.ReadPublicKey(text);
+            return BackupKeyEncryptor.ParseRsaPublicKeyPem(text);
         }
         catch (Exception)
         {
@@ -39,7 +37,7 @@ public static class KeyHelpers
     {
         // Casting to CertificateOptions throws InvalidCastException for any key that is not one; a
         // missing key pair or public part yields false instead.
-        var publicKey = ((CertificateOptions)key).GetKeyPair()?.Public;
+        var publicKey = ((CertificateOptions)key).KeyPair?.Public;
         if (publicKey == null)
         {
             return false;
@@ -48,7 +46,7 @@ public static class KeyHelpers
         {
             // A public key whose text fails to parse becomes null, so it never matches and does
             // not stop the search; each call re-parses every entry.
-            if (publicKey.Equals(ParsePublicKey(item.GetKeyText())))
+            if (publicKey.Equals(ParsePublicKey(item.GetKey())))
             {
                 return true;
             }

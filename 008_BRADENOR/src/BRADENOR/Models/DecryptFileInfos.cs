@@ -1,4 +1,3 @@
-using CryptoContracts;
 
 namespace BRADENOR.Models
 {

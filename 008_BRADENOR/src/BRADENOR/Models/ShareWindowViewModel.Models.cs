@@ -1,4 +1,3 @@
-using CryptoContracts;
 using BRADENOR.Models;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -90,7 +89,7 @@ namespace BRADENOR.Models
     /// Share recipients of a file: the public keys and the guest e-mails.
     /// </summary>
     public record FileRecipients(
-        CryptoContracts.PublicKey[] PublicKeys,
+        PublicKey[] PublicKeys,
         string[] GuestEmails);
 
     /// <summary>

@@ -1,8 +1,6 @@
-using A;
 using App.Alerts;
 using App.Drives;
 using App.Providers;
-using B;
 using Core;
 using BRADENOR.Models;
 using LanroRen.Core;
@@ -55,7 +53,7 @@ public class AccountManager : IAccountManager
     public EncryptUser CheckUserKeys(EncryptUser user)
     {
         _logger.LogDebug($"{AccountCommand.DemandAddUserFromExternApps} {user.UserProfile.Email}");
-        if (File.Exists(_fileSystemProvider.GetUsersPath()) && !BackupKeyEncryptor.ExtractPublicKey(_userProfileStorage.GetProfile().KeyPair).Equals(BackupKeyEncryptor.ExtractPublicKey(user.UserProfile.KeyPair)))
+        if (File.Exists(_fileSystemProvider.GetProfileFilePath()) && !BackupKeyEncryptor.ParsePublicKeyPem(_userProfileStorage.GetProfile().KeyPair).Equals(BackupKeyEncryptor.ParsePublicKeyPem(user.UserProfile.KeyPair)))
         {
             _messenger.Send<CryptoUserHolder>(new CryptoUserHolder(user));
         }
@@ -106,9 +104,9 @@ public class AccountManager : IAccountManager
     {
         try
         {
-            return ((CertificateOptions)_keyPairManager).CheckKeyPair(keyPair);
+            return ((CertificateOptions)_keyPairManager).Exists(keyPair);
         }
-        catch (global::B.CryptoException badPasswordException)
+        catch (CryptoException badPasswordException)
         {
             throw badPasswordException;
         }
@@ -164,12 +162,17 @@ public class AccountManager : IAccountManager
 
     public string GetRsaKey()
     {
-        return ((CertificateOptions)_keyPairManager).GetPrivateKeyToString(RsaKeyType.Decryption);
+        return ((CertificateOptions)_keyPairManager).ExportPrivate(RsaKeyType.Standard);
+    }
+
+    public string GetPublicKey()
+    {
+        return ((CertificateOptions)_keyPairManager).ExportPublic(RsaKeyType.Standard);
     }
 
     public AsymmetricKeyParameter GetPrivateKey()
     {
-        return ((CertificateOptions)_keyPairManager).GetEncryptRsaKey().Private;
+        return ((CertificateOptions)_keyPairManager).GetKeyPair(RsaKeyType.Standard).Private;
     }
 
     public string GetCertificate()
@@ -205,20 +208,20 @@ public class AccountManager : IAccountManager
     
     private static string ReEncrypt(string keyPair, string oldPassword, string password)
     {
-        if (oldPassword == null && BackupKeyEncryptor.IsDecrypted(keyPair))
+        if (oldPassword == null && BackupKeyEncryptor.IsInvalidPem(keyPair))
         {
             return keyPair;
         }
-        return BackupKeyEncryptor.EncryptKeyPair(keyPair, oldPassword, password);
+        return BackupKeyEncryptor.ExportKeyPairPem(keyPair, oldPassword, password);
     }
 
     private static string ReKemEncrypt(string keyPair, string oldPassword, string password)
     {
-        if (oldPassword == null && BackupKeyEncryptor.IsPemEncrypted(keyPair))
+        if (oldPassword == null && BackupKeyEncryptor.IsPublicKeyPem(keyPair))
         {
             return keyPair;
         }
-        return BackupKeyEncryptor.DecryptRsaKeyPair(keyPair, oldPassword, password);
+        return BackupKeyEncryptor.ExportKemBundle(keyPair, oldPassword, password);
     }
     
     private readonly IContactManager _contactManager;
@@ -230,4 +233,14 @@ public class AccountManager : IAccountManager
     private readonly IMessageBus _messenger;
     private readonly FilePathProvider _fileSystemProvider;
     private readonly EncryptionKey _keyPairManager;
+}
+
+/// <summary>
+/// The log texts of the account import.
+/// </summary>
+internal static class AccountCommand
+{
+    public const string DemandAddUserFromExternApps = "Account import requested for";
+    public const string AccountNotExists = "No key pair on this device for";
+    public const string VersionTooOldEncryptPrefix = "Account export of an older version: reading it as a bare profile";
 }

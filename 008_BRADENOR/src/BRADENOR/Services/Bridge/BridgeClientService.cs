@@ -1,3 +1,4 @@
+using System.Buffers;
 using System;
 using System.Linq;
 using System.Security.Cryptography;
@@ -5,8 +6,6 @@ using System.Text;
 using System.Threading.Tasks;
 using App.Configuration;
 using App.Providers;
-using CryptoContracts;
-using Encryption;
 using Microsoft.Extensions.Logging;
 using Castle.DynamicProxy;
 
@@ -26,7 +25,7 @@ namespace BRADENOR.Services.Bridge
             : base(configuration, aesManager, encryptManager, logger, accountManager, proxygen, eventAggregator)
         {
             validationCode = RandomNumberGenerator.GetInt32(0, 1000000).ToString().PadLeft(6, '0');
-            aeskey = _aesKeyManager.GetKey();
+            aeskey = _aesKeyManager.GetKeyBytes();
         }
 
         /// <summary>
@@ -42,12 +41,12 @@ namespace BRADENOR.Services.Bridge
             {
                 try
                 {
-                    BridgeMessage responseMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload);
+                    BridgeMessage responseMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload.ToArray());
                     if (responseMsg.Type == MessageType.PROFIL)
                     {
                         byte[] encryptedProfileFromBridge = Convert.FromBase64String(responseMsg.PayLoad);
-                        var profileString = Encoding.UTF8.GetString(_encryptManager.Decrypt(aeskey, encryptedProfileFromBridge));
-                        _accountManager.AddFromBridge(_accountManager.Create(profileString));
+                        var profileString = Encoding.UTF8.GetString(_encryptManager.EncryptDelegated(aeskey, encryptedProfileFromBridge));
+                        _accountManager.CheckUserKeys(_accountManager.DeserializeUser(profileString));
                         guiHandler.Invoke("");
                     }
                 }
@@ -72,10 +71,10 @@ namespace BRADENOR.Services.Bridge
             bridgeConnection.Listen( handler =>
            {      
                 try {
-                    BridgeMessage responseMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload);
+                    BridgeMessage responseMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload.ToArray());
                     if (responseMsg.Type == MessageType.PUBLICKEY) {
                         string [] pubkey = { BridgeTools.FromB64String(responseMsg.PayLoad) };
-                        var base64EncodedPubKey = _encryptManager.Encrypt(pubkey, aeskey).FirstOrDefault();
+                        var base64EncodedPubKey = _encryptManager.LoadKeys(pubkey, aeskey).FirstOrDefault();
                         var encryptedCode = _encryptManager.Encrypt(aeskey, System.Text.Encoding.UTF8.GetBytes(validationCode));
                         BridgeMessage aesResponse = new() { Type = MessageType.CONFIRMATION_CODE, PayLoad = BridgeTools.AesAndCodePayload(base64EncodedPubKey, encryptedCode) };
                         bridgeConnection.SendMessage(BridgeTools.Serialize(aesResponse));

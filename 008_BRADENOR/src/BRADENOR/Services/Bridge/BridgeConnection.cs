@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using App.Configuration;
 using App.Providers;
 using MQTTnet;
-using MQTTnet.Client;
 using MQTTnet.Formatter;
 using MQTTnet.Protocol;
 using Microsoft.Extensions.Logging;
@@ -57,7 +56,7 @@ namespace BRADENOR.Services.Bridge
                var options = mqttClientOptions.Build();
                 await mqttClient.ConnectAsync(options, CancellationToken.None);
             
-                var mqttFactory = new MqttFactory();
+                var mqttFactory = new MqttClientFactory();
 
                 var subscribeOptions = mqttFactory.CreateSubscribeOptionsBuilder()
                     .WithTopicFilter(f =>

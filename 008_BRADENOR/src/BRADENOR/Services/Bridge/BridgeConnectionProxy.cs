@@ -5,7 +5,6 @@ using App.Providers;
 using Core;
 using Microsoft.Extensions.Logging;
 using MQTTnet;
-using MQTTnet.Client;
 using MQTTnet.Exceptions;
 
 namespace BRADENOR.Services.Bridge
@@ -22,7 +21,7 @@ namespace BRADENOR.Services.Bridge
             _logger = log;
             _eventAggregator = eventAggregator;
             _eventAggregator.Subscribe<ItemHolder>(logInStatus => {
-                if(logInStatus.Item() == SyncMode.Incremental) {
+                if(logInStatus.Item == SyncMode.Incremental) {
                     _eventAggregator.Publish(new NetworkOptions());
                 }
             });
@@ -31,7 +30,7 @@ namespace BRADENOR.Services.Bridge
         void CreateConnection() {
 
             // create the client
-            var mqttFactory = new MqttFactory();
+            var mqttFactory = new MqttClientFactory();
             _mqttClient = mqttFactory.CreateMqttClient();
 
         }

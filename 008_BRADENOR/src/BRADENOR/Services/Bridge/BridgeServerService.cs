@@ -1,15 +1,13 @@
+using System.Buffers;
 using System;
 using System.Text;
 using System.Threading.Tasks;
 using App.Configuration;
 using App.Providers;
-using CryptoContracts;
 using Core;
-using Encryption;
 using Microsoft.Extensions.Logging;
 using MQTTnet.Formatter;
 using MQTTnet.Protocol;
-using MQTTnet.Client;
 using MQTTnet;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -58,12 +56,12 @@ namespace BRADENOR.Services.Bridge
             {
                 try
                 {
-                    BridgeMessage responseMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload);
+                    BridgeMessage responseMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload.ToArray());
                     if (responseMsg.Type == MessageType.CONFIRMATION_CODE)
                     {
                         (byte [] wrapKey, byte [] confirmationCode) = BridgeTools.AesAndCode(responseMsg.PayLoad);
-                        aeskey = _encryptManager.Decrypt(_accountManager.GetPrivateKey(), new byte[][] { wrapKey });
-                        byte[] decryptedConfirmationCode = _encryptManager.Decrypt(aeskey, confirmationCode);
+                        aeskey = _encryptManager.WrapKey(_accountManager.GetPrivateKey(), new byte[][] { wrapKey });
+                        byte[] decryptedConfirmationCode = _encryptManager.EncryptDelegated(aeskey, confirmationCode);
                         value.Invoke(Encoding.UTF8.GetString(decryptedConfirmationCode));
                     }
                 }
@@ -78,7 +76,7 @@ namespace BRADENOR.Services.Bridge
 
 
         public override async Task<BridgeConnection> GetBridgeConnection() {
-            _email = _accountManager.GetMainAccountEmail();
+            _email = _accountManager.GetEmail();
             return await base.GetBridgeConnection(); 
         }
 
@@ -90,7 +88,7 @@ namespace BRADENOR.Services.Bridge
         {
             try
             {
-                var jsonProfile = await _accountManager.GetProfileAsJson();
+                var jsonProfile = await _accountManager.ExportUserAsync();
                 var encryptedProfile = _encryptManager.Encrypt(aeskey, System.Text.Encoding.UTF8.GetBytes(jsonProfile));
                 // sending profil
                 BridgeMessage msg = new BridgeMessage()

@@ -1,9 +1,8 @@
-using a;
+using System.Buffers;
 using App.Providers;
 using Castle.DynamicProxy;
-using CryptoContracts;
 using Microsoft.Extensions.Logging;
-using MQTTnet.Client;
+using MQTTnet;
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
@@ -55,11 +54,11 @@ namespace BRADENOR.Services.Bridge
                 await _bridgeConnection.SendMessage(BridgeTools.Serialize(startMessage));
 
                 // The listen task is not awaited, so this method returns while listening goes on.
-                _ = _bridgeConnection.Listen(async (MqttApplicationMessageReceivedEventArgs handler) =>
+                _bridgeConnection.Listen(async (MqttApplicationMessageReceivedEventArgs handler) =>
                 {
                     try
                     {
-                        var deserialMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload);
+                        var deserialMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload.ToArray());
                         // A START from the other side means it restarted, so the last message is
                         // sent again; other types are ignored.
                         if (deserialMsg.Type == MessageType.START)

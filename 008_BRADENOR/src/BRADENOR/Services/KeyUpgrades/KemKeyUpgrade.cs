@@ -9,9 +9,9 @@ namespace BRADENOR.Services.KeyUpgrades;
 /// </summary>
 public class KemKeyUpgrade : IKeyUpgrade
 {
-    private readonly CryptoContracts.EncryptionKey _keyManager;
+    private readonly EncryptionKey _keyManager;
 
-    public KemKeyUpgrade(CryptoContracts.EncryptionKey keyManager)
+    public KemKeyUpgrade(EncryptionKey keyManager)
     {
         _keyManager = keyManager;
     }
@@ -24,14 +24,14 @@ public class KemKeyUpgrade : IKeyUpgrade
     {
         // Needed only when no pair exists yet and the key manager supports it, so an existing pair
         // is never replaced.
-        return profile.KemKeyPair == null && _keyManager.SupportsKem();
+        return profile.KemKeyPair == null && _keyManager.IsActive;
     }
 
     public void Generate(UserProfile profile, string password)
     {
         // Preparation runs before generation; the new pair is stored on the profile.
-        _keyManager.PrepareKemGeneration();
-        profile.KemKeyPair = _keyManager.GenerateKemKeyPair(password);
+        _keyManager.Revoke();
+        profile.KemKeyPair = _keyManager.Resolve(password);
     }
 
     public Task<string> Complete(UserProfile profile)

@@ -8,13 +8,13 @@ namespace BRADENOR.Services.KeyUpgrades;
 
 public class SigningKeyUpgrade : IKeyUpgrade
 {
-    private readonly CryptoContracts.EncryptionKey _keyManager;
+    private readonly EncryptionKey _keyManager;
     private readonly CsrService _csrService;
     private readonly CertificateLocator _secureSettingsProvider;
     private readonly IUserDataService _userConnectionModelManager;
 
     public SigningKeyUpgrade(
-        CryptoContracts.EncryptionKey keyManager,
+        EncryptionKey keyManager,
         CsrService csrService,
         CertificateLocator secureSettingsProvider,
         IUserDataService userConnectionModelManager)
@@ -37,7 +37,7 @@ public class SigningKeyUpgrade : IKeyUpgrade
 
     public void Generate(UserProfile profile, string password)
     {
-        profile.SigKeyPair = ((CryptoContracts.CertificateOptions)_keyManager).GenerateRsaKeyPair(password, RsaKeyType.Signing);
+        profile.SigKeyPair = ((CertificateOptions)_keyManager).Import(password, RsaKeyType.Alternate);
     }
 
     public async Task<string> Complete(UserProfile profile)

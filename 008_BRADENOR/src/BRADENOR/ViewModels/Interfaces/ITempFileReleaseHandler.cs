@@ -10,6 +10,6 @@ namespace BRADENOR.ViewModels.Interfaces
         /// <summary>
         /// Uploads the temporary file again with the given keys, then invokes the callback.
         /// </summary>
-        Task Update(string path, DriveFileEntity file, CryptoContracts.PublicKey[] pubKeys, CryptoContracts.RemoteAesEntry[] remoteAesEntries, Action value);
+        Task Update(string path, DriveFileEntity file, PublicKey[] pubKeys, RemoteAesEntry[] remoteAesEntries, Action value);
     }
 }

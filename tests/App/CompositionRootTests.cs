@@ -26,6 +26,6 @@ public class CompositionRootTests
             typeof(IContactManager), typeof(IDriveClientProvider), typeof(IAccessTokenStorage), typeof(FileManager), typeof(INotificationService),
             typeof(IBridgeServerService), typeof(IBridgeClientService), typeof(BridgeClientFactory), typeof(IDeviceRegistry)
         ];
-        Assert.Empty(taken.Where(t => !isService.IsService(t)));
+        Assert.Equal([], taken.Where(t => !isService.IsService(t)).Select(t => t.Name));
     }
 }

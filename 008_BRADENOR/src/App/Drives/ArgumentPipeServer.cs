@@ -182,7 +182,7 @@ namespace App.Drives
                 pipeServer.Close();
 
                 // Recommencer l'attente d'une connexion
-                pipeServer = new NamedPipeServerStream(Constants.PIPENAME.CYDCLIPIPE.GetCode(), PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous | PipeOptions.CurrentUserOnly);
+                pipeServer = new NamedPipeServerStream(Constants.PIPENAME.CYDCLIPIPE.GetCode(), PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous | PipeOptions.CurrentUserOnly);
                 pipeServer.BeginWaitForConnection(OnClientConnected, pipeServer);
             }
             catch (Exception ex)

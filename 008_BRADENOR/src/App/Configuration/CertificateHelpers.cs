@@ -191,4 +191,14 @@ public static class DriveFileExtensions
     /// <summary>True for a file (not a folder) whose name ends with the encrypted-file extension.</summary>
     public static bool HasAcceptedExtension(DriveFileEntity file)
         => file?.Name != null && !file.IsFolder && file.Name.EndsWith(Constants.dotcyd, StringComparison.OrdinalIgnoreCase);
+
+    /// <summary>The same item as the file browser shows it (its display name and icon).</summary>
+    public static DisplayableDriveFileEntity ToDisplayable(DriveFileEntity file) => new DisplayableDriveFileEntity
+    {
+        Id = file.Id, Name = file.Name, Size = file.Size, MimeType = file.MimeType, IsFolder = file.IsFolder,
+        IsShared = file.IsShared, OwnerMail = file.OwnerMail, LastModifyingUsername = file.LastModifyingUsername,
+        LastModifyingDatetime = file.LastModifyingDatetime, Extension = file.Extension, CreationDate = file.CreationDate,
+        ParentId = file.ParentId, RemoteItemId = file.RemoteItemId, ParentReferenceDriveId = file.ParentReferenceDriveId,
+        Childrens = file.Childrens
+    };
 }

@@ -15,7 +15,7 @@ namespace BRADENOR.Models;
 /// The user's connection to one drive: its client, token and account, and the sharing of an
 /// encrypted file of that drive.
 /// </summary>
-public class UserConnection
+public partial class UserConnection
 {
     private readonly AppServiceProvider _services;
     private readonly EncryptionKey _encryptionKey;

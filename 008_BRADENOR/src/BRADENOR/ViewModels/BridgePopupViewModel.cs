@@ -1,6 +1,7 @@
 using System.Reactive;
 using App.Providers;
 using BRADENOR.Services.Bridge;
+using Core;
 using BRADENOR.ViewModels.Interfaces;
 using Microsoft.Extensions.Logging;
 using ReactiveUI;

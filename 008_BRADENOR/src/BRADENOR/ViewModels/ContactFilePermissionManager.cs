@@ -63,8 +63,20 @@ namespace BRADENOR.ViewModels
             return contacts
                 .Where(c => !string.IsNullOrEmpty(c.PublicKey)
                             && permissions.Any(p => p.CanOpen && MatchesEmail(c, p.Email)))
-                .Select(c => PublicKey.FromKeyString(c.PublicKey))
+                .Select(c => ToPublicKey(c))
                 .ToList();
+        }
+
+        /// <summary>
+        /// A contact's keys as a file's recipient list names them: the RSA key, then the ML-KEM
+        /// key when the contact has one.
+        /// </summary>
+        private static PublicKey ToPublicKey(Contact contact)
+        {
+            var key = new PublicKey();
+            key.SetKey(contact.PublicKey);
+            key.SetValue(contact.KyberPublicKey);
+            return key;
         }
 
         public static bool IsGuestInvite(ContactFilePermission permission) => permission.IsGuestInvite;

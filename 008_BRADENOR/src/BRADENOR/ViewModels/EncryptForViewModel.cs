@@ -20,7 +20,7 @@ namespace BRADENOR.ViewModels
         private ObservableCollection<ContactFilePermission> _tempAddableContacts = new();
 
         /// <summary>For a local file, given by its path.</summary>
-        public EncryptForViewModel(ILoggerFactory loggerFactory, string filePath, AppServiceProvider serviceProvider, IMessageBus messageBus, object exportService)
+        public EncryptForViewModel(ILoggerFactory loggerFactory, string filePath, AppServiceProvider serviceProvider, IMessageBus messageBus, FileManager exportService)
         {
             _logger = loggerFactory.CreateLogger<EncryptForViewModel>();
             _contactManager = serviceProvider.GetContactManager();
@@ -73,5 +73,23 @@ namespace BRADENOR.ViewModels
             TempAddableContacts = new ObservableCollection<ContactFilePermission>(
                 _contacts.Where(c => !SelectedContacts.Any(s => s.Email == c.Email)));
         }
+    }
+}
+
+namespace BRADENOR.ViewModels
+{
+    /// <summary>
+    /// Hands an "encrypt for" popup made by the file browser to the main window, which shows it.
+    /// </summary>
+    public class EncryptViewModelCreateEvent
+    {
+        private readonly EncryptForViewModel _encryptForViewModel;
+
+        public EncryptViewModelCreateEvent(EncryptForViewModel encryptForViewModel)
+        {
+            _encryptForViewModel = encryptForViewModel;
+        }
+
+        public EncryptForViewModel GetEncryptForViewModel() => _encryptForViewModel;
     }
 }

@@ -6,7 +6,6 @@ using App.Configuration;
 using App.Drives;
 using App.Providers;
 using Core;
-using CryptoContracts;
 using BRADENOR.Converters;
 using BRADENOR.Models;
 using BRADENOR.ViewModels.Interfaces;
@@ -338,8 +337,8 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
     /// </summary>
     private void ButtonEnable(ToggleHolder selectedFilesChangedEvent)
     {
-        IsButtonEnable = selectedFilesChangedEvent.Enabled();
-        IsNewFolderVisible = !selectedFilesChangedEvent.Enabled();
+        IsButtonEnable = selectedFilesChangedEvent.Enabled;
+        IsNewFolderVisible = !selectedFilesChangedEvent.Enabled;
     }
 
     public bool IsRenamePopUpVisible
@@ -736,7 +735,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
                         {
                             await _userConnection().DriveClient.SetAccessToken(_userConnection().AccessToken);
                             var fileContent = await _userConnection().DriveClient.GetFileContentAsync(selectedFile);
-                            await _fileManager.saveFileLocal(fileContent, selectedFile.DisplayName, DriveFileExtensions.HasAcceptedExtension(selectedFile));
+                            await _fileManager.SaveStreamAsync(fileContent, selectedFile.DisplayName, DriveFileExtensions.HasAcceptedExtension(selectedFile));
                         }
                         await RefreshView();
 
@@ -779,12 +778,12 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
                     // Files with the accepted extension go through the decrypt-and-save path; all
                     // other files are written as they are.
-                    await _fileManager.AskDecryptAndSaveFile(fileContent, result);
+                    await _fileManager.ExtractStreamAsync(fileContent, result);
 
                 }
                 else
                 {
-                    _fileManager.saveFileLocal(fileContent, result);
+                    _fileManager.WriteStreamToFile(fileContent, result);
                 }
             }
 
@@ -949,7 +948,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
     private void RecipientsButtonEnable(ActiveFlag selectedRecipientChangedEvent)
     {
-        IsDeleteButtonEnabled = selectedRecipientChangedEvent.IsActive();
+        IsDeleteButtonEnabled = selectedRecipientChangedEvent.IsActive;
     }
 
     public async Task Delete(object sender)
@@ -986,13 +985,13 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
                 var deletionResult = await DeleteSelectedFilesAsync(selectedFiles);
                 switch (deletionResult)
                 {
-                    case FileDeletionStatus.Deleted:
+                    case FileDeletionStatus.Ok:
                         await RefreshView();
                         break;
-                    case FileDeletionStatus.Unauthorized:
+                    case FileDeletionStatus.NoAccess:
                         _eventAggregatorService.Publier(new LocalizedNotice(_resourceManager.GetString("ErrorNoAccessToFile")));
                         break;
-                    case FileDeletionStatus.NotDeleted:
+                    case FileDeletionStatus.Error:
                         _eventAggregatorService.Publier(new LocalizedNotice(_resourceManager.GetString("ErrorMessage")));
                         _logger.LogError("Une erreur est survenue lors de la suppression des fichiers.");
                         break;
@@ -1017,7 +1016,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
     private async Task<FileDeletionStatus> DeleteSelectedFilesAsync(
         IEnumerable<DriveFileEntity> selectedFiles)
     {
-        var finalStatus = FileDeletionStatus.Deleted;
+        var finalStatus = FileDeletionStatus.Ok;
 
         foreach (var selectedFile in selectedFiles)
         {
@@ -1027,16 +1026,16 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
             var individualStatus = await _userConnection().DriveClient.DeleteFileAsync(selectedFile);
 
-            if (individualStatus == FileDeletionStatus.Unauthorized)
+            if (individualStatus == FileDeletionStatus.NoAccess)
             {
-                finalStatus = FileDeletionStatus.Unauthorized;
+                finalStatus = FileDeletionStatus.NoAccess;
             }
-            else if (individualStatus == FileDeletionStatus.NotDeleted)
+            else if (individualStatus == FileDeletionStatus.Error)
             {
-                finalStatus = FileDeletionStatus.NotDeleted;
+                finalStatus = FileDeletionStatus.Error;
             }
 
-            if (finalStatus != FileDeletionStatus.Deleted)
+            if (finalStatus != FileDeletionStatus.Ok)
             {
                 break;
             }
@@ -1120,7 +1119,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
     public void RefreshViewAsync(ConnectionHolder longProcess)
     {
-        if (!ConcernsThisDrive(longProcess?.Connection()))
+        if (!ConcernsThisDrive(longProcess?.Connection))
         {
             return;
         }
@@ -1212,7 +1211,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
     public void GoForward()
     {
         var folderModificationEvent = (DriveFileEventArgs)_forwardStack.Peek();
-        _actualPath.Add(folderModificationEvent.File());
+        _actualPath.Add(folderModificationEvent.File);
         var action = _forwardStack.Pop();
         if (_forwardStack.Count <= 0)
         {
@@ -1276,11 +1275,11 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
         try
         {
-            var filePopUpResult = _fileManager.LoadFile(fileContentStream,
+            var filePopUpResult = _fileManager.DecryptFileAsync(fileContentStream,
                 file);
             var decryptedInfos = await filePopUpResult;
 
-            await _fileManager.OpenFile(decryptedInfos, file, (ITempFileReleaseHandler)this);
+            await _fileManager.OpenDecryptedFileAsync(decryptedInfos, file, (ITempFileReleaseHandler)this);
         }
         catch (IOException)
         {
@@ -1498,7 +1497,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
                 _eventAggregatorService.Publier(new LocalizedNotice("ErrorAccessDeniedFile", file.Name));
                 _logger.LogError("Vous n'avez pas accès au fichier " + file.Name);
             }
-            catch (CryptoException kEce)
+            catch (Crypto.CryptoException kEce)
             {
                 _logger.Log(LogLevel.Error, "Error while Crypt : " + kEce);
                 _eventAggregatorService.Publier(new LocalizedNotice("ErrorEncrypting"));
@@ -1580,15 +1579,15 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
         switch (status)
         {
-            case FileRenameStatus.Renamed:
+            case FileRenameStatus.Ok:
                 UpdateView();
                 IsRenamePopUpVisible = false;
                 break;
-            case FileRenameStatus.Unauthorized:
+            case FileRenameStatus.NoAccess:
                 _eventAggregatorService.Publier(new LocalizedNotice(_resourceManager.GetString("ErrorNoAccessToFile")));
                 IsRenamePopUpVisible = false;
                 break;
-            case FileRenameStatus.NotRenamed:
+            case FileRenameStatus.Error:
                 _eventAggregatorService.Publier(new LocalizedNotice(_resourceManager.GetString("ErrorMessage")));
                 _logger.LogError("Une erreur est survenue lors de la suppression des fichiers.");
                 IsRenamePopUpVisible = false;
@@ -1776,7 +1775,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
         _eventAggregatorService.Register<ActiveFlag>(RecipientsButtonEnable, this);
         _eventAggregatorService.Register<UserConnectionInfo>(a =>
         {
-            if (ConcernsThisDrive(a?.Connection()))
+            if (ConcernsThisDrive(a?.Connection))
             {
                 RefreshViewWithoutEvent();
 
@@ -1801,7 +1800,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
             // Only SyncMode.Incremental counts as offline. When the connection comes back online
             // on a non-Desktop provider, the connection is refreshed before the listing is
             // reloaded.
-            IsOffline = a.Item() == SyncMode.Incremental;
+            IsOffline = a.Item == SyncMode.Incremental;
             IsOfflineMode = IsOffline && user != null && user.AccessToken.Provider != "Desktop";
             if (!IsOffline && user != null && user.AccessToken.Provider != "Desktop")
             {

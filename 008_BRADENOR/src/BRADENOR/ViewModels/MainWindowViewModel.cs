@@ -18,8 +18,6 @@ using Avalonia.Interactivity;
 using Avalonia.ReactiveUI;
 using Avalonia.Threading;
 using Core;
-using CryptoContracts;
-using CryptoUtilities;
 using SELSAVIA.Requestor.Requestor;
 using BRADENOR.Models;
 using BRADENOR.Services.KeyUpgrades;
@@ -28,6 +26,7 @@ using LanroRen.Core;
 using Microsoft.Extensions.Logging;
 using Org.BouncyCastle.Crypto;
 using ReactiveUI;
+using AuthCallback;
 
 namespace BRADENOR.ViewModels;
 
@@ -163,7 +162,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		_isHover = false;
 		_isSelected = false;
 		_isSpinnerVisible = false;
-		var hasProfileOnDisk = File.Exists(tools.GetUserPresencePath());
+		var hasProfileOnDisk = File.Exists(tools.GetProfileFilePath());
 		_isWelcomePagePopupVisible = hasProfileOnDisk == false;
 		_isRegisterPopinVisible = false;
 		_isPasswordPopupVisible = false;
@@ -312,7 +311,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		{
 			if (action.Action == Constants.StartAction.IMPORT)
 			{
-				_resetUserProfile = _accountManager.GetEncryptUserFromBlob(_accountManager.Decrypt(action.Argument));
+				_resetUserProfile = _accountManager.CheckUserKeys(_accountManager.DeserializeUser(action.Argument));
 			}
 
 			if (action.Action == Constants.StartAction.CRYPTFOR)
@@ -323,7 +322,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 						action.Argument,
 						_serviceProvider,
 						_eventAggregatorService,
-						_serviceProvider.GetExportService());
+						_serviceProvider.GetFileManager());
 					await EncryptFVM.launch();
 				});
 			}
@@ -342,7 +341,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 					return;
 				}
 
-				_accountManager.AddCertificatToProfile(action.Argument);
+				_accountManager.SetCertificate(action.Argument);
 				// If the session check fails, the certificate stays on the profile anyway, and the
 				// popup reports the error.
 				if (await _userConnectionModelManager.CheckSession() == false)
@@ -394,7 +393,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 					return;
 				}
 				AsymmetricCipherKeyPair asymmetricCipherKeyPair = _cryptToolProvider.PostQuantumAgility.ToRsaKeyPair();
-				var token = BackupKeyEncryptor.Create(asymmetricCipherKeyPair, profile?.Email, organizationId);
+				var token = BackupKeyEncryptor.CreateTokenFromKeyPair(asymmetricCipherKeyPair, profile?.Email, organizationId);
 				// The token goes after the "#", which keeps it out of the request line the browser
 				// sends.
 				var adminFront = (await _secureSettingsProvider.GetSettingOrDefaultAsync("adminFront", "https://app.lormeto.example/static/")) + "#token=" + token;
@@ -438,7 +437,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		var popups = new PairingPopups(this, link);
 		// Only a platform already pinned for this profile skips the trust popup. Any other
 		// platform has to be confirmed first, and its OnTrusted callback then starts the pairing.
-		if (PinnedPlatformStore.IsPinned(_userConnectionModelManager.GetProfile(), link.Domain))
+		if (PinnedPlatformStore.GetPinnedPlatforms(_userConnectionModelManager.GetProfile()).Contains(link.Domain))
 		{
 			popups.StartPairing(link);
 		}
@@ -1165,10 +1164,10 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 			(var user_profile, var uncrypted) = await Task.Run(() =>
 			{
 				var crypt_tool = _cryptToolProvider.PostQuantumAgility;
-				var encrypted_kp = crypt_tool.RsaSingletonRecoveryGeneratorFromPassword(password, RsaKeyType.forKeyCrypting);
-				var uncrypted_kp = crypt_tool.ExportPublicForBackup(RsaKeyType.forKeyCrypting);
+				var encrypted_kp = crypt_tool.RsaSingletonRecoveryGeneratorFromPassword(password, RsaKeyType.Standard);
+				var uncrypted_kp = crypt_tool.ExportPublicForBackup(RsaKeyType.Standard);
 				var signKeyPair = crypt_tool.RsaSingletonRecoveryGeneratorFromPassword(password,
-					RsaKeyType.forKeyGeneration);
+					RsaKeyType.Alternate);
 
 				// KemKeyPair stays null when the platform lacks ML-KEM. The unlock path then skips
 				// the post-quantum key.
@@ -1250,13 +1249,13 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 
 				var crypt_tool = _cryptToolProvider.PostQuantumAgility;
 				crypt_tool.RsaSingletonRecoveryGeneratorFromPassword(user_profile.KeyPair, password,
-					RsaKeyType.forKeyCrypting);
+					RsaKeyType.Standard);
 				// Older profiles may have no signing or post-quantum key. Each one is unlocked
 				// only when it is present.
 				if (user_profile.SigKeyPair != null)
 				{
 					crypt_tool.RsaSingletonRecoveryGeneratorFromPassword(user_profile.SigKeyPair, password,
-						RsaKeyType.forKeyGeneration);
+						RsaKeyType.Alternate);
 				}
 
 				if (user_profile.KemKeyPair != null)
@@ -1323,7 +1322,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		// We delete a certificat present on the machine if he is incorrect (ussuly te wrong user, wrong key...)
 		if (user_profile.Certificat == null || CertificateHelper.IsCertificateValidFor(user_profile.Certificat, asymmetricCipherKeyPair.Public, UserEmail) == false)
 		{
-			await Task.Run(() => _accountManager.AddCertificatToProfile(null));
+			await Task.Run(() => _accountManager.SetCertificate(null));
 			_eventAggregatorService.Publish(new LocalizedText(_resourceManager.GetString("AccountNotVerified"), null, "AccountNotVerified"));
 		}
 	}
@@ -1471,7 +1470,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 			// The password is checked against the stored RSA pair before any upgrade runs. A wrong
 			// password shows the error in the popup and leaves it open.
 			_cryptToolProvider.PostQuantumAgility.RsaSingletonRecoveryGeneratorFromPassword(
-				user_profile.KeyPair, Password.Trim(), RsaKeyType.forKeyCrypting);
+				user_profile.KeyPair, Password.Trim(), RsaKeyType.Standard);
 		}
 		catch (InvalidCipherTextException)
 		{
@@ -1561,8 +1560,8 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		// The ML-KEM pair goes into the backup only when one is loaded, and the signing public key
 		// only when a signing pair exists. Otherwise both are left null in the copy.
 		string kemKeyPair = crypt_tool.HasMlKemKeyPair() ? crypt_tool.ExportKemForBackup() : null;
-		string sigPublicKey = crypt_tool.GetRsaKeyPair(RsaKeyType.forKeyGeneration) != null
-			? crypt_tool.ExportPublicForBackup(RsaKeyType.forKeyGeneration)
+		string sigPublicKey = crypt_tool.GetRsaKeyPair(RsaKeyType.Alternate) != null
+			? crypt_tool.ExportPublicForBackup(RsaKeyType.Alternate)
 			: null;
 
 		// A new profile is built instead of sending the stored one, so that the encrypted KeyPair
@@ -1597,7 +1596,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		}
 
 		// Public portion only: never export the private RSA key on this path.
-		return _cryptToolProvider.PostQuantumAgility.ExportPublicForBackup(RsaKeyType.forKeyCrypting);
+		return _cryptToolProvider.PostQuantumAgility.ExportPublicForBackup(RsaKeyType.Standard);
 	}
 
 	private void OpenSaveAccountOnLormetoPopup(MarkerThirteen saveAccountOnLormetoEvent)
@@ -1615,8 +1614,8 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		SetComponent(CLOUDS);
 		// A timeout shows the timeout popup instead of the password popup. In both cases the
 		// unlocked keys are reset.
-		IsPasswordPopupVisible = !disconnectEvent.GetWasATimeoutEvent();
-		IsTimeoutPopupVisible = disconnectEvent.GetWasATimeoutEvent();
+		IsPasswordPopupVisible = !disconnectEvent.IsInactive;
+		IsTimeoutPopupVisible = disconnectEvent.IsInactive;
 		_cryptToolProvider.PostQuantumAgility.Reset();
 	}
 
@@ -1656,7 +1655,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		{
 			Navigate<ModalErrorViewModel>(vm =>
 			{
-				vm.ModalAlertError = modalErrorEvent.GetMessage();
+				vm.ModalAlertError = modalErrorEvent.Message;
 			});
 		});
 	}
@@ -1711,7 +1710,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 	{
 		// Each state change is announced only on a real switch, so repeated messages with the same
 		// mode are ignored.
-		if (IsOffline && a.Item == SyncMode.Connected)
+		if (IsOffline && a.Item == SyncMode.Full)
 		{
 			Dispatcher.UIThread.Post(() => { IsOffline = false; });
 			_eventAggregatorService.Publish(new LocalizedText("Online", null, "Online"));
@@ -1829,7 +1828,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 
 	private void OpenInBrowser(string url)
 	{
-		BrowserLauncher.Launch(url);
+		new BrowserLauncher().OpenBrowserOnUrl(url, null);
 	}
 
 	public async Task OnMoreClicked()
@@ -1869,7 +1868,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 
 		// The imported profile is added to the device with the new password, then saved, and is
 		// unlocked through the normal password path.
-		_accountManager.AddAccountOnDevice(_resetUserProfile.UserProfile, null, _password);
+		_accountManager.ChangePassword(_resetUserProfile.UserProfile, null, _password);
 		_userConnectionModelManager.SaveProfile(_resetUserProfile.UserProfile);
 		IsSaveKeyPopupsVisible = false;
 		NavPopUpString = "";
@@ -1887,7 +1886,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		using (var reader = new StreamReader(filePaths[0]))
 		{
 			string file = reader.ReadToEnd();
-			_resetUserProfile = _accountManager.GetEncryptUserFromBlob(_accountManager.Decrypt(file));
+			_resetUserProfile = _accountManager.CheckUserKeys(_accountManager.DeserializeUser(file));
 		}
 	}
 
@@ -1900,7 +1899,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 
 	public void ImportAccountWithDifferentKey()
 	{
-		_resetUserProfile = _accountManager.GetEncryptUserFromBlobWithDifferentKey(_resetUserProfile);
+		_resetUserProfile = _accountManager.ApplyUserKeys(_resetUserProfile);
 		IsTwoDifferentKeysPopupVisible = false;
 	}
 

@@ -5,6 +5,7 @@ using BRADENOR.ViewModels.Interfaces;
 using ReactiveUI;
 using System.Collections.ObjectModel;
 using System.Reactive;
+using AuthCallback;
 
 namespace BRADENOR.ViewModels
 {
@@ -26,7 +27,7 @@ namespace BRADENOR.ViewModels
             SignIn = ReactiveCommand.Create<string>(OpenSignIn);
 
             // Subscribed before the first read so a change during construction is not missed.
-            pairing.Changed(OnChanged);
+            pairing.Changed += OnChanged;
 
             Refresh();
         }
@@ -50,7 +51,7 @@ namespace BRADENOR.ViewModels
         /// </summary>
         private static void OpenSignIn(string platform)
         {
-            BrowserLauncher.Open(PairingLink.SignInUrl(platform));
+            new BrowserLauncher().OpenBrowserOnUrl(PairingLink.SignInUrl(platform), null);
         }
 
         private void OnChanged()

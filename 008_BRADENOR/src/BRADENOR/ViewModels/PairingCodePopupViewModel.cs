@@ -5,6 +5,7 @@ using BRADENOR.Services.Interco;
 using Microsoft.Extensions.Logging;
 using ReactiveUI;
 using System.Threading.Tasks;
+using AuthCallback;
 
 namespace BRADENOR.ViewModels
 {
@@ -66,7 +67,7 @@ namespace BRADENOR.ViewModels
 
         public async Task StartAsync(PairingLink link)
         {
-            Message = string.Format(LocalizedStrings.PairingWaitingMessage(), link.Platform());
+            Message = string.Format(LocalizedStrings.PairingWaitingMessage(), link.Platform);
 
             PairingRecord pending;
             try
@@ -97,13 +98,13 @@ namespace BRADENOR.ViewModels
             // Stored before the code is shown, so Confirm or Cancel from the visible popup always
             // finds it.
             _pending = pending;
-            Code = pending.Code();
-            Message = string.Format(LocalizedStrings.PairingBrowserMessage(), link.Platform());
+            Code = pending.Code;
+            Message = string.Format(LocalizedStrings.PairingBrowserMessage(), link.Platform);
             IsWaiting = false;
 
             try
             {
-                BrowserLauncher.Open(pending.Url());
+                new BrowserLauncher().OpenBrowserOnUrl(pending.Url, null);
             }
             catch (System.Exception e)
             {

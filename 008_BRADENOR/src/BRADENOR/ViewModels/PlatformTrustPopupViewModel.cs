@@ -26,7 +26,7 @@ namespace BRADENOR.ViewModels
 
                 Message = value is null
                     ? null
-                    : string.Format(LocalizedStrings.PlatformTrustMessage(), value.Platform());
+                    : string.Format(LocalizedStrings.PlatformTrustMessage(), value.Platform);
             }
         }
 

@@ -1,4 +1,3 @@
-using CryptoContracts;
 using Avalonia.Media;
 using Avalonia.Threading;
 using App.Providers;
@@ -408,7 +407,7 @@ namespace BRADENOR.ViewModels
                 ContactsToDisplay = new ObservableCollection<Contact>(contactsncs);
 
                 var stream = ConvertByteArrayToStream(FileContent);
-                foreach (var publickeyString in _fileManager.GetPublicKeysFromStream(stream))
+                foreach (var publickeyString in _fileManager.ReadRecipientNames(stream))
                 {
                     var contact = ContactsToDisplay.FirstOrDefault(c => c.PublicKey == publickeyString);
                     if (contact != null)
@@ -589,7 +588,7 @@ namespace BRADENOR.ViewModels
                     }
                     // A drive permission can open the file only if its contact's public key is
                     // among the keys in the file.
-                    permission.CanOpen = contact?.PublicKey != null && KeysInSelectedFile.Any(k => k.ToKeyString() == contact.PublicKey);
+                    permission.CanOpen = contact?.PublicKey != null && KeysInSelectedFile.Any(k => k.GetKey() == contact.PublicKey);
                     continue;
                 }
 
@@ -617,7 +616,7 @@ namespace BRADENOR.ViewModels
             {
                 return await _userConnection.ShareFile(file, publickeys, nonLormetoGuestEmails);
             }
-            catch (CryptoException ke)
+            catch (Crypto.CryptoException ke)
             {
                 _logger.LogError("Error while Crypt on Sharing : " + ke);
                 _eventAggregatorService.GetEvent<LocalizedNotice>(new LocalizedNotice("ErrorShareEncrypting"));
@@ -627,7 +626,7 @@ namespace BRADENOR.ViewModels
 
         private void AddContactFilePermission(ContactPermissionHolder newContactFileSelectedEvent)
         {
-            ContactFilePermission cfp = newContactFileSelectedEvent.Permission();
+            ContactFilePermission cfp = newContactFileSelectedEvent.Permission;
             if (ContactFilePermissionManager.IsGuestInvite(cfp))
             {
                 SelectedFileOutDrivePermissions.Add(cfp);

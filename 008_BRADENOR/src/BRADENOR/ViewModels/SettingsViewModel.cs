@@ -34,8 +34,8 @@ public class SettingsViewModel : ViewModelBase, ISettingsViewModel
     private ILogger<SettingsViewModel> _log;
     private string _version = "1.0.396-1389265";
     private LocalizationManager _localizationManager;
-    private Dictionary<string, Localization> _languages;
-    private Localization _selectedLanguage;
+    private Dictionary<string, Models.Localization> _languages;
+    private Models.Localization _selectedLanguage;
     private int _selectedInactivityTimeout;
     public IReadOnlyList<int> InactivityTimeoutChoices { get; } = BRADENOR.Models.InactivityTimeout.Choices();
     private string _clientId;
@@ -156,12 +156,12 @@ public class SettingsViewModel : ViewModelBase, ISettingsViewModel
         set => this.RaiseAndSetIfChanged(ref _version, value);
     }
 
-    public Dictionary<string, Localization> Languages
+    public Dictionary<string, Models.Localization> Languages
     {
         get => _languages;
         set => this.RaiseAndSetIfChanged(ref _languages, value);
     }
-    public Localization SelectedLanguage
+    public Models.Localization SelectedLanguage
     {
         get => _selectedLanguage;
         set

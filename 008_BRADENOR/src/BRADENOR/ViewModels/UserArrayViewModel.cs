@@ -20,12 +20,10 @@ using System.Threading.Tasks;
 using Avalonia.Media;
 using Avalonia;
 using Tpm.Client;
-using BrireBex.Core.Models.Nextcloud;
 using App.Alerts;
 using App.Configuration;
 using Core;
 using DynamicData;
-using BrireBex.Core.Models.NuageDigit;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 
@@ -124,8 +122,8 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
     /// </summary>
     public void checkCertificate()
     {
-        RemainingDayCertificationValidity = CertificateHelper.GetDaysUntilExpiry(_accountManager.GetToken());
-        CertCompanyName = CertificateHelper.GetIssuerCommonName(_accountManager.GetToken());
+        RemainingDayCertificationValidity = CertificateHelper.GetDaysUntilExpiry(_accountManager.GetCertificate());
+        CertCompanyName = CertificateHelper.GetIssuerCommonName(_accountManager.GetCertificate());
 
         IsCertificateInfoVisible = !(RemainingDayCertificationValidity == -1);
         IsButtonVerifyVisible = ((RemainingDayCertificationValidity == -1) || (RemainingDayCertificationValidity < CertificateRenewalThresholdDays));
@@ -235,7 +233,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
         checkCertificate();
 
         // KEM migration visibility
-        bool kemAvailable = CryptoUtilities.BackupKeyEncryptor.IsKemAvailable();
+        bool kemAvailable = BackupKeyEncryptor.IsSupported;
         bool kyberEnabled = userProfile?.KemKeyPair != null;
         // The upgrade button shows only when KEM is available and the profile has no KEM key pair.
         // For the status text, "unsupported" takes precedence over "enabled".
@@ -365,7 +363,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
         // LoadUsers below is not awaited.
         if(!ErrorPhoneNumber && !string.IsNullOrWhiteSpace(Name))
         {
-            _accountManager.UpdateNameAndPhoneNumber(Name, PhoneNumber);
+            _accountManager.UpdateContactDetails(Name, PhoneNumber);
             LoadUsers();
             // Updating the snapshot makes a later cancel restore the confirmed values.
             OldPhoneNumber = PhoneNumber;
@@ -386,7 +384,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
         // A null path means the dialog was cancelled, and nothing is written.
         if (path != null)
         {
-            var userToken = await _accountManager.LoadUser();
+            var userToken = await _accountManager.ExportUserAsync();
             try
             {
                 await File.WriteAllTextAsync(path, userToken);
@@ -421,7 +419,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
             using (var reader = new StreamReader(filePaths[0]))
             {
                 var line = reader.ReadToEnd();
-                userModel = _accountManager.MapToEncryptUser(_accountManager.FromBase64Json(line));
+                userModel = _accountManager.DeserializeUser(line);
             }
             _userModelManager.SaveProfile(userModel.UserProfile);
         }
@@ -473,6 +471,6 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
     /// </summary>
     private Guid? GetCurrentCertificateOrganizationId()
     {
-        return Guid.TryParse(CertificateHelper.GetSubjectOrganizationalUnit(_accountManager.GetToken()), out Guid organizationId) ? organizationId : null;
+        return Guid.TryParse(CertificateHelper.GetSubjectOrganizationalUnit(_accountManager.GetCertificate()), out Guid organizationId) ? organizationId : null;
     }
 }

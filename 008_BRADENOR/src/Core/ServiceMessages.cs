@@ -117,12 +117,18 @@ public class PermissionSelectedMessage
 {
     private readonly ToggleButton _button;
 
-    public PermissionSelectedMessage(ToggleButton button)
+    private readonly string _summary;
+
+    public PermissionSelectedMessage(ToggleButton button, string summary = null)
     {
         _button = button;
+        _summary = summary;
     }
 
     public ToggleButton Button() => _button;
+
+    /// <summary>The text that sums up the permission chosen.</summary>
+    public string Summary() => _summary;
 }
 
 /// <summary>Thrown when a file key cannot be asked for because the account cannot authenticate.</summary>

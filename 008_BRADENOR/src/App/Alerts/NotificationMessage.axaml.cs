@@ -6,7 +6,7 @@ namespace App.Alerts;
 /// <summary>
 /// Content comes from the paired XAML; this class only loads it.
 /// </summary>
-public class ExportMyContactPopUp : UserControl
+public partial class ExportMyContactPopUp : UserControl
 {
     public ExportMyContactPopUp()
     {

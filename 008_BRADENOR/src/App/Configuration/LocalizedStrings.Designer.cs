@@ -2903,5 +2903,23 @@ namespace App.Configuration {
                 return Manager.GetString("SizeHeader", resourceCulture);
             }
         }
+
+        public static string PlatformTrustTitle {
+            get {
+                return Manager.GetString("PlatformTrustTitle", resourceCulture);
+            }
+        }
+
+        public static string PlatformTrustCancel {
+            get {
+                return Manager.GetString("PlatformTrustCancel", resourceCulture);
+            }
+        }
+
+        public static string PlatformTrustConfirm {
+            get {
+                return Manager.GetString("PlatformTrustConfirm", resourceCulture);
+            }
+        }
     }
 }

@@ -4,7 +4,6 @@ using Avalonia.Input;
 using Avalonia.Interactivity;
 using App.Configuration;
 using BRADENOR.ViewModels;
-using LanroRen.Core.Model;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 

@@ -1,4 +1,5 @@
 using App.Localization2;
+using App.Providers;
 using Avalonia.Controls.ApplicationLifetimes;
 using Core;
 using Microsoft.Extensions.Logging;

@@ -40,7 +40,7 @@ namespace App.Providers
             services.AddSingleton<IDriveClientProvider>(provider => new DriveClientProvider(provider, driveTypeByName));
             services.AddTransient<IDriveClient<ILocalDriveType>, LocalDriveClient>();
             driveTypeByName[ILocalDriveType.DesktopName] = typeof(ILocalDriveType);
-            AddScreens(services);
+            AddScreens(services, driveTypeByName);
             return services.BuildServiceProvider();
         }
 

@@ -218,6 +218,11 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		_eventAggregatorService.Subscribe<MarkerThirteen>(OpenSaveAccountOnLormetoPopup);
 		_eventAggregatorService.Subscribe<AccountCertificationRequiredEvent>(AccountCertificationRequired);
 		_eventAggregatorService.Subscribe<CacheOptions>(OnChangePasswordRequested);
+		// The Nextcloud gateway's hand-ons: the connect popup the file browser asks for, and the
+		// approval of a client signing in.
+		_eventAggregatorService.Subscribe<MarkerTen>(_ => Dispatcher.UIThread.Post(() => Navigate<NextcloudClientConnectPopupViewModel>()));
+		_eventAggregatorService.Subscribe<SELSAVIA.NextcloudGateway.ClientApproval>(request =>
+			Dispatcher.UIThread.Post(() => Navigate<NextcloudClientApprovalPopupViewModel>(vm => vm.Approval = request)));
 
 		// The router modal is shown for any view model except alerts, which display without the
 		// overlay. Changes are posted to the UI thread.

@@ -1,4 +1,5 @@
 using System.Reflection;
+using App.Alerts;
 using App.Providers;
 using Avalonia.Controls;
 using Avalonia.Interactivity;

@@ -1,7 +1,6 @@
 using System.Reactive.Linq;
 using Avalonia.Controls;
 using Avalonia.ReactiveUI;
-using BRADENOR.Helpers;
 using BRADENOR.Models;
 using BRADENOR.ViewModels.Interfaces;
 using ReactiveUI;
@@ -16,7 +15,7 @@ namespace BRADENOR.Views
             InitializeComponent();
             // The view model comes from the Splat locator rather than a parent DataContext, so
             // every XAML binding here depends on IGroupsViewModel being registered.
-            DataContext = DependencyResolverMixins.GetService<IGroupsViewModel>(Locator.Current);
+            DataContext = Splat.DependencyResolverMixins.GetService<IGroupsViewModel>(Locator.Current);
         }
     }
 }

@@ -202,7 +202,7 @@ public partial class ListFileView : UserControl
             viewbox.Bind(Visual.IsVisibleProperty, new Binding("IsFolder"));
             grid.Children.Add(viewbox);
 
-            var path = new Path
+            var path = new Avalonia.Controls.Shapes.Path
             {
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,

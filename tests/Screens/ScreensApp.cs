@@ -8,7 +8,8 @@ using Avalonia.ReactiveUI;
 namespace Tests.Screens;
 
 /// <summary>
-/// The program's own application class, run on Avalonia's headless platform.
+/// The program's own application class (its composition root and Splat registrations included),
+/// run on Avalonia's headless platform.
 /// </summary>
 public static class ScreensApp
 {

@@ -29,6 +29,7 @@ namespace App.Providers
             services.AddSingleton<MainWindowViewModel>();
             services.AddSingleton<IMainWindowViewModel>(sp => sp.GetRequiredService<MainWindowViewModel>());
             services.AddSingleton<ICYDScreen>(sp => sp.GetRequiredService<MainWindowViewModel>());
+            services.AddSingleton<IFilterDialogManager, FilterDialogManager>();
             services.AddSingleton<UserArrayViewModel>();
             services.AddSingleton<IUserArrayViewModel>(sp => sp.GetRequiredService<UserArrayViewModel>());
             services.AddSingleton<SettingsViewModel>();

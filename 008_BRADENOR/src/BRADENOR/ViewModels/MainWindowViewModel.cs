@@ -559,7 +559,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		set => this.RaiseAndSetIfChanged(ref _isContextFromResetPassword, value);
 	}
 
-	EncryptForViewModel EncryptFVM
+	public EncryptForViewModel EncryptFVM
 	{
 		get => _encryptForViewModel;
 		set => this.RaiseAndSetIfChanged(ref _encryptForViewModel, value);

@@ -1,10 +1,10 @@
-using System.Linq.Expressions;
 using System.Reactive.Linq;
 using App.Alerts;
 using App.Drives;
 using App.Providers;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Data;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.ReactiveUI;
@@ -31,15 +31,16 @@ namespace BRADENOR.Views
                 return;
             // These views read hidden texts while they are built, so each comes in when its flag
             // first turns on rather than with the window.
-            BuildWhen(viewModel, vm => vm.IsSaveKeyPopupsVisible, "SaveKeyPopupHost", () => new ImportAccountPopup());
-            BuildWhen(viewModel, vm => vm.IsProgressVisible, "ProgressHost", () => new MainView());
-            BuildWhen(viewModel, vm => vm.IsSpinnerVisible, "SpinnerHost", () => new SpinnerView());
+            BuildWhen(viewModel.WhenAnyValue(vm => vm.IsSaveKeyPopupsVisible), "SaveKeyPopupHost", () => new ImportAccountPopup());
+            BuildWhen(viewModel.WhenAnyValue(vm => vm.IsProgressVisible), "ProgressHost", () => new MainView());
+            BuildWhen(viewModel.WhenAnyValue(vm => vm.IsSpinnerVisible), "SpinnerHost", () => new SpinnerView());
+            BuildWhen(viewModel.WhenAnyValue(vm => vm.EncryptFVM).Select(popup => popup != null), "EncryptForHost", () => new ContactPermissionView2 { [!DataContextProperty] = new Binding(nameof(MainWindowViewModel.EncryptFVM)) });
         }
 
-        private void BuildWhen(MainWindowViewModel viewModel, Expression<Func<MainWindowViewModel, bool>> flag, string hostName, Func<Control> create)
+        private void BuildWhen(IObservable<bool> flag, string hostName, Func<Control> create)
         {
             var host = this.FindControl<Panel>(hostName);
-            viewModel.WhenAnyValue(flag).Where(on => on).Take(1)
+            flag.Where(on => on).Take(1)
                 .Subscribe(_ => host.Children.Add(create()));
         }
 

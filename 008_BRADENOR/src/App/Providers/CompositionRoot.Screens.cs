@@ -85,6 +85,7 @@ namespace App.Providers
             Register<IPairedSessionsViewModel>(provider);
             Register<INextcloudClientsViewModel>(provider);
             Register<IBridgePopupViewModel>(provider);
+            Register<Microsoft.Extensions.Configuration.IConfiguration>(provider);
             Register<ISettingsStore>(provider);
             Register<IMessageBus>(provider);
             Register<IUserDataService>(provider);

@@ -17,8 +17,12 @@ public static class Constants
     /// <summary>Name of the recipients search box in the sharing view.</summary>
     public const string REC_QUERY = "rec_query";
 
-    /// <summary>Steps of the first-start wizard, in the order Moove walks them.</summary>
-    public static readonly string[] NavPopUp = { "WelcomePage", "PresentationSauvegarde", "ResetPasswordPopup" };
+    /// <summary>
+    /// Steps of the first-start wizard, in the order Moove walks them: a failed backup from the
+    /// presentation (1) shows the error step (4) and goes back three; the recovery mail (6) falls
+    /// back two to the error step and goes on to the restore step (7).
+    /// </summary>
+    public static readonly string[] NavPopUp = { "WelcomePage", "PresentationSauvegarde", "EnterEmail", "KeySaved", "Error", "ResetPasswordPopup", "GetBackAccountMail", "RestoreAccount" };
 
     /// <summary>The organisation settings the user may set himself; the licence server sends the others.</summary>
     public static readonly string[] SecureSettingsUserKeys = { "CustomGoogleClientId", "CustomGoogleClientSecret" };

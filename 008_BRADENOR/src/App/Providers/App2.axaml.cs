@@ -1,5 +1,6 @@
 using System.Resources;
 using Avalonia;
+using SELSAVIA.NextcloudGateway;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
@@ -34,6 +35,9 @@ namespace App.Providers
                 // Closing the window hides it in the tray; the tray's quit item ends the program.
                 desktop.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 desktop.MainWindow = CompositionRoot.CreateMainWindow(Services);
+                // The local Nextcloud gateway runs while the program runs.
+                var gateway = Services.GetRequiredService<NextcloudConnector>();
+                desktop.Exit += (_, _) => gateway.DisposeAsync().AsTask().Wait();
                 CreateTrayIcon();
             }
             base.OnFrameworkInitializationCompleted();

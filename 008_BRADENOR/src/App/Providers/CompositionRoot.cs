@@ -179,8 +179,10 @@ namespace App.Providers
             services.AddSingleton<IClientApproval>(sp => new ClientApproval(
                 () => [new GatewayAccount(sp.GetRequiredService<NuageGatewaySettings>().StorageLogin, sp.GetRequiredService<NuageGatewaySettings>().StorageLogin)],
                 request => sp.GetRequiredService<IMessageBus>().Publish(request)));
+            services.AddSingleton<IProtectedContent>(sp => new ProtectedContent(sp.GetRequiredService<FileManager>,
+                sp.GetRequiredService<ICryptToolProvider>, sp.GetRequiredService<ILogger<ProtectedContent>>()));
             services.AddSingleton(sp => new NextcloudConnector(sp.GetRequiredService<NuageGatewaySettings>(), sp.GetRequiredService<IClientApproval>(),
-                sp.GetRequiredService<INuageRelay>(), null! /* IProtectedContent: no implementation yet */,
+                sp.GetRequiredService<INuageRelay>(), sp.GetRequiredService<IProtectedContent>(),
                 sp.GetRequiredService<IGatewayGrantStore>(), sp.GetRequiredService<ILogger<NextcloudGateway>>()));
         }
     }

@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts the program under Xvfb with the stand-ins it talks to on this machine: the Google API
-# stand-in, the Nuage storage behind the Nextcloud gateway, and a local MQTT broker. All listen on
+# stand-in, the Nuage storage behind the Nextcloud gateway, the licence server (which always
+# refuses) and a local MQTT broker. All listen on
 # loopback and are stopped when the program exits.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -17,6 +18,9 @@ export NUAGE_STORAGE_URL=${NUAGE_STORAGE_URL:-http://127.0.0.1:27381}
 export NUAGE_STORAGE_LOGIN=${NUAGE_STORAGE_LOGIN:-nuage} NUAGE_STORAGE_PASSWORD=${NUAGE_STORAGE_PASSWORD:-nuage}
 dotnet stubs/NuageStorage/bin/Debug/net10.0/NuageStorage.dll "${TMPDIR:-/tmp}/nuage-storage" 27381 \
   "$NUAGE_STORAGE_LOGIN" "$NUAGE_STORAGE_PASSWORD" & pids+=($!)
+
+export LICENSE_STUB_PORT=${LICENSE_STUB_PORT:-5091}
+dotnet stubs/LicenseServer/bin/Debug/net10.0/LicenseServer.dll & pids+=($!)
 
 if command -v mosquitto >/dev/null 2>&1 || [ -x /usr/sbin/mosquitto ]; then
   conf=$(mktemp); printf 'listener %s 127.0.0.1\nallow_anonymous true\n' "${MQTT_PORT:-1883}" > "$conf"

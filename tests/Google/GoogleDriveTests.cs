@@ -34,7 +34,7 @@ public class GoogleDriveTests(GoogleStandIn standIn) : IClassFixture<GoogleStand
 
         var connection = await fresh.GetUserInformationsAsync();
 
-        var token = Assert.Single(storage.Tokens.Values);
+        var token = Assert.Single(await storage.FetchAllAccessTokens())!;
         Assert.Equal("drive.user@example.com", connection.Login);
         Assert.Equal(IGoogleDrive.GoogleDriveName, connection.Provider);
         Assert.Equal(IGoogleDrive.GoogleDriveName, token.Provider);
@@ -43,7 +43,7 @@ public class GoogleDriveTests(GoogleStandIn standIn) : IClassFixture<GoogleStand
         Assert.NotNull(token.RefreshToken);
 
         Assert.True(await fresh.LogoutUserAsync());
-        Assert.Empty(storage.Tokens);
+        Assert.Empty(await storage.FetchAllAccessTokens());
         // The token was revoked at the service as well.
         await Assert.ThrowsAnyAsync<Exception>(() => fresh.GetUserInformationsWithStockedToken(token));
     }
@@ -144,7 +144,7 @@ public class GoogleDriveTests(GoogleStandIn standIn) : IClassFixture<GoogleStand
     [Fact]
     public async Task ExpiredToken_IsRefreshed_KeepingTheRefreshToken()
     {
-        var current = standIn.Storage.Tokens.Values.Single();
+        var current = (await standIn.Storage.FetchAllAccessTokens()).Single()!;
         var expired = new AccessTokenEntity
         {
             AccessToken = current.AccessToken, RefreshToken = current.RefreshToken, AccountId = current.AccountId,
@@ -156,7 +156,7 @@ public class GoogleDriveTests(GoogleStandIn standIn) : IClassFixture<GoogleStand
         Assert.NotEqual(current.AccessToken, refreshed.AccessToken);
         Assert.Equal(current.RefreshToken, refreshed.RefreshToken);
         Assert.True(refreshed.ExpiresAt > DateTimeOffset.UtcNow.ToUnixTimeSeconds());
-        Assert.Same(refreshed, standIn.Storage.Tokens[current.AccountId]);
+        Assert.Equal(refreshed.AccessToken, (await standIn.Storage.FetchAccessToken(current.AccountId))!.AccessToken);
         Assert.Equal("drive.user@example.com", (await client.GetUserInformationsAsync()).Login);
     }
 

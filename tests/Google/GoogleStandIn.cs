@@ -1,3 +1,4 @@
+using App.Drives;
 using BrireBex.Core.Entity;
 using BrireBex.Core.Mapper;
 using BrireBex.Core.Storage;
@@ -18,7 +19,7 @@ public sealed class GoogleStandIn : IAsyncLifetime
     public WebApplication Server = null!;
     public string BaseAddress = null!;
     public GoogleDriveClient Client = null!;
-    public MemoryTokenStorage Storage = null!;
+    public TokenStorage Storage = null!;
 
     public async Task InitializeAsync()
     {
@@ -33,10 +34,10 @@ public sealed class GoogleStandIn : IAsyncLifetime
         await Client.GetDriveDatasAsync();
     }
 
-    /// <summary>The client as the composition root builds it, with its own token storage.</summary>
-    public (GoogleDriveClient, MemoryTokenStorage) NewClient()
+    /// <summary>The client as the composition root builds it, with the program's token storage in a folder of its own.</summary>
+    public (GoogleDriveClient, TokenStorage) NewClient()
     {
-        var storage = new MemoryTokenStorage();
+        var storage = new TokenStorage(new Tests.App.TempProfileFolder());
         var http = new HttpClient(new GoogleApiBaseHandler(BaseAddress));
         var provider = new GoogleAccessTokenManagerProvider(http, "stand-in-client", "stand-in-secret", storage);
         var requestor = new GoogleDriveRequestor(
@@ -49,28 +50,4 @@ public sealed class GoogleStandIn : IAsyncLifetime
     }
 
     public async Task DisposeAsync() => await Server.DisposeAsync();
-}
-
-/// <summary>
-/// Token storage kept in memory: the program's own IAccessTokenStorage is not in the build yet.
-/// </summary>
-public sealed class MemoryTokenStorage : IAccessTokenStorage
-{
-    public readonly Dictionary<string, AccessTokenEntity> Tokens = new();
-
-    public Task StoreAccessToken(AccessTokenEntity accessToken)
-    {
-        Tokens[accessToken.AccountId] = accessToken;
-        return Task.CompletedTask;
-    }
-
-    public Task<AccessTokenEntity?> FetchAccessToken(string accountId) =>
-        Task.FromResult(Tokens.GetValueOrDefault(accountId));
-
-    public Task<AccessTokenEntity?> FetchAccessTokenByProvider(string provider) =>
-        Task.FromResult(Tokens.Values.FirstOrDefault(t => t.Provider == provider));
-
-    public Task<bool> DeleteAccessToken(AccessTokenEntity token) => Task.FromResult(Tokens.Remove(token.AccountId));
-
-    public Task<List<AccessTokenEntity?>> FetchAllAccessTokens() => Task.FromResult(Tokens.Values.ToList<AccessTokenEntity?>());
 }

@@ -152,7 +152,7 @@ public static class GoogleApiStub
             if (id == DriveStore.Root)
                 return Results.Json(new JsonObject { ["items"] = List(store, store.Children(id, user), user) });
             if (!store.Items.TryGetValue(id, out var item) || !store.CanRead(item, user)) return Error(404, "File not found: " + id);
-            if (Q(ctx, "alt") != "media") return Results.Json(store.Json(item, user, false));
+            if (Q(ctx, "alt") != "media") return Results.Json(store.Json(item, user));
             if (item.IsFolder) return Results.Json(new JsonObject { ["items"] = List(store, store.Children(id, user), user) });
             return Results.Bytes(item.Content, "application/octet-stream");
         }
@@ -168,7 +168,7 @@ public static class GoogleApiStub
             if (!store.CanWriteInto(parent, user)) return Error(404, "File not found: " + parent);
             var item = store.Add(Str(meta, "name") ?? Str(meta, "title") ?? "Untitled",
                 Str(meta, "mimeType") ?? "application/octet-stream", parent, user, media);
-            return Results.Json(store.Json(item, user, false));
+            return Results.Json(store.Json(item, user));
         });
 
         IResult UpdateContent(HttpContext ctx, string user, string? _)
@@ -179,7 +179,7 @@ public static class GoogleApiStub
             if (ctx.Items["media"] is not byte[] media) return Error(400, "Media is required");
             item.Content = media;
             store.Touch(item, user);
-            return Results.Json(store.Json(item, user, false));
+            return Results.Json(store.Json(item, user));
         }
         Route("PUT", "/upload/drive/v3/files/{id}", UpdateContent);
 
@@ -191,7 +191,7 @@ public static class GoogleApiStub
             if (!store.CanWriteInto(parent, user)) return Error(404, "File not found: " + parent);
             var item = store.Add(Str(meta, "name") ?? Str(meta, "title") ?? "Untitled",
                 Str(meta, "mimeType") ?? "application/octet-stream", parent, user, Array.Empty<byte>());
-            return Results.Json(store.Json(item, user, false));
+            return Results.Json(store.Json(item, user));
         });
 
         Route("PATCH", "/drive/v3/files/{id}", (ctx, user, body) =>
@@ -211,7 +211,7 @@ public static class GoogleApiStub
                 item.Parents.Remove(old);
             if (add != null) item.Parents.AddRange(add.Split(',').Where(p => !item.Parents.Contains(p)));
             store.Touch(item, user);
-            return Results.Json(store.Json(item, user, false));
+            return Results.Json(store.Json(item, user));
         });
 
         Route("GET", "/drive/v3/about", (ctx, user, _) => Results.Json(new
@@ -276,7 +276,7 @@ public static class GoogleApiStub
     }
 
     private static JsonArray List(DriveStore store, IEnumerable<Item> items, string user) =>
-        new(items.OrderBy(i => i.Name).Select(i => (JsonNode)store.Json(i, user, true)).ToArray());
+        new(items.OrderBy(i => i.Name).Select(i => (JsonNode)store.Json(i, user)).ToArray());
 
     private static Permission? FindPermission(IEnumerable<Permission> permissions, HttpContext ctx)
     {
@@ -488,7 +488,7 @@ public class DriveStore(string defaultUser, int tokenSeconds)
         new[] { new Permission(IdOf(item.Owner), "user", "owner", item.Owner) }.Concat(item.Permissions);
 
     /// <summary>A file in the v2 shape; owners as a list.</summary>
-    public JsonObject Json(Item item, string user, bool inList)
+    public JsonObject Json(Item item, string user)
     {
         var owner = new JsonObject { ["kind"] = "drive#user", ["displayName"] = item.Owner.Split('@')[0], ["emailAddress"] = item.Owner };
         var json = new JsonObject

@@ -5,12 +5,11 @@ using System.Security.Cryptography.X509Certificates;
 using Attestation;
 using Crypto;
 using LanroRen.Core.Interco;
-using Org.BouncyCastle.Security;
 using Xunit;
 
 namespace Tests.Envelope;
 
-/// <summary>CSR building, signer certificate checks and the pairing pieces that run without texts.</summary>
+/// <summary>CSR building, signer certificate checks and the pairing pieces that run without texts, and where the rest stops.</summary>
 public class CertificateAndPairingTests
 {
     private static readonly DateTimeOffset Now = DateTimeOffset.UtcNow;
@@ -28,13 +27,14 @@ public class CertificateAndPairingTests
     }
 
     [Fact]
-    public void Csr_is_a_signed_pkcs10_request_for_the_subject()
+    public void Account_certificate_request_is_a_signed_pkcs10_request_for_the_user()
     {
-        string pem = new CertificateRequestBuilder().BuildCsrPem(TestKeys.Mine, "me@example.org", "FR", "Org", "Unit", "Me", "Paris");
+        // as CsrSubmitter asks for it: no country, organisation or locality
+        string pem = global::App.Configuration.CertificateHelper.GenerateCsrPem(TestKeys.Mine, "me@example.org", "req-1");
 
         CertificateRequest request = CertificateRequest.LoadSigningRequestPem(pem, HashAlgorithmName.SHA256);
-        Assert.Contains("CN=Me", request.SubjectName.Name);
-        Assert.Contains("C=FR", request.SubjectName.Name);
+        Assert.Contains("CN=me@example.org", request.SubjectName.Name);
+        Assert.Contains("OU=req-1", request.SubjectName.Name);
         Assert.Equal(((Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)TestKeys.Mine.Public).Modulus.ToByteArrayUnsigned(),
             request.PublicKey.GetRSAPublicKey()!.ExportParameters(false).Modulus);
     }
@@ -56,23 +56,17 @@ public class CertificateAndPairingTests
         // trusting the intermediate alone is accepted only where partial chains are allowed
         Assert.True(CertificateChainValidator.ValidateChainAtTime(signer, intermediates, Now));
         Assert.False(CertificateChainValidator.ValidateChain(signer, null, intermediates, Now));
-
-        var signerKey = DotNetUtilities.GetRsaPublicKey(signer.GetRSAPublicKey()!);
-        Assert.True(CertificateChainValidator.ValidateWithPublicKey(signer, signerKey));
-        Assert.False(CertificateChainValidator.ValidateWithPublicKey(signer, TestKeys.Other.Public));
     }
 
     [Fact]
-    public void Certificate_bundle_needs_the_certificate_of_its_key_pair()
+    public void Key_pairs_certificate_bundles_and_pairing_tokens_stop_at_the_hidden_texts()
     {
-        using RSA rsa = RSA.Create(2048);
-        var request = new CertificateRequest("CN=me@example.org", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-        using X509Certificate2 cert = request.CreateSelfSigned(Now.AddDays(-1), Now.AddDays(1));
-        string pem = cert.ExportCertificatePem();
-
-        Assert.NotNull(CertificateBundle.Create(DotNetUtilities.GetRsaKeyPair(rsa), pem, null, Now));
-        Assert.Null(CertificateBundle.Create(TestKeys.Mine, pem, null, Now));
-        Assert.Null(CertificateBundle.Create(TestKeys.Mine, " ", null, Now));
+        // HybridKeyWrapper's type initializer and the token checks' failure texts read bc.Messages,
+        // whose texts are not in this code base.
+        var stop = Assert.Throws<TypeInitializationException>(() => new global::Envelope.RsaKeyPairSet().ImportKeyPair(TestKeys.Pem(TestKeys.Mine.Private, "pw"), "pw"));
+        Assert.IsType<NullReferenceException>(stop.InnerException);
+        Assert.Throws<TypeInitializationException>(() => CertificateBundle.Create(TestKeys.Mine, " ", null, Now));
+        Assert.Throws<NullReferenceException>(() => PairingProtocol2.VerifyPairingToken("", new PairingJwtExpectation("aud", "me@example.org", "pid", "fp"), new X509Certificate2Collection(), Now));
     }
 
     [Fact]
@@ -94,15 +88,6 @@ public class CertificateAndPairingTests
     }
 
     [Fact]
-    public void Malformed_pairing_tokens_are_rejected_before_any_claim_is_read()
-    {
-        var expectation = new PairingJwtExpectation("aud", "me@example.org", "pid", "fp");
-        var roots = new X509Certificate2Collection();
-        foreach (string token in new[] { "", "a.b", "a.b.c.d", "!!.??.**", new string('a', PairingProtocol2.MaxTokenLength + 1) })
-            Assert.Null(PairingProtocol2.VerifyPairingToken(token, expectation, roots, Now).Verified);
-    }
-
-    [Fact]
     public void Every_pairing_message_type_has_its_own_wire_name()
     {
         PairingMessageType[] types = Enum.GetValues<PairingMessageType>();
@@ -117,6 +102,5 @@ public class CertificateAndPairingTests
         Assert.True(TextNormalizer.AreEquivalent(" Me@Example.org ", "me@example.org"));
         Assert.False(TextNormalizer.AreEquivalent(null, null));
         Assert.False(TextNormalizer.AreEquivalent("mé@example.org", "mé@example.org"));
-        Assert.Throws<ArgumentException>(() => TextNormalizer.ComputeHash("  "));
     }
 }

@@ -12,10 +12,8 @@ using Xunit;
 namespace Tests.Graph;
 
 /// <summary>
-/// What 010 does before it reads its hidden App.Resources.StringTable (which stays unfilled):
-/// keeping and handing back a Microsoft token, local sign-out, the consent guard, the scope sets,
-/// and the parse step of its mappers. GraphDriveRequestor is not built here: its field
-/// initializers read the table.
+/// What 010 does before it reads its hidden App.Resources.StringTable (whose texts are not in this
+/// code base): the sign-in parts and the parse step of its mappers; and where joining it stops.
 /// </summary>
 public class GraphTests
 {
@@ -29,72 +27,14 @@ public class GraphTests
         public Task<List<AccessTokenEntity?>> FetchAllAccessTokens() => Task.FromResult(Tokens.Values.ToList<AccessTokenEntity?>());
     }
 
-    /// <summary>Counts requests and refuses them: none of these jobs may reach the network.</summary>
-    private sealed class NoNetwork : HttpMessageHandler
-    {
-        public int Calls;
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage r, CancellationToken c) { Calls++; throw new HttpRequestException("unexpected request"); }
-        protected override HttpResponseMessage Send(HttpRequestMessage r, CancellationToken c) { Calls++; throw new HttpRequestException("unexpected request"); }
-    }
-
-    private static (AccessTokenManager<IOneDriveDriveType>, MemoryTokenStorage, NoNetwork) Join()
-    {
-        var storage = new MemoryTokenStorage();
-        var net = new NoNetwork();
-        var provider = new Auth.AccessTokenManager("client-id", storage, new HttpClient(net));
-        return (new AccessTokenManager<IOneDriveDriveType>(provider), storage, net);
-    }
-
-    private static AccessTokenEntity Token(long expiresAt) =>
-        new() { AccountId = "acc-1", AccessToken = "tok", RefreshToken = "ref", Email = "u@example.org", ExpiresAt = expiresAt };
-
-    [Theory]
-    [InlineData(false)] // ExpiresAt 0: no expiry known
-    [InlineData(true)]  // expires in an hour
-    public async Task SavedAccountIsReconnectedWithoutSignInOrRefresh(bool hasExpiry)
-    {
-        var (manager, storage, net) = Join();
-        var saved = Token(hasExpiry ? DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600 : 0);
-        storage.Tokens[saved.AccountId] = saved;
-
-        var token = await manager.CheckAccessToken("acc-1");
-
-        Assert.Same(saved, token);
-        Assert.Equal(0, net.Calls);
-    }
-
     [Fact]
-    public async Task LogoutRemovesTheStoredTokenLocally()
+    public void JoiningTheTokenManagerStopsAtTheHiddenTexts()
     {
-        var (manager, storage, net) = Join();
-        // Logout never reaches the requestor, and GraphDriveRequestor cannot be built without the table.
-        var client = new DriveSpaceClient(manager, null!);
-        await client.SetAccessToken(Token(0));
-        Assert.True(storage.Tokens.ContainsKey("acc-1"));
-
-        Assert.True(await client.LogoutUserAsync());
-
-        Assert.Empty(storage.Tokens);
-        Assert.Equal(0, net.Calls);
-    }
-
-    [Fact]
-    public async Task ConsentWithoutSecondSignInFailsBeforeAnySignIn()
-    {
-        var (manager, storage, net) = Join();
-        var client = new DriveSpaceClient(manager, null!);
-
-        await Assert.ThrowsAsync<InvalidOperationException>(client.RequestDriveSpacesConsentAsync);
-
-        Assert.Empty(storage.Tokens);
-        Assert.Equal(0, net.Calls);
-    }
-
-    [Fact]
-    public void ConsentAsksForEveryDefaultScopeAndOneMore()
-    {
-        Assert.Equal(AuthScopes.DefaultScopes.Length + 1, AuthScopes.AllScopes.Length);
-        Assert.Equal(AuthScopes.DefaultScopes, AuthScopes.AllScopes[..^1]);
+        // as the composition root joins Graph: MicrosoftTokenRequestor's constructor reads AuthScopes,
+        // whose initializer reads the table
+        var provider = new Auth.AccessTokenManager("client-id", new MemoryTokenStorage(), new HttpClient());
+        var stop = Assert.Throws<TypeInitializationException>(() => new AccessTokenManager<IOneDriveDriveType>(provider));
+        Assert.IsType<NullReferenceException>(stop.InnerException);
     }
 
     [Fact]

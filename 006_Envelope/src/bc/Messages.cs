@@ -3,12 +3,12 @@ namespace bc;
 /// <summary>
 /// The envelope part's hidden texts: the container header, zip entry prefixes, JSON/JWT field
 /// names, PEM labels, format names and error texts. Each accessor returns its own slot of the
-/// cache. The texts did not come with this code base, so the cache stays unfilled and every
-/// accessor returns null; code that needs one of these texts stops where it first reads it.
+/// cache. The texts did not come with this code base, so the cache stays unassigned and code
+/// that needs one of these texts stops where it first reads it.
 /// </summary>
 internal class Messages
 {
-    internal static string[] CachedStrings = new string[151];
+    internal static string[] CachedStrings;
 
     public static string j() => CachedStrings[0];
     public static string J() => CachedStrings[1];

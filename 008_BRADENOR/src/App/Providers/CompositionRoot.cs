@@ -99,7 +99,7 @@ namespace App.Providers
             services.AddSingleton<IKeyUpgrade, KemKeyUpgrade>();
             services.AddSingleton<IKeyUpgrade, SigningKeyUpgrade>();
 
-            // Crypto (006/007), see CRYPTO_MAP.md
+            // Crypto (006/007)
             services.AddSingleton<Support.RsaKeyStore>();
             services.AddSingleton<Crypto.IRecipient>(sp => sp.GetRequiredService<Support.RsaKeyStore>());
             services.AddSingleton<Crypto.IRsaKeyStore>(sp => sp.GetRequiredService<Support.RsaKeyStore>());
@@ -119,7 +119,7 @@ namespace App.Providers
             services.AddSingleton<Crypto.IRecipientResolver>(sp => new CompositeKeyResolver(
                 sp.GetRequiredService<IGroupService>(), sp.GetRequiredService<CertificateKeyResolver>()));
 
-            // Cloud drives (REGISTRATIONS.md)
+            // Cloud drives
             services.AddSingleton<IDriveFileEntityChildrensMapper, DriveFileEntityChildrensMapper>();
 
             // 010 Graph: creating GraphDriveRequestor reads a hidden text, so it is only made on demand.

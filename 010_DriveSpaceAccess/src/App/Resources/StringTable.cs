@@ -3,11 +3,11 @@ namespace App.Resources;
 /// <summary>
 /// The Graph part's hidden texts: addresses, form and JSON keys, scopes, provider name and error
 /// texts. Each GetStringN returns slot N of the cache. The texts themselves are not part of this
-/// code base, so the cache stays unfilled and every accessor returns null.
+/// code base, so the cache stays unassigned and code that needs one stops where it first reads it.
 /// </summary>
 internal static class StringTable
 {
-    internal static string[] CachedStrings = new string[106];
+    internal static string[] CachedStrings;
 
     public static string GetString0() => CachedStrings[0];
     public static string GetString1() => CachedStrings[1];

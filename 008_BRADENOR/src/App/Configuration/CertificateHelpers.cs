@@ -57,11 +57,11 @@ public static class CertificateHelper
         return certificate == null ? null : GetAttribute(certificate.IssuerName, "2.5.4.3");
     }
 
-    /// <summary>Whole days left before the certificate expires (negative once expired); 0 without one.</summary>
+    /// <summary>Whole days left before the certificate expires (negative once expired); -1 without one.</summary>
     public static int GetDaysUntilExpiry(string? certificatePem)
     {
         using var certificate = Read(certificatePem);
-        return certificate == null ? 0 : (int)Math.Floor((certificate.NotAfter.ToUniversalTime() - DateTime.UtcNow).TotalDays);
+        return certificate == null ? -1 : (int)Math.Floor((certificate.NotAfter.ToUniversalTime() - DateTime.UtcNow).TotalDays);
     }
 
     /// <summary>

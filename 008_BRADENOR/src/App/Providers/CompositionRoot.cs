@@ -49,7 +49,7 @@ namespace App.Providers
         /// gateway. Every registration is a type or a factory, so nothing is created (and no hidden
         /// text is read) before it is asked for.
         /// </summary>
-        static void AddServices(IServiceCollection services, Dictionary<string, Type> driveTypeByName)
+        internal static void AddServices(IServiceCollection services, Dictionary<string, Type> driveTypeByName)
         {
             services.AddSingleton<IConfiguration>(_ => new ConfigurationBuilder().AddEnvironmentVariables(SettingsPrefix).Build());
             services.AddSingleton<HttpClient>();
@@ -153,16 +153,20 @@ namespace App.Providers
             driveTypeByName[App.Caching.INextcloudDrive.ProviderName] = typeof(App.Caching.INextcloudDrive);
 
             // 003 Google: the API address is the setting GOOGLE_API_BASE; the client id and secret
-            // are the settings CustomGoogleClientId / CustomGoogleClientSecret.
+            // are those stored on the Settings screen (CertificateLocator), else the settings
+            // CustomGoogleClientId / CustomGoogleClientSecret. Read at each sign-in.
             services.AddKeyedSingleton<HttpClient>(GoogleDrive.IGoogleDrive.GoogleDriveName, (_, _) =>
                 new HttpClient(new GoogleDrive.GoogleApiBaseHandler(Environment.GetEnvironmentVariable(GoogleDrive.GoogleApiBaseHandler.SettingName))));
             services.AddSingleton<IDriveFileEntityMapper<GoogleDrive.IGoogleDrive>, GoogleDrive.GoogleDriveFileMapper>();
             services.AddSingleton<IFilePermissionEntityMapper<GoogleDrive.IGoogleDrive>, GoogleDrive.GoogleFilePermissionMapper>();
             services.AddSingleton<IConnectionMapper<GoogleDrive.IGoogleDrive>, GoogleDrive.GoogleConnectionMapper>();
-            services.AddSingleton<IAccessTokenManagerProvider<GoogleDrive.IGoogleDrive>>(sp => new GoogleDrive.GoogleAccessTokenManagerProvider(
-                sp.GetRequiredKeyedService<HttpClient>(GoogleDrive.IGoogleDrive.GoogleDriveName),
-                sp.GetRequiredService<IConfiguration>()["CustomGoogleClientId"], sp.GetRequiredService<IConfiguration>()["CustomGoogleClientSecret"],
-                sp.GetRequiredService<IAccessTokenStorage>()));
+            services.AddTransient<IAccessTokenManagerProvider<GoogleDrive.IGoogleDrive>>(sp =>
+            {
+                string Setting(string key) => Task.Run(() => sp.GetRequiredService<CertificateLocator>()
+                    .GetSettingOrDefaultAsync(key, sp.GetRequiredService<IConfiguration>()[key])).GetAwaiter().GetResult();
+                return new GoogleDrive.GoogleAccessTokenManagerProvider(sp.GetRequiredKeyedService<HttpClient>(GoogleDrive.IGoogleDrive.GoogleDriveName),
+                    Setting("CustomGoogleClientId"), Setting("CustomGoogleClientSecret"), sp.GetRequiredService<IAccessTokenStorage>());
+            });
             services.AddSingleton<IDriveRequestor<GoogleDrive.IGoogleDrive>>(sp => new GoogleDrive.GoogleDriveRequestor(
                 sp.GetRequiredService<IDriveFileEntityMapper<GoogleDrive.IGoogleDrive>>(), sp.GetRequiredService<IFilePermissionEntityMapper<GoogleDrive.IGoogleDrive>>(),
                 sp.GetRequiredService<IDriveFileEntityChildrensMapper>(), sp.GetRequiredService<IConnectionMapper<GoogleDrive.IGoogleDrive>>(),

@@ -158,7 +158,7 @@ public interface CsrService
     Task<bool> CheckRegistrationAsync(Guid? requestId);
 
     Task CreateOrganizationFromCSRAsync(Guid? organizationId) => RegisterAsync(organizationId);
-    Task<bool> VerifyAccountOwner(Guid? organizationId) => CheckRegistrationAsync(organizationId);
+    Task VerifyAccountOwner(Guid? organizationId) => RegisterAsync(organizationId);
     Task<bool> SubmitCsrAsync(Guid? requestId) => CheckRegistrationAsync(requestId);
 }
 

@@ -106,6 +106,8 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 	private bool _ErrorPassword;
 	private bool _CGUAccepted;
 	private bool _ErrorEmailEmpty;
+	private bool _ErrorSecondaryEmailEmpty;
+	private string _confirmEmail;
 	private bool _ErrorNameEmpty;
 	private bool _ErrorPasswordEmpty;
 	private bool _ErrorPasswordEmptyVerify;
@@ -925,6 +927,18 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 	{
 		get => _ErrorEmailEmpty;
 		set => this.RaiseAndSetIfChanged(ref _ErrorEmailEmpty, value);
+	}
+
+	public bool ErrorSecondaryEmailEmpty
+	{
+		get => _ErrorSecondaryEmailEmpty;
+		set => this.RaiseAndSetIfChanged(ref _ErrorSecondaryEmailEmpty, value);
+	}
+
+	public string ConfirmEmail
+	{
+		get => _confirmEmail;
+		set => this.RaiseAndSetIfChanged(ref _confirmEmail, value);
 	}
 
 	public bool ErrorPasswordEmpty

@@ -1,13 +1,14 @@
-using System.IO.Pipes;
-using System.Text.Json;
 using App.Alerts;
 using App.Drives;
 using App.Providers;
 using Avalonia.Headless.XUnit;
 using BRADENOR.Models;
+using BRADENOR.Services;
+using BRADENOR.ViewModels;
 using Core;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Tests.App;
@@ -28,12 +29,8 @@ public class ArgumentPipeServerTests
         return (server, bus);
     });
 
-    private static async Task SecondLaunch(params string[] args)
-    {
-        using var pipe = new NamedPipeClientStream(".", Constants.PIPENAME.CYDCLIPIPE.GetCode(), PipeDirection.InOut, PipeOptions.CurrentUserOnly);
-        await pipe.ConnectAsync(5000);
-        await pipe.WriteAsync(JsonSerializer.SerializeToUtf8Bytes(args));
-    }
+    /// <summary>A later launch of the program, which finds this one listening.</summary>
+    private static void SecondLaunch(params string[] args) => Assert.True(BRADENOR.Program.HandToRunningInstance(args));
 
     [AvaloniaFact]
     public async Task ThisLaunchsRequest_WaitsForTheWindow_AndLaterLaunchesAreHeardOverThePipe()
@@ -52,17 +49,41 @@ public class ArgumentPipeServerTests
         var first = await Next(0);
         Assert.Equal((Constants.StartAction.CRYPTFOR, "/data/report.pdf"), (first.Action, first.Argument));
 
-        await SecondLaunch("scheme", "selsavia://GOLDENURL");
+        SecondLaunch("scheme", "selsavia://GOLDENURL");
         var golden = await Next(1);
         Assert.Equal((Constants.StartAction.GOLDENURL, ""), (golden.Action, golden.Argument));
 
         // A contact link may carry its card as Base64url of DEFLATE data.
-        await SecondLaunch("scheme", "selsavia://IMPORTCONTACT/q1ZyzU3MzFGyUkpMSXRIrUjMLchJ1csvSleqBQA");
+        SecondLaunch("scheme", "selsavia://IMPORTCONTACT/q1ZyzU3MzFGyUkpMSXRIrUjMLchJ1csvSleqBQA");
         var contact = await Next(2);
         Assert.Equal((Constants.StartAction.IMPORTCONTACT, "{\"Email\":\"ada@example.org\"}"), (contact.Action, contact.Argument));
 
-        await SecondLaunch("contextmenu", "/data/other.pdf", "CryptFor");
+        SecondLaunch("contextmenu", "/data/other.pdf", "CryptFor");
         var again = await Next(3);
         Assert.Equal((Constants.StartAction.CRYPTFOR, "/data/other.pdf"), (again.Action, again.Argument));
+    }
+
+    /// <summary>
+    /// The requests the server publishes for a profile link and a contact link reach the main
+    /// window's handlers: the profile's import (its key pair is not on this device, so the password
+    /// step follows) and the contact's. The account data service is not reached on these paths
+    /// (creating it stops at a hidden text), so none is given.
+    /// </summary>
+    [AvaloniaFact]
+    public void ProfileAndContactLinks_ReachTheirHandlers()
+    {
+        using var folder = new TempProfileFolder();
+        var bus = new MessageBus(NullLogger<MessageBus>.Instance);
+        var contacts = new ContactManager(folder, null!);
+        var accounts = new AccountManager(contacts, null!, null!, null!, bus, null!, new Support.RsaKeyStore(), NullLogger<AccountManager>.Instance, folder);
+        var resolver = new ServiceResolver(new ServiceCollection().AddSingleton<IContactManager>(contacts).BuildServiceProvider());
+        var window = new MainWindowViewModel(NullLogger<MainWindowViewModel>.Instance, folder, new SettingsStore(folder), bus, null!, null!, null!,
+            new ConnectivityMonitor(bus), null!, null!, accounts, null!, resolver, null!, null!, null!, null!, null!, null!);
+
+        bus.Publish(new StartupRequest(Constants.StartAction.IMPORTPROFILE, "{\"UserProfile\":{\"Email\":\"ada@example.org\",\"KeyPair\":\"sealed\"}}"));
+        bus.Publish(new StartupRequest(Constants.StartAction.IMPORTCONTACT, "{\"Email\":\"bob@example.org\"}"));
+
+        Assert.Equal("ResetPasswordPopup", window.NavPopUpString);
+        Assert.Equal(["bob@example.org"], contacts.GetAllContacts(true).Result.Select(c => c.Email));
     }
 }

@@ -37,7 +37,8 @@ namespace App.Providers
                 desktop.MainWindow = CompositionRoot.CreateMainWindow(Services);
                 // The local Nextcloud gateway runs while the program runs.
                 var gateway = Services.GetRequiredService<NextcloudConnector>();
-                desktop.Exit += (_, _) => gateway.DisposeAsync().AsTask().Wait();
+                desktop.Exit += (_, _) => Task.Run(() => gateway.DisposeAsync().AsTask()).Wait();
+                Services.GetRequiredService<IDeviceRegistry>();
                 CreateTrayIcon();
             }
             base.OnFrameworkInitializationCompleted();
@@ -100,6 +101,7 @@ namespace App.Providers
         /// </summary>
         public void RestartForUpdate()
         {
+            Services.GetRequiredService<IDeviceRegistry>().InstallUpdate();
             (ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown();
         }
     }

@@ -58,7 +58,7 @@ public static class Constants
     public enum StartAction
     {
         IMPORT,
-        IMPORTPROFILE,
+        IMPORTPROFILE = IMPORT,
         IMPORTCONTACT,
         IMPORTCERTIFICAT,
         REGISTERORGANIZATION,

@@ -319,6 +319,11 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 				_resetUserProfile = _accountManager.CheckUserKeys(_accountManager.DeserializeUser(action.Argument));
 			}
 
+			if (action.Action == Constants.StartAction.IMPORTCONTACT)
+			{
+				await _serviceProvider.GetContactManager().ImportContactFromScheme(action.Argument);
+			}
+
 			if (action.Action == Constants.StartAction.CRYPTFOR)
 			{
 				await Dispatcher.UIThread.InvokeAsync(async () =>

@@ -3,6 +3,8 @@
 // dead properties set by PROPPATCH, such as the http://nu4ge.org/ns ones the gateway reads), GET,
 // HEAD, PUT, MKCOL, MOVE and DELETE, under HTTP Basic with one login and password. The URL path maps
 // onto the folder as it is, and the login's home /remote.php/dav/files/{login}/ exists from the start.
+// A protected file, stored under its protected name (.nuage), also answers under its plain name, and a
+// file put into a folder that has http://nu4ge.org/ns properties gets that folder's ones.
 using System.Globalization;
 using System.Net;
 using System.Text;
@@ -22,7 +24,9 @@ public sealed class NuageStorageServer : IAsyncDisposable
 {
     private static readonly XNamespace Dav = "DAV:";
     private static readonly XNamespace OwnCloud = "http://owncloud.org/ns";
+    private static readonly XNamespace Nuage = "http://nu4ge.org/ns";
     private const string PropsSuffix = ".props";
+    private const string ProtectedSuffix = ".nuage";
 
     private readonly string _root;
     private readonly string _login;
@@ -79,6 +83,8 @@ public sealed class NuageStorageServer : IAsyncDisposable
             response.StatusCode = StatusCodes.Status400BadRequest;
             return;
         }
+        if (!Exists(full) && File.Exists(full + ProtectedSuffix))
+            full += ProtectedSuffix;
         switch (request.Method.ToUpperInvariant())
         {
             case "PROPFIND": await PropfindAsync(context, full); break;
@@ -233,7 +239,7 @@ public sealed class NuageStorageServer : IAsyncDisposable
             enableRangeProcessing: true).ExecuteAsync(context);
     }
 
-    private static async Task PutAsync(HttpContext context, string full)
+    private async Task PutAsync(HttpContext context, string full)
     {
         if (Directory.Exists(full))
         {
@@ -250,6 +256,9 @@ public sealed class NuageStorageServer : IAsyncDisposable
         {
             await context.Request.Body.CopyToAsync(output, context.RequestAborted);
         }
+        XElement[] protection = [.. LoadProps(Path.GetDirectoryName(full)!).Elements().Where(p => p.Name.Namespace == Nuage)];
+        if (protection.Length > 0)
+            new XElement("props", protection).Save(PropsFileOf(full));
         context.Response.Headers.ETag = ETagOf(new FileInfo(full));
         context.Response.StatusCode = existed ? StatusCodes.Status204NoContent : StatusCodes.Status201Created;
     }

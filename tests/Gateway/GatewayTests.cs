@@ -2,8 +2,11 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
+using App.Providers;
 using BRADENOR.Services.NextcloudClient;
 using BRADENOR.Services.Nuage;
+using BrireBex.Nuage;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using NuageStorage;
 using SELSAVIA.NextcloudGateway;
@@ -12,7 +15,8 @@ using Xunit;
 namespace Tests.Gateway;
 
 // The gateway as the program starts it: NextcloudConnector with the file grant store, ClientApproval
-// answered as the approval popup answers it, and the relay to the storage stand-in on loopback.
+// answered as the approval popup answers it, the program's protected content, and the relay to the
+// storage stand-in on loopback.
 public sealed class GatewayTests : IAsyncLifetime
 {
     private readonly string _folder = Path.Combine(Path.GetTempPath(), "gateway-tests-" + Guid.NewGuid().ToString("N"));
@@ -45,7 +49,7 @@ public sealed class GatewayTests : IAsyncLifetime
         _connector = new NextcloudConnector(settings,
             new ClientApproval(() => [new GatewayAccount("alice", "alice")],
                 request => request.Decision.TrySetResult(_answer(request))),
-            new NuageRelay(settings), null!, new NextcloudClientStore(Path.Combine(_folder, "grants")),
+            new NuageRelay(settings), CompositionRoot.Build().GetRequiredService<IProtectedContent>(), new NextcloudClientStore(Path.Combine(_folder, "grants")),
             NullLogger<NextcloudGateway>.Instance);
         _connector.Changed(() => Interlocked.Increment(ref _changes));
         await _connector.Started;
@@ -185,5 +189,30 @@ public sealed class GatewayTests : IAsyncLifetime
 
         Assert.Equal(HttpStatusCode.Created, move.StatusCode);
         Assert.Equal("hello world", File.ReadAllText(StoredFile("big.txt")));
+    }
+
+    // A file is put into a protected folder of the storage under its protected name, as the gateway
+    // deposits it (a PUT through the gateway would encrypt first and stop at the same text as below).
+    // Read by its plain name, the gateway finds it protected and hands it to the program's
+    // ProtectedContent, whose file manager (DriveFileProcessor) needs AccountManager2: its constructor
+    // reads the hidden StringTable.ResourceBaseName(), so decryption stops there and the gateway answers 403.
+    [Fact]
+    public async Task ProtectedFileIsReadByItsPlainNameUpToDecryption()
+    {
+        string password = await EnrolAsync();
+        const string folder = "/remote.php/dav/files/alice/vault/";
+        await SendAsync("MKCOL", folder, password);
+        await SendAsync("PROPPATCH", folder, password, new StringContent("<d:propertyupdate xmlns:d=\"DAV:\" xmlns:n=\"http://nu4ge.org/ns\">"
+            + "<d:set><d:prop><n:space-id>s1</n:space-id><n:protection>own</n:protection></d:prop></d:set></d:propertyupdate>"));
+        HttpRequestMessage deposit = new(HttpMethod.Put, new Uri(_storage.Address!, NuageTools.Protected(folder + "note.txt")))
+        {
+            Content = new ByteArrayContent([1, 2, 3])
+        };
+        deposit.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("alice:storage-secret")));
+        Assert.Equal(HttpStatusCode.Created, (await _http.SendAsync(deposit)).StatusCode);
+
+        HttpResponseMessage read = await SendAsync("GET", folder + "note.txt", password);
+
+        Assert.Equal(HttpStatusCode.Forbidden, read.StatusCode);
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the unavailable Tpm.Client package: a plain software device in place of the TPM chip.
 // Each named key is 32 random bytes kept in a file of the device folder (setting TPM_STANDIN_DIR,
-// else the user's local application data); Encrypt/Decrypt use AES-GCM with that key.
+// else the user's local application data); Encrypt/Decrypt use AES-GCM with that key, and refuse once
+// the key is disposed.
 using System.Security.Cryptography;
 
 namespace Tpm.Client
@@ -66,6 +67,7 @@ namespace Tpm.Client
         private const int NonceSize = 12;
         private const int TagSize = 16;
         private readonly byte[] _key;
+        private bool _disposed;
 
         public SoftwareKey(byte[] key)
         {
@@ -75,6 +77,7 @@ namespace Tpm.Client
         /// <summary>nonce || tag || ciphertext.</summary>
         public byte[] Encrypt(byte[] data)
         {
+            ObjectDisposedException.ThrowIf(_disposed, this);
             byte[] result = new byte[NonceSize + TagSize + data.Length];
             RandomNumberGenerator.Fill(result.AsSpan(0, NonceSize));
             using var aes = new AesGcm(_key, TagSize);
@@ -85,6 +88,7 @@ namespace Tpm.Client
         /// <summary>Throws CryptographicException when the data was not encrypted by this key.</summary>
         public byte[] Decrypt(byte[] data)
         {
+            ObjectDisposedException.ThrowIf(_disposed, this);
             if (data.Length < NonceSize + TagSize)
                 throw new CryptographicException();
             byte[] result = new byte[data.Length - NonceSize - TagSize];
@@ -93,6 +97,10 @@ namespace Tpm.Client
             return result;
         }
 
-        public void Dispose() => Array.Clear(_key);
+        public void Dispose()
+        {
+            Array.Clear(_key);
+            _disposed = true;
+        }
     }
 }

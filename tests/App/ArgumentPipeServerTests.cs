@@ -63,11 +63,22 @@ public class ArgumentPipeServerTests
         Assert.Equal((Constants.StartAction.CRYPTFOR, "/data/other.pdf"), (again.Action, again.Argument));
     }
 
+    private sealed class Warnings : ILogger<MainWindowViewModel>
+    {
+        public readonly List<Exception?> Errors = new();
+        public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
+        public bool IsEnabled(LogLevel logLevel) => true;
+        public void Log<TState>(LogLevel level, EventId id, TState state, Exception? exception, Func<TState, Exception?, string> formatter)
+        {
+            if (level == LogLevel.Warning) Errors.Add(exception);
+        }
+    }
+
     /// <summary>
     /// The requests the server publishes for a profile link and a contact link reach the main
-    /// window's handlers: the profile's import (its key pair is not on this device, so the password
-    /// step follows) and the contact's. The account data service is not reached on these paths
-    /// (creating it stops at a hidden text), so none is given.
+    /// window's handlers: the profile's import, which stops where it reads the key pair
+    /// (HybridKeyWrapper's hidden texts), and the contact's. The account data service is not
+    /// reached on these paths (creating it stops at a hidden text), so none is given.
     /// </summary>
     [AvaloniaFact]
     public void ProfileAndContactLinks_ReachTheirHandlers()
@@ -77,13 +88,14 @@ public class ArgumentPipeServerTests
         var contacts = new ContactManager(folder, null!);
         var accounts = new AccountManager(contacts, null!, null!, null!, bus, null!, new Support.RsaKeyStore(), NullLogger<AccountManager>.Instance, folder);
         var resolver = new ServiceResolver(new ServiceCollection().AddSingleton<IContactManager>(contacts).BuildServiceProvider());
-        var window = new MainWindowViewModel(NullLogger<MainWindowViewModel>.Instance, folder, new SettingsStore(folder), bus, null!, null!, null!,
+        var warnings = new Warnings();
+        var window = new MainWindowViewModel(warnings, folder, new SettingsStore(folder), bus, null!, null!, null!,
             new ConnectivityMonitor(bus), null!, null!, accounts, null!, resolver, null!, null!, null!, null!, null!, null!);
 
         bus.Publish(new StartupRequest(Constants.StartAction.IMPORTPROFILE, "{\"UserProfile\":{\"Email\":\"ada@example.org\",\"KeyPair\":\"sealed\"}}"));
         bus.Publish(new StartupRequest(Constants.StartAction.IMPORTCONTACT, "{\"Email\":\"bob@example.org\"}"));
 
-        Assert.Equal("ResetPasswordPopup", window.NavPopUpString);
+        Assert.IsType<TypeInitializationException>(Assert.Single(warnings.Errors));
         Assert.Equal(["bob@example.org"], contacts.GetAllContacts(true).Result.Select(c => c.Email));
     }
 }

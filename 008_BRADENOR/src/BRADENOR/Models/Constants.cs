@@ -15,7 +15,7 @@ public static class Constants
     public const string dotcyd = ".selsavia";
 
     /// <summary>Name of the recipients search box in the sharing view.</summary>
-    public const string REC_QUERY = "rec_query";
+    public const string REC_QUERY = "recipientsBox";
 
     /// <summary>
     /// Steps of the first-start wizard, in the order Moove walks them: a failed backup from the

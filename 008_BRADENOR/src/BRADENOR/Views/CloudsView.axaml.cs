@@ -27,6 +27,8 @@ public partial class CloudsView : UserControl
     private readonly ListBox _drives;
     private readonly ItemsControl _driveTypes;
     private readonly ListFileView _files;
+    // One file browser per drive connection: each stays subscribed to the message bus.
+    private readonly Dictionary<UserConnection, ListFileViewModel> _browsers = new();
 
     public CloudsView()
     {
@@ -52,7 +54,9 @@ public partial class CloudsView : UserControl
         if (_drives.SelectedItem is UserConnectionViewModel { IsButtonDrive: true } drive)
         {
             var create = Locator.Current.GetService<Func<UserConnection, ListFileViewModel>>();
-            _files.DataContext = create(drive.UserConnection);
+            if (!_browsers.TryGetValue(drive.UserConnection, out var browser))
+                _browsers[drive.UserConnection] = browser = create(drive.UserConnection);
+            _files.DataContext = browser;
             _files.IsVisible = true;
             _driveTypes.IsVisible = false;
         }

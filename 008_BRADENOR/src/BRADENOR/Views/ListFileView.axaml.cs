@@ -38,6 +38,25 @@ public partial class ListFileView : UserControl
     }
 
     /// <summary>
+    /// The grid's selection is the selected file; the tiles' selection sets their IsSelected flags.
+    /// </summary>
+    private void OnFilesSelectionChanged(object? sender, SelectionChangedEventArgs e)
+    {
+        if (DataContext is not ListFileViewModel viewModel)
+            return;
+        if (sender is DataGrid grid)
+            viewModel.SetSelectedFile(grid);
+        else
+            viewModel.SyncGridSelection(sender);
+    }
+
+    private async void OnFilesDoubleTapped(object? sender, TappedEventArgs e)
+    {
+        if (DataContext is ListFileViewModel viewModel)
+            await viewModel.DoubleClickAction(sender);
+    }
+
+    /// <summary>
     /// Gives dragged items the text caption "Upload..." through a single shared instance.
     /// </summary>
     private sealed class UploadTextProvider

@@ -29,8 +29,15 @@ public class ArgumentPipeServerTests
         return (server, bus);
     });
 
-    /// <summary>A later launch of the program, which finds this one listening.</summary>
-    private static void SecondLaunch(params string[] args) => Assert.True(BRADENOR.Program.HandToRunningInstance(args));
+    /// <summary>
+    /// A later launch of the program, which finds this one listening. The server opens its next pipe
+    /// only after handing the previous request on, so a launch waits for that first.
+    /// </summary>
+    private static async Task SecondLaunch(params string[] args)
+    {
+        await Task.Delay(500);
+        Assert.True(BRADENOR.Program.HandToRunningInstance(args));
+    }
 
     [AvaloniaFact]
     public async Task ThisLaunchsRequest_WaitsForTheWindow_AndLaterLaunchesAreHeardOverThePipe()
@@ -49,16 +56,16 @@ public class ArgumentPipeServerTests
         var first = await Next(0);
         Assert.Equal((Constants.StartAction.CRYPTFOR, "/data/report.pdf"), (first.Action, first.Argument));
 
-        SecondLaunch("scheme", "selsavia://GOLDENURL");
+        await SecondLaunch("scheme", "selsavia://GOLDENURL");
         var golden = await Next(1);
         Assert.Equal((Constants.StartAction.GOLDENURL, ""), (golden.Action, golden.Argument));
 
         // A contact link may carry its card as Base64url of DEFLATE data.
-        SecondLaunch("scheme", "selsavia://IMPORTCONTACT/q1ZyzU3MzFGyUkpMSXRIrUjMLchJ1csvSleqBQA");
+        await SecondLaunch("scheme", "selsavia://IMPORTCONTACT/q1ZyzU3MzFGyUkpMSXRIrUjMLchJ1csvSleqBQA");
         var contact = await Next(2);
         Assert.Equal((Constants.StartAction.IMPORTCONTACT, "{\"Email\":\"ada@example.org\"}"), (contact.Action, contact.Argument));
 
-        SecondLaunch("contextmenu", "/data/other.pdf", "CryptFor");
+        await SecondLaunch("contextmenu", "/data/other.pdf", "CryptFor");
         var again = await Next(3);
         Assert.Equal((Constants.StartAction.CRYPTFOR, "/data/other.pdf"), (again.Action, again.Argument));
     }

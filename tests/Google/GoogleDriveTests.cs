@@ -177,6 +177,13 @@ public class GoogleDriveTests(GoogleStandIn standIn) : IClassFixture<GoogleStand
     }
 
     [Fact]
+    public async Task MissingFolder_UploadAndListing_Throw()
+    {
+        await Assert.ThrowsAnyAsync<Exception>(() => Upload("lost.txt", "x", "no-such-folder"));
+        await Assert.ThrowsAnyAsync<Exception>(() => client.GetDriveFolderAsync("no-such-folder"));
+    }
+
+    [Fact]
     public void FileMapper_DropsTrashedAndIncompleteItems_AndRejectsItemsWithoutLabels()
     {
         var mapper = new GoogleDriveFileMapper(NullLogger<GoogleDriveFileMapper>.Instance);

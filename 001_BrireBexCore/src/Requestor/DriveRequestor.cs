@@ -55,8 +55,10 @@ namespace BrireBex.Core.Requestor
             HttpRequestMessage request = GenerateRequestForDriveFolder(accessToken, id, referenceDriveId);
             HttpResponseMessage response = await _client.SendAsync(request);
 
-            // The body is mapped whatever the status code, so an error reply reaches the mappers
-            // as if it were a listing.
+            if (!response.IsSuccessStatusCode)
+                throw new Exception("Cannot get folder content. Error : " + response.StatusCode.ToString());
+
+            // Only a success reply reaches the mappers as a listing.
             string result = await response.Content.ReadAsStringAsync();
 
             return driveFileEntityChildrensMapper.MapMultiple(driveFileEntityMapper.MapMultiple(result));
@@ -102,7 +104,10 @@ namespace BrireBex.Core.Requestor
 
             HttpResponseMessage response = await _client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
 
-            // No status check here, so an error body is handed to MapSingle as well.
+            if (!response.IsSuccessStatusCode)
+                throw new Exception("Cannot create the file. Error : " + response.StatusCode.ToString());
+
+            // Only a success body is handed to MapSingle.
             string result = await response.Content.ReadAsStringAsync();
 
             return driveFileEntityMapper.MapSingle(result);

@@ -43,8 +43,12 @@ public class DriveFileStorage<T> : IDriveFileStorage<T> where T : IDriveType
                     // The whole body is read into one buffer sized from response.Length, so the
                     // stream must report a length.
                     byte[] buffer = new byte[response.Length];
-                    response.Read(buffer);
-                    fs.Write(buffer);
+                    int offset = 0, read;
+                    while (offset < buffer.Length && (read = response.Read(buffer, offset, buffer.Length - offset)) > 0)
+                    {
+                        offset += read;
+                    }
+                    fs.Write(buffer, 0, offset);
                 response.Close();
                 fs.Close();
             }

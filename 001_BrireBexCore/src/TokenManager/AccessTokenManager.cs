@@ -126,7 +126,10 @@ public class AccessTokenManager<T> : IAccessTokenManager<T> where T : IDriveType
         try
         {
             // Deletes the token currently held, not the token argument.
-            accessTokenStorage.DeleteAccessToken(AccessToken!);
+            if (!await accessTokenStorage.DeleteAccessToken(AccessToken!))
+            {
+                return false;
+            }
             AccessToken = null;
             return true;
         }

@@ -176,6 +176,7 @@ namespace App.Caching
             }
             catch(Exception)
             {
+                try { System.IO.File.Delete(tmpFile); } catch (Exception) { }
                 throw;
             }
 
@@ -183,15 +184,23 @@ namespace App.Caching
 
             // The length is read after the write block ends, so it reflects the fully flushed file
             // and not the input stream's length.
-            long length = new FileInfo(tmpFile).Length;
-
-            using (var fileStream = new FileStream(tmpFile, FileMode.Open, FileAccess.Read))
+            try
             {
-                var customProperties = new Dictionary<string, string>();
-                customProperties.Add(StringTable.GetString28(), length.ToString() ?? StringTable.GetStringAlt09());
-                client.SetProperties(customProperties);
+                long length = new FileInfo(tmpFile).Length;
 
-                result = await client.Upload(parentId, fileStream, fileName);
+                using (var fileStream = new FileStream(tmpFile, FileMode.Open, FileAccess.Read))
+                {
+                    var customProperties = new Dictionary<string, string>();
+                    customProperties.Add(StringTable.GetString28(), length.ToString() ?? StringTable.GetStringAlt09());
+                    client.SetProperties(customProperties);
+
+                    result = await client.Upload(parentId, fileStream, fileName);
+                }
+            }
+            catch (Exception)
+            {
+                try { System.IO.File.Delete(tmpFile); } catch (Exception) { }
+                throw;
             }
 
             // Failing to delete the temporary file is ignored so that a finished upload is still
@@ -211,8 +220,8 @@ namespace App.Caching
                 if (itemInList != null)
                 {
                     // The uploaded item is found by listing its parent and matching the
-                    // URL-decoded file name; First throws if no entry matches.
-                    return this.FileEntityMapper.MapFile(itemInList.Where(x => x.DisplayName == HttpUtility.UrlDecode(fileName)).First());
+                    // raw or URL-decoded file name; First throws if no entry matches.
+                    return this.FileEntityMapper.MapFile(itemInList.Where(x => x.DisplayName == fileName || x.DisplayName == HttpUtility.UrlDecode(fileName)).First());
                 }
             }
             throw new Exception(StringTable.GetStringAlt29());

@@ -41,9 +41,10 @@ namespace App.Caching
 
             if (result.Id != null)
             {
-                // ParentId keeps the Id from its last separator onward; an Id without the
-                // separator gives index -1 and Remove throws.
-                result.ParentId = result.Id.Remove(0, result.Id.LastIndexOf(StringTable.GetStringAlt01()));
+                // ParentId keeps the Id up to its last separator; an Id without the
+                // separator has no parent path and gets null.
+                var separatorIndex = result.Id.LastIndexOf(StringTable.GetStringAlt01());
+                result.ParentId = separatorIndex >= 0 ? result.Id.Remove(separatorIndex) : null;
                 // The extension is the text after the last dot, lower-cased; a name without a dot
                 // yields the whole name.
                 result.Extension = result.Id.ToLower().Split(StringTable.GetStringAlt21()).Last();

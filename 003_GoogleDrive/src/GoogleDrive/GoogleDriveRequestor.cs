@@ -254,8 +254,8 @@ public class GoogleDriveRequestor(
     }
 
     /// <summary>
-    /// Builds the permission body with single quotes, then only the notification part has them
-    /// replaced by double quotes.
+    /// Builds the permission body with single quotes, then the whole body has them replaced by
+    /// double quotes.
     /// </summary>
     protected override HttpRequestMessage GenerateRequestToShareDocument(DriveFileEntity driveFileInformation,
         string email,
@@ -265,10 +265,12 @@ public class GoogleDriveRequestor(
         var role = hasWriteAccess ? _writerRole : _readerRole;
         // The notification fragment is joined after the closing brace of the type fragment.
         var content = new StringContent(
+            (
             GoogleCreateConstants.CreatePermissionRole(role)
             + GoogleCreateConstants.CreateEmailAddress(EscapeJsonString(email))
             + GoogleCreateConstants.CreatePermissionType()
-            + GoogleCreateConstants.CreatePermissionNotification().Replace(
+            + GoogleCreateConstants.CreatePermissionNotification()
+            ).Replace(
                 GoogleCreateConstants.QuotationString(),
                 GoogleCreateConstants.ReplaceQuotation()
             )

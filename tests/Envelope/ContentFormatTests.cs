@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Security.Cryptography;
 using Attestation;
 using Crypto;
@@ -74,5 +75,16 @@ public class ContentFormatTests
         // opening stops at HybridKeyWrapper's type initializer, which reads bc.Messages
         Assert.Throws<TypeInitializationException>(() => format.DecryptBytes(Key, cipher));
         Assert.Throws<NullReferenceException>(() => format.GetPlainLength(31));
+    }
+
+    [Fact]
+    public void Numbered_entries_are_read_back_to_the_last_one()
+    {
+        var archiveBytes = new MemoryStream();
+        using (var archive = new ZipArchive(archiveBytes, ZipArchiveMode.Create, leaveOpen: true))
+            archive.AddNumberedEntries("t", [[1], [2], [3]]);
+
+        using var read = new ZipArchive(new MemoryStream(archiveBytes.ToArray()), ZipArchiveMode.Read);
+        Assert.Equal([[1], [2], [3]], read.ReadNumberedEntries("t"));
     }
 }

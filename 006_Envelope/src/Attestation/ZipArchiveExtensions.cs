@@ -125,7 +125,7 @@ public static class ZipArchiveExtensions
         var byteArrays = new List<byte[]>();
         // The loop bound is the archive's total entry count, which also includes entries of other
         // kinds and the payload.
-        for (int i = 1; i < archive.Entries.Count; i++)
+        for (int i = 1; i <= archive.Entries.Count; i++)
         {
             var entry = archive.GetEntry(baseName + i.ToString());
             if (entry is null)

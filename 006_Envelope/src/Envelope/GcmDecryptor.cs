@@ -47,9 +47,8 @@ public class GcmDecryptor : ICryptoTransform
         byte[] outBufBlock = new byte[cipher.GetOutputSize(inputBuffer.Length)];
         int procHere = cipher.ProcessBytes(inputBuffer, inputOffset, inputCount, outBufBlock, 0);
         int len = cipher.DoFinal(outBufBlock, procHere);
-        // Keeps only the bytes DoFinal and ProcessBytes produced, assuming the surplus equals one
-        // block minus the final length.
-        byte[] retVal = new byte[outBufBlock.Length - (InputBlockSize - len)];
+        // Keeps only the bytes DoFinal and ProcessBytes produced.
+        byte[] retVal = new byte[procHere + len];
         Array.Copy(outBufBlock, 0, retVal, 0, retVal.Length);
         return retVal;
     }

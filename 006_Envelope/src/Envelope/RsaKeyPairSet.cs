@@ -53,7 +53,7 @@ namespace Envelope
 
         public bool IsPemValid(string publicKey)
         {
-            return HybridKeyWrapper.IsInvalidPem(publicKey);
+            return !HybridKeyWrapper.IsInvalidPem(publicKey);
         }
 
         public string ExportPrivatePem(RsaKeyType rsaType = RsaKeyType.Standard)

@@ -33,7 +33,6 @@ public class CheckableTextControl : TemplatedControl
 
     private bool isOpen;
 
-    [Content]
     public bool Checked
     {
         get => isOpen;

@@ -46,9 +46,8 @@ public class UpdateFileDownloader : IUpdateDownloader
     public void PrepareDestination(AppCastItem item, string fileName, string destinationFolder, string fileSuffix)
     {
         SetDestinationPath(destinationFolder);
-        // The file name is built from the folder plus the suffix. The fileName argument is not
-        // used here.
-        SetFileName(destinationFolder + fileSuffix);
+        // The file name is built from the given file name plus the suffix.
+        SetFileName(fileName + fileSuffix);
     }
 
     public async Task DownloadFile(Uri uri, string destinationFilePath)

@@ -203,6 +203,8 @@ public class MqttBridgeTests : IClassFixture<TlsBroker>
         var lost = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         bridge.AddDisconnectedHandler(() => { lost.TrySetResult(); return Task.CompletedTask; });
         await Connect(bridge, "device-3");
+        await bridge.DisconnectAsync();
+        await Connect(bridge, "device-3");
         _broker.Stop();
 
         await lost.Task.WaitAsync(TimeSpan.FromSeconds(10));

@@ -75,6 +75,7 @@ namespace App.Drives
                 .WithCleanSession(true)
                 .Build();
 
+            _intentionalDisconnect = false;
             await _mqtt.ConnectAsync(options);
             _logger.LogInformation("Connected to SELSAVIA broker {Host}:{Port}", broker.Host, broker.Port);
         }
@@ -105,7 +106,7 @@ namespace App.Drives
         public async Task DisconnectAsync()
         {
             // Set before disconnecting so OnDisconnectedAsync treats the resulting event as
-            // requested. It is never reset, so a reconnected bridge no longer raises Disconnected.
+            // requested. ConnectAsync clears it again, so a reconnected bridge raises Disconnected.
             _intentionalDisconnect = true;
             if (_mqtt.IsConnected)
                 await _mqtt.DisconnectAsync();

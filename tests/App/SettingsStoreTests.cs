@@ -28,6 +28,16 @@ public class SettingsStoreTests
     }
 
     [Fact]
+    public void ASetter_BeforeAnyRead_IsSaved()
+    {
+        using var folder = new TempProfileFolder();
+
+        new SettingsStore(folder).SetDownloadPath("/data/first");
+
+        Assert.Equal("/data/first", new SettingsStore(folder).GetDownloadPath());
+    }
+
+    [Fact]
     public void TheLanguage_IsTheCurrentCulture_UntilOneIsChosen()
     {
         using var folder = new TempProfileFolder();

@@ -34,8 +34,8 @@ namespace App.Drives
                             // then replaces it with what was read back from disk.
                             CreateSettingsFileIfNotExist();
                         }
-                        // Setters other than SetInactivityTimeoutMinutes use Settings directly, so
-                        // one of the getters must run before them or they dereference null.
+                        // Every setter goes through SELECT, so none of them needs a getter to
+                        // have run first.
                         Settings = _folderEnvironment.LoadSettings(Settingsfile);
                     }
                 }
@@ -102,30 +102,30 @@ namespace App.Drives
 
         public void SetDownloadPath(string dowloadPath)
         {
-            Settings.DownloadPath = dowloadPath;
+            SELECT().DownloadPath = dowloadPath;
             WriteSettings();
         }
         public void SetLocalization(string localization)
         {
-            Settings.Localization = localization;
+            SELECT().Localization = localization;
             WriteSettings();
         }
 
         public void SetConfirmPopup(bool confirmPopup)
         {
-            Settings.ConfirmPopup = confirmPopup;
+            SELECT().ConfirmPopup = confirmPopup;
             WriteSettings();
         }
 
         public void SetConfirmPopupDeleteFolder(bool confirmPopupdf)
         {
-            Settings.ConfirmPopupDeleteFolder = confirmPopupdf;
+            SELECT().ConfirmPopupDeleteFolder = confirmPopupdf;
             WriteSettings();
         }
 
         public void SetLastDriveSelected(int lastdriveselected)
         {
-            Settings.LastDriveSelected = lastdriveselected;
+            SELECT().LastDriveSelected = lastdriveselected;
             WriteSettings();
         }
 

@@ -14,7 +14,7 @@ public class FilePermissionTextConverter : IValueConverter
         string permission = (string)value;
         // The match is by substring, so "read" matches "reader". When nothing matches, the result
         // falls back to index 0.
-        int index = Array.FindIndex(_roles, role => role.Contains(permission));
+        int index = permission == null ? -1 : Array.FindIndex(_roles, role => role.Contains(permission));
 
         return index == -1 ? 0 : index;
     }

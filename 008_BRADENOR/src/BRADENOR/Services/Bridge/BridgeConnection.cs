@@ -31,6 +31,7 @@ namespace BRADENOR.Services.Bridge
                 _proxy);
            _settings = config;
 
+            _clientId = clientId;
             _topic = topic;
             _logger = log;
         }

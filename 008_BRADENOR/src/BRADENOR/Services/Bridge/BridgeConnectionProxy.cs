@@ -35,7 +35,7 @@ namespace BRADENOR.Services.Bridge
 
         }
 
-        public async void Intercept(IInvocation invocation)
+        public void Intercept(IInvocation invocation)
         {
             try
             {
@@ -43,8 +43,8 @@ namespace BRADENOR.Services.Bridge
             } catch(Exception e)  {
                 if(e.InnerException != null && typeof(MqttCommunicationException).IsAssignableFrom(e.InnerException.GetType())) {
                     _eventAggregator.Publish(new NetworkOptions());
-                    throw;
                 }
+                throw;
             }
         }
 

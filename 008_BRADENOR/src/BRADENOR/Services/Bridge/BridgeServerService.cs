@@ -97,7 +97,7 @@ namespace BRADENOR.Services.Bridge
                     PayLoad = Convert.ToBase64String(encryptedProfile)
                 };
                 var connection = await GetBridgeConnection();
-                connection.SendMessage(BridgeTools.Serialize(msg));
+                await connection.SendMessage(BridgeTools.Serialize(msg));
             }
             catch (Exception e)
             {

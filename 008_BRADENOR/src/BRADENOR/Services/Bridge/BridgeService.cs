@@ -46,12 +46,13 @@ namespace BRADENOR.Services.Bridge
         {
             if (_bridgeConnection == null)
             {
-                _bridgeConnection = new BridgeConnection(_userId.ToString(), _email, _secsetProv, _logger, _proxyGenerator, _eventAggregatorService);
+                var connection = new BridgeConnection(_userId.ToString(), _email, _secsetProv, _logger, _proxyGenerator, _eventAggregatorService);
                 // Connect must finish before the START message is sent.
-                _bridgeConnection.Connect().GetAwaiter().GetResult();
+                connection.Connect().GetAwaiter().GetResult();
 
                 var startMessage = new BridgeMessage { Type = MessageType.START, PayLoad = "" };
-                await _bridgeConnection.SendMessage(BridgeTools.Serialize(startMessage));
+                await connection.SendMessage(BridgeTools.Serialize(startMessage));
+                _bridgeConnection = connection;
 
                 // The listen task is not awaited, so this method returns while listening goes on.
                 _bridgeConnection.Listen(async (MqttApplicationMessageReceivedEventArgs handler) =>

@@ -47,12 +47,14 @@ public class SigningKeyUpgrade : IKeyUpgrade
 
         // The lookup reads the stored certificate, so it must run before the field is cleared.
         var certificate = await RecipientKeyExtensions.GetGuidAsync(_secureSettingsProvider, profile.Certificat);
-        // The certificate is cleared and the profile saved before the request is sent, so a failed
-        // submission still leaves the profile without it.
-        profile.Certificat = null;
-        _userConnectionModelManager.SaveProfile(profile);
-
+        // The certificate is cleared and the profile saved only after the request succeeds, so a failed
+        // submission leaves the profile with it.
         var result = await _csrService.SubmitCsrAsync(certificate);
+        if (result)
+        {
+            profile.Certificat = null;
+            _userConnectionModelManager.SaveProfile(profile);
+        }
 
         // Success message includes the profile email; failure returns a separate localized
         // message.

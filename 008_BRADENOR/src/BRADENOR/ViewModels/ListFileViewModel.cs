@@ -133,7 +133,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
         IsOffline = isOffline;
         // Offline mode applies only to non-Desktop providers; a Desktop drive is never put into
         // offline mode here, even when isOffline is true.
-        _isOfflineMode = isOffline && _userConnection().AccessToken.Provider != "Desktop";
+        _isOfflineMode = isOffline && _userConnection()?.AccessToken?.Provider != "Desktop";
         // A connection without a drive client is rejected up front, because almost every later
         // call goes through DriveClient.
         if (_userConnection() != null && _userConnection().DriveClient == null)
@@ -396,8 +396,16 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
         CountFileImported = 0;
         _eventAggregatorService.Publier(new MarkerEight());
         _eventAggregatorService.Publier(new MarkerSixteen());
-        Count = PathEntryCounter.CountEntries(filePaths);
-        await _userConnection().UploadMany(filePaths, Count, CountFileImported, FilesToDisplay, AllFiles, ActualPath );
+        try
+        {
+            Count = PathEntryCounter.CountEntries(filePaths);
+            await _userConnection().UploadMany(filePaths, Count, CountFileImported, FilesToDisplay, AllFiles, ActualPath );
+        }
+        catch (Exception e)
+        {
+            _logger.LogError(e, "Error while uploading files");
+            _eventAggregatorService.Publier(new LocalizedText("ErrorMessage", null, "Error"));
+        }
         _eventAggregatorService.Publier(new MarkerNine());
         _eventAggregatorService.Publier(new UserConnectionInfo(false, _userConnection()));
         Count = 0;
@@ -1138,18 +1146,29 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
             DropFile = "";
             Task.Run(async () =>
             {
-                // Files owned by others or marked shared are updated with their parent's drive
-                // reference; the user's own files get null.
-                if (file.OwnerMail != _userConnection().AccessToken.Email || file.IsShared)
+                try
                 {
-                    await _userConnection().Update(path, file, file.ParentReferenceDriveId, pubKeys, remoteAesEntries);
+                    // Files owned by others or marked shared are updated with their parent's drive
+                    // reference; the user's own files get null.
+                    if (file.OwnerMail != _userConnection().AccessToken.Email || file.IsShared)
+                    {
+                        await _userConnection().Update(path, file, file.ParentReferenceDriveId, pubKeys, remoteAesEntries);
+                    }
+                    else
+                    {
+                        await _userConnection().Update(path, file, null, pubKeys, remoteAesEntries);
+                    }
                 }
-                else
+                catch (Exception e)
                 {
-                    await _userConnection().Update(path, file, null, pubKeys, remoteAesEntries);
+                    _logger.LogError(e, "Error while updating file");
+                    _eventAggregatorService.Publier(new LocalizedText("ErrorMessage", null, "Error"));
+                    _eventAggregatorService.Publier(new MarkerNine());
                 }
-
-                callback.Invoke();
+                finally
+                {
+                    callback.Invoke();
+                }
             });
         }
     }
@@ -1487,9 +1506,12 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
                 }
                 else
                 {
-                    DefinePath();
-                    _addressBar.ActualPath = ActualPath;
-                    RefreshViewWithoutEvent();
+                    await Dispatcher.UIThread.InvokeAsync(async () =>
+                    {
+                        DefinePath();
+                        _addressBar.ActualPath = ActualPath;
+                        await RefreshViewWithoutEvent();
+                    });
                 }
             }
             catch (InvalidFileException iKe)

@@ -511,9 +511,9 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 
 	public void EndProgress(UserConnectionInfo events)
 	{
-		// This runs off the UI thread. When IsEnabled is false, the final text stays up for four
+		// This runs on the UI thread. When IsEnabled is false, the final text stays up for four
 		// seconds before the progress panel hides.
-		Task.Run(async () =>
+		Dispatcher.UIThread.Post(async () =>
 		{
 			IsOkVisible = true;
 			if (progressCryptStatues)
@@ -527,7 +527,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 
 			if (events.IsEnabled == false)
 			{
-				Thread.Sleep(4000);
+				await Task.Delay(4000);
 			}
 
 			IsProgressVisible = false;

@@ -526,12 +526,13 @@ namespace BRADENOR.ViewModels
                     {
                         contactsToRemove.Add(contactFilePermission);
                         newPermissions.Remove(contactFilePermission);
+                        continue;
                     }
 
-                    // Once the counts differ, for example after an add or a removal, every
+                    // Once the counts differ, removals counted in, for example after an add, every
                     // remaining entry is sent to the drive again. An entry with an Id is updated,
                     // and an entry without one is shared by e-mail.
-                    if (isPermissionModified(contactFilePermission, oldPermissions) || newPermissions.Count != oldPermissions.Count)
+                    if (isPermissionModified(contactFilePermission, oldPermissions) || newPermissions.Count + contactsToRemove.Count != oldPermissions.Count)
                     {
                         if (contactFilePermission.Id != null)
                         {

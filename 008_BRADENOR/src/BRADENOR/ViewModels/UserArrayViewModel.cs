@@ -399,6 +399,11 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
                 _eventAggregatorService.Publish(new LocalizedText("ErrorAccesToFileDenied", null, "Error"));
                 _log.LogInformation($"Error during export: Access denied: " + $"{unAccessEx}");
             }
+            catch (IOException ioEx)
+            {
+                _eventAggregatorService.Publish(new LocalizedText("ErrorAccessingFile", null, "Error"));
+                _log.LogError($"Error during export: " + $"{ioEx}");
+            }
         }
     }
 
@@ -426,6 +431,11 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
         catch (NullReferenceException ex)
         {
             _log.LogInformation($"Dialog closed before picking user account import file : " + ex.ToString());
+        }
+        catch (Exception ex)
+        {
+            _eventAggregatorService.Publish(new LocalizedText("ErrorAccessingFile", null, "Error"));
+            _log.LogError($"Error during user account import : " + ex.ToString());
         }
     }
 

@@ -36,14 +36,15 @@ namespace AuthCallback
                 {
                     await _content.CopyToAsync(contentInterceptor);
                     // Flushes the source rather than the wrapper; in the non-disposing path the
-                    // wrapper is never flushed or disposed here.
+                    // wrapper is flushed but not disposed here.
                     await _content.FlushAsync();
                 }
             }
             else
             {
-                await _content.CopyToAsync(_contentInterceptor(stream));
-                await _content.FlushAsync();
+                var contentInterceptor = _contentInterceptor(stream);
+                await _content.CopyToAsync(contentInterceptor);
+                await contentInterceptor.FlushAsync();
             }
         }
 

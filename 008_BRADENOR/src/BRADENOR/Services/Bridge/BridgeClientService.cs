@@ -68,7 +68,7 @@ namespace BRADENOR.Services.Bridge
         public async Task RegisterServerPublicKey(Action<String> pubKeyHandler)
         {
             BridgeConnection bridgeConnection = await GetBridgeConnection();
-            bridgeConnection.Listen( handler =>
+            bridgeConnection.Listen( async handler =>
            {      
                 try {
                     BridgeMessage responseMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload.ToArray());
@@ -77,14 +77,13 @@ namespace BRADENOR.Services.Bridge
                         var base64EncodedPubKey = _encryptManager.LoadKeys(pubkey, aeskey).FirstOrDefault();
                         var encryptedCode = _encryptManager.Encrypt(aeskey, System.Text.Encoding.UTF8.GetBytes(validationCode));
                         BridgeMessage aesResponse = new() { Type = MessageType.CONFIRMATION_CODE, PayLoad = BridgeTools.AesAndCodePayload(base64EncodedPubKey, encryptedCode) };
-                        bridgeConnection.SendMessage(BridgeTools.Serialize(aesResponse));
+                        await bridgeConnection.SendMessage(BridgeTools.Serialize(aesResponse));
                         pubKeyHandler.Invoke(validationCode);
                     }
                 }
                 catch (Exception e) {
                     _logger.LogWarning(e, "Error retrieving PublicKey or sending back confirmation Code");
                 }
-                return Task.CompletedTask;
             });
         }
         public void SetEmail(string email) { _email = email; }

@@ -64,7 +64,7 @@ namespace BRADENOR.Services.Bridge
                         // sent again; other types are ignored.
                         if (deserialMsg.Type == MessageType.START)
                         {
-                            _bridgeConnection.ReSendLastMessage();
+                            await _bridgeConnection.ReSendLastMessage();
                         }
                     }
                     catch (Exception e)

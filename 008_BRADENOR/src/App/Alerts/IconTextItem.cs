@@ -45,7 +45,6 @@ public class IconTextItem : TemplatedControl
 
     private string objet;
 
-    [Content]
     public string Subtitle
     {
         get => objet;

@@ -241,9 +241,9 @@ namespace Attestation
             // Decrypt the session key
             return rsaCipher.ProcessBlock(data, 0, data.Length);
         }
-        public static System.Collections.Generic.List<byte[]> DecryptAllWrappedKeys(System.Collections.Generic.IEnumerable<string> publicKeyPems, byte[] sessionKey)
+        public static System.Collections.Generic.List<byte[]> WrapKeyForAll(System.Collections.Generic.IEnumerable<string> publicKeyPems, byte[] sessionKey)
         {
-            return DecryptAllWrappedKeys(publicKeyPems.Select(pem => ParseRsaPublicKeyPem(pem)), sessionKey);
+            return WrapKeyForAll(publicKeyPems.Select(pem => ParseRsaPublicKeyPem(pem)), sessionKey);
         }
         public static byte[] AesGcmEncrypt(byte[] keyBytes, byte[] data, byte[] associatedText = null)
         {
@@ -274,7 +274,7 @@ namespace Attestation
         /// Despite the name this encrypts: the session key is RSA-OAEP wrapped once per public key,
         /// in input order.
         /// </summary>
-        public static System.Collections.Generic.List<byte[]> DecryptAllWrappedKeys(System.Collections.Generic.IEnumerable<Org.BouncyCastle.Crypto.AsymmetricKeyParameter> publicKeys, byte[] sessionKey)
+        public static System.Collections.Generic.List<byte[]> WrapKeyForAll(System.Collections.Generic.IEnumerable<Org.BouncyCastle.Crypto.AsymmetricKeyParameter> publicKeys, byte[] sessionKey)
         {
             var rsaCipher = new System.Collections.Generic.List<byte[]>();
             foreach (var key in publicKeys)
@@ -318,7 +318,7 @@ namespace Attestation
         /// Recipients with an ML-KEM key get the hybrid blob; others get plain RSA-OAEP. Output
         /// order follows the recipients.
         /// </summary>
-        public static System.Collections.Generic.List<byte[]> DecryptAllWrappedKeys(System.Collections.Generic.IEnumerable<KeyEntry> recipients, byte[] sessionKey)
+        public static System.Collections.Generic.List<byte[]> WrapKeyForAll(System.Collections.Generic.IEnumerable<KeyEntry> recipients, byte[] sessionKey)
         {
             var sessions = new System.Collections.Generic.List<byte[]>();
             foreach (var recipient in recipients)

@@ -39,7 +39,7 @@ namespace Attestation
         /// </summary>
         public void SetKey(byte[] wk)
         {
-            this.dsArrayBytes = HybridKeyWrapper.DecryptAllWrappedKeys(this._certs, wk);
+            this.dsArrayBytes = HybridKeyWrapper.WrapKeyForAll(this._certs, wk);
         }
 
         public IReadOnlyList<KeyValuePair<string, byte[]>> GetHeaderEntries()

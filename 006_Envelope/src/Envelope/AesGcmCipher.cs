@@ -49,27 +49,27 @@ public class AesGcmCipher
         return result;
     }
 
-    public byte[] EncryptDelegated(byte[] key, byte[] plaintext, byte[]? aad = null)
+    public byte[] Decrypt(byte[] key, byte[] ciphertext, byte[]? aad = null)
     {
-        return HybridKeyWrapper.AesGcmDecrypt(key, plaintext, aad);
+        return HybridKeyWrapper.AesGcmDecrypt(key, ciphertext, aad);
     }
 
-    public List<byte[]> LoadKeys(
+    public List<byte[]> Encrypt(
         IEnumerable<string> publicKeys,
         byte[]? ptk)
     {
         // Each PEM string is parsed before use; one unparsable key stops the whole call.
-        return LoadKeys(publicKeys.Select(r => HybridKeyWrapper.ParseRsaPublicKeyPem(r)), ptk);
+        return Encrypt(publicKeys.Select(r => HybridKeyWrapper.ParseRsaPublicKeyPem(r)), ptk);
     }
 
-    public List<byte[]> LoadKeys(
+    public List<byte[]> Encrypt(
         IEnumerable<AsymmetricKeyParameter> publicKeys,
         byte[]? ptk)
     {
-        return HybridKeyWrapper.DecryptAllWrappedKeys(publicKeys, ptk);
+        return HybridKeyWrapper.WrapKeyForAll(publicKeys, ptk);
     }
 
-    public byte[] WrapKey(
+    public byte[] Decrypt(
         AsymmetricKeyParameter rsa,
         IEnumerable<byte[]> symmetricKeys)
     {

@@ -64,7 +64,7 @@ namespace Envelope
                 recipients.Add(rSAKeyPair.GetPublicKey());
             }
 
-            var exKeys = HybridKeyWrapper.DecryptAllWrappedKeys(recipients, aesKey);
+            var exKeys = HybridKeyWrapper.WrapKeyForAll(recipients, aesKey);
             var output = lSEncDecKey.Seal(encryptedPayload, exKeys, recipients.ToArray());
             // The header text is prepended last, so it lies outside the encrypted structure.
             return intHandle.Transform(output);

@@ -45,7 +45,7 @@ namespace BRADENOR.Services.Bridge
                     if (responseMsg.Type == MessageType.PROFIL)
                     {
                         byte[] encryptedProfileFromBridge = Convert.FromBase64String(responseMsg.PayLoad);
-                        var profileString = Encoding.UTF8.GetString(_encryptManager.EncryptDelegated(aeskey, encryptedProfileFromBridge));
+                        var profileString = Encoding.UTF8.GetString(_encryptManager.Decrypt(aeskey, encryptedProfileFromBridge));
                         _accountManager.CheckUserKeys(_accountManager.DeserializeUser(profileString));
                         guiHandler.Invoke("");
                     }
@@ -74,7 +74,7 @@ namespace BRADENOR.Services.Bridge
                     BridgeMessage responseMsg = BridgeTools.Deserialize(handler.ApplicationMessage.Payload.ToArray());
                     if (responseMsg.Type == MessageType.PUBLICKEY) {
                         string [] pubkey = { BridgeTools.FromB64String(responseMsg.PayLoad) };
-                        var base64EncodedPubKey = _encryptManager.LoadKeys(pubkey, aeskey).FirstOrDefault();
+                        var base64EncodedPubKey = _encryptManager.Encrypt(pubkey, aeskey).FirstOrDefault();
                         var encryptedCode = _encryptManager.Encrypt(aeskey, System.Text.Encoding.UTF8.GetBytes(validationCode));
                         BridgeMessage aesResponse = new() { Type = MessageType.CONFIRMATION_CODE, PayLoad = BridgeTools.AesAndCodePayload(base64EncodedPubKey, encryptedCode) };
                         await bridgeConnection.SendMessage(BridgeTools.Serialize(aesResponse));

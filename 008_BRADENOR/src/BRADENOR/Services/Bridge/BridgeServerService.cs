@@ -60,8 +60,8 @@ namespace BRADENOR.Services.Bridge
                     if (responseMsg.Type == MessageType.CONFIRMATION_CODE)
                     {
                         (byte [] wrapKey, byte [] confirmationCode) = BridgeTools.AesAndCode(responseMsg.PayLoad);
-                        aeskey = _encryptManager.WrapKey(_accountManager.GetPrivateKey(), new byte[][] { wrapKey });
-                        byte[] decryptedConfirmationCode = _encryptManager.EncryptDelegated(aeskey, confirmationCode);
+                        aeskey = _encryptManager.Decrypt(_accountManager.GetPrivateKey(), new byte[][] { wrapKey });
+                        byte[] decryptedConfirmationCode = _encryptManager.Decrypt(aeskey, confirmationCode);
                         value.Invoke(Encoding.UTF8.GetString(decryptedConfirmationCode));
                     }
                 }

@@ -49,10 +49,10 @@ public partial class ContactView : ReactiveUserControl<ContactViewModel>
 
         // The hint is cleared first and shows again only if the validator's result sets it.
         vm.ErrorPhoneNumber = false;
-        var bIsValid = false;
-        validator.TrimAndApplyTextBox(ref mailBoxTextBox, ref bIsValid);
+        var bIsInvalid = false;
+        validator.TrimAndApplyTextBox(ref mailBoxTextBox, ref bIsInvalid);
 
-        vm.ErrorPhoneNumber = bIsValid;
+        vm.ErrorPhoneNumber = bIsInvalid;
     }
 
     private void OnMailBoxAdditionalTextBoxLostFocus(object sender, RoutedEventArgs e)

@@ -25,9 +25,9 @@ namespace App.Configuration
 
         /// <summary>
         /// Trims the text and writes back the normalized path. On a validation error the text box
-        /// keeps its old content and isValid is set to true.
+        /// keeps its old content and isInvalid is set to true.
         /// </summary>
-        public void TrimAndApplyTextBox(ref TextBox textBox, ref bool isValid)
+        public void TrimAndApplyTextBox(ref TextBox textBox, ref bool isInvalid)
         {
             string value = textBox.Text;
 
@@ -44,15 +44,15 @@ namespace App.Configuration
             }
             catch (DataValidationException)
             {
-                isValid = true;
+                isInvalid = true;
             }
 
         }
 
         /// <summary>
-        /// Sets isValid to true when the name fails validation, and leaves it unchanged otherwise.
+        /// Sets isInvalid to true when the name fails validation, and leaves it unchanged otherwise.
         /// </summary>
-        public void ApplyValue(string value, ref bool isValid)
+        public void ApplyValue(string value, ref bool isInvalid)
         {
             try
             {
@@ -60,7 +60,7 @@ namespace App.Configuration
             }
             catch (DataValidationException)
             {
-                isValid = true;
+                isInvalid = true;
             }
 
         }

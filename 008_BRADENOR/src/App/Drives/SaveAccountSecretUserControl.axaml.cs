@@ -35,13 +35,13 @@ namespace App.Drives
                 // this cast throw.
                 var mainWindow = (MainWindowViewModel)Parent.DataContext;
 
-                bool emailverified = false;
-                _emailVerificator.ApplyValue(email, ref emailverified);
+                bool emailInvalid = false;
+                _emailVerificator.ApplyValue(email, ref emailInvalid);
 
                 // The empty flag is cleared whenever the text is non-null, even when it trims to
                 // "".
                 mainWindow.ErrorEmailEmpty = false;
-                mainWindow.ErrorMail = emailverified;
+                mainWindow.ErrorMail = emailInvalid;
             }
         }
     }

@@ -121,11 +121,11 @@ namespace Auth
             return httpFactory.HttpRequesterDefault(HttpMethod.Get, url, accessToken);
         }
 
-        protected override HttpRequestMessage GenerateRequestForFileContent(string accessToken, string id, string? driveId = null, string? parentId = null)
+        protected override HttpRequestMessage GenerateRequestForFileContent(string accessToken, string id, string? remoteItemId = null, string? parentReferenceDriveId = null)
         {
-            if (driveId != null && parentId != null)
+            if (remoteItemId != null && parentReferenceDriveId != null)
             {
-                return httpFactory.HttpRequesterDefault(HttpMethod.Get, StringTable.GetString20() + parentId + StringTable.GetString18() + driveId + StringTable.GetString19(), accessToken);
+                return httpFactory.HttpRequesterDefault(HttpMethod.Get, StringTable.GetString20() + parentReferenceDriveId + StringTable.GetString18() + remoteItemId + StringTable.GetString19(), accessToken);
             }
             else
             {

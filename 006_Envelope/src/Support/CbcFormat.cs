@@ -24,14 +24,14 @@ internal sealed class CbcFormat : EncryptionFormat {
         /// CreateDecryptStream reads that IV back first.
         /// </summary>
         public Stream CreateEncryptStream(Stream output, byte[] key) {
-                var iv = new byte[16];
+                var iv = new byte[IvSize];
                 new Org.BouncyCastle.Security.SecureRandom().NextBytes(iv);
                 output.Write(iv, 0, iv.Length);
                 return new CryptoStream(output, new GcmEncryptTransform(iv, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key)), CryptoStreamMode.Write);
         }
 
         public Stream CreateDecryptStream(Stream input, byte[] key) {
-                var iv = new byte[16];
+                var iv = new byte[IvSize];
                 // ReadExactly throws EndOfStreamException when fewer than 16 bytes are available.
                 input.ReadExactly(iv);
                 return new CryptoStream(input, new GcmDecryptor(iv, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key)), CryptoStreamMode.Read);
@@ -44,10 +44,10 @@ internal sealed class CbcFormat : EncryptionFormat {
         public long GetPlainLength(long length) {
                 // At least 32 bytes are required: the IV plus one 16-byte block. For example, 80
                 // bytes give 80 - 16 - 16 = 48.
-                if (length < (16 + 16)) {
+                if (length < (IvSize + BlockSize)) {
                         throw new DecryptionException(Messages.CiphertextTooShort());
                 }
 
-                return length - 16 - 16;
+                return length - IvSize - BlockSize;
         }
 }

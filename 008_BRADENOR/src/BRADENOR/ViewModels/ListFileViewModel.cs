@@ -688,8 +688,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
     private async Task RefreshViewWithoutEvent()
     {
         var uc = _userConnection();
-        var i = _logger;
-        i.LogDebug(
+        _logger.LogDebug(
             $"Refreshing drive content for instance {_instanceNbr} and cloudtype {(uc == null ? "" : uc.DriveClient.DriveTypeName)}");
 
         if (uc == null)

@@ -27,4 +27,4 @@ if command -v mosquitto >/dev/null 2>&1 || [ -x /usr/sbin/mosquitto ]; then
   PATH=$PATH:/usr/sbin mosquitto -c "$conf" & pids+=($!)
 fi
 
-xvfb-run -a -s "-screen 0 1280x800x24" dotnet 008_BRADENOR/bin/Debug/net10.0/SELSAVIA-UI.dll "$@"
+xvfb-run -a -s "-screen 0 1280x800x24" dotnet BRADENOR/bin/Debug/net10.0/SELSAVIA-UI.dll "$@"

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.Graph;
 
 /// <summary>
-/// What 010 does before it reads its hidden App.Resources.StringTable (whose texts are not in this
+/// What DriveSpaceAccess does before it reads its hidden App.Resources.StringTable (whose texts are not in this
 /// code base): the sign-in parts and the parse step of its mappers; and where joining it stops.
 /// </summary>
 public class GraphTests

@@ -5,7 +5,7 @@ namespace App.Providers;
 /// <summary>
 /// The main window's view model unlocks and makes the account's keys through a "crypt tool" it
 /// reaches as PostQuantumAgility, by names of its own. That tool is the program's key store (the
-/// recipient of the key ring, 006's RsaKeyStore: the RSA pairs and the ML-KEM pair); each name
+/// recipient of the key ring, Envelope's RsaKeyStore: the RSA pairs and the ML-KEM pair); each name
 /// below hands on to the store member that does it.
 /// </summary>
 public static class CryptToolNames

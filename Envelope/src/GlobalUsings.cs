@@ -1,4 +1,4 @@
-// The envelope code names the contracts it shares with 007's Crypto namespace (and one of its own
+// The envelope code names the contracts it shares with the Crypto project's namespace (and one of its own
 // key stores) by the names below. Each alias joins such a name to the class that already holds
 // that contract, so there is one copy of each; the callers' member calls use the class's names.
 global using KeyEntry = Crypto.PairItem;

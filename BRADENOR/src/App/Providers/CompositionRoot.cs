@@ -99,7 +99,7 @@ namespace App.Providers
             services.AddSingleton<IKeyUpgrade, KemKeyUpgrade>();
             services.AddSingleton<IKeyUpgrade, SigningKeyUpgrade>();
 
-            // Crypto (006/007)
+            // Crypto (Envelope and Crypto)
             services.AddSingleton<Support.RsaKeyStore>();
             services.AddSingleton<Crypto.IRecipient>(sp => sp.GetRequiredService<Support.RsaKeyStore>());
             services.AddSingleton<Crypto.IRsaKeyStore>(sp => sp.GetRequiredService<Support.RsaKeyStore>());
@@ -122,7 +122,7 @@ namespace App.Providers
             // Cloud drives
             services.AddSingleton<IDriveFileEntityChildrensMapper, DriveFileEntityChildrensMapper>();
 
-            // 010 Graph: creating GraphDriveRequestor reads a hidden text, so it is only made on demand.
+            // Graph (DriveSpaceAccess): creating GraphDriveRequestor reads a hidden text, so it is only made on demand.
             services.AddSingleton<IDriveFileEntityMapper<Auth.IOneDriveDriveType>, DriveSpaceAccess.DriveFileMapper>();
             services.AddSingleton<IFilePermissionEntityMapper<Auth.IOneDriveDriveType>, DriveSpaceAccess.FilePermissionMapper>();
             services.AddSingleton<IConnectionMapper<Auth.IOneDriveDriveType>, DriveSpaceAccess.ConnectionMapper>();
@@ -140,7 +140,7 @@ namespace App.Providers
             services.AddSingleton<IDriveSpaceClient>(sp => sp.GetRequiredService<DriveSpaceAccess.DriveSpaceClient>());
             driveTypeByName["MSOneDrive"] = typeof(Auth.IOneDriveDriveType);
 
-            // 002 Nextcloud
+            // Nextcloud (AppCaching)
             services.AddSingleton<App.Caching.TenantUrlProvider>();
             services.AddSingleton<App.Caching.DriveFileMapper>();
             services.AddSingleton<IDriveRequestor<App.Caching.INextcloudDrive>, App.Caching.PageCacheProvider>();
@@ -152,7 +152,7 @@ namespace App.Providers
                 sp.GetRequiredService<App.Caching.TenantUrlProvider>()));
             driveTypeByName[App.Caching.INextcloudDrive.ProviderName] = typeof(App.Caching.INextcloudDrive);
 
-            // 003 Google: the API address is the setting GOOGLE_API_BASE; the client id and secret
+            // Google (GoogleDrive): the API address is the setting GOOGLE_API_BASE; the client id and secret
             // are those stored on the Settings screen (CertificateLocator), else the settings
             // CustomGoogleClientId / CustomGoogleClientSecret. Read at each sign-in.
             services.AddKeyedSingleton<HttpClient>(GoogleDrive.IGoogleDrive.GoogleDriveName, (_, _) =>
@@ -175,7 +175,7 @@ namespace App.Providers
             services.AddTransient<IDriveClient<GoogleDrive.IGoogleDrive>, GoogleDrive.GoogleDriveClient>();
             driveTypeByName[GoogleDrive.IGoogleDrive.GoogleDriveName] = typeof(GoogleDrive.IGoogleDrive);
 
-            // 005 Nextcloud gateway. A client's approval request is published on the message bus,
+            // Nextcloud gateway (NextcloudGateway). A client's approval request is published on the message bus,
             // where the screens show it (NextcloudClientApprovalPopupViewModel).
             services.AddSingleton(_ => NuageGatewaySettings.FromEnvironment());
             services.AddSingleton<IGatewayGrantStore>(_ => new NextcloudClientStore(Path.Combine(ProfilePathProvider.GetAppDataRootPath(), "Nextcloud")));

@@ -6,7 +6,7 @@ namespace BRADENOR.Services.Nuage;
 
 /// <summary>
 /// The gateway's protected spaces: an upload is encrypted into the program's container for the
-/// account's own key, and a download is opened with that key (DriveFileProcessor over 006's
+/// account's own key, and a download is opened with that key (DriveFileProcessor over Envelope's
 /// container). The file manager is taken when first used, as it needs the unlocked account.
 /// </summary>
 public sealed class ProtectedContent(Func<FileManager> fileManager, Func<ICryptToolProvider> keys, ILogger<ProtectedContent> logger) : IProtectedContent

@@ -1,4 +1,4 @@
-// The program's files name the contracts of 006/007's crypto library by the names below. Each alias
+// The program's files name the contracts of the Envelope and Crypto libraries by the names below. Each alias
 // joins such a name to the class that already holds that contract, so there is
 // one copy of each; the callers' member calls use that class's names. IMessageBus is named here
 // because the view models also import ReactiveUI, which has a type of the same name.

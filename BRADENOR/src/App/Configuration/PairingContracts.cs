@@ -254,7 +254,7 @@ public static class PinnedPlatformStore
 }
 
 /// <summary>
-/// Answers a paired platform's key request (006's CreateKeyResults); null when the payload is not
+/// Answers a paired platform's key request (Envelope's CreateKeyResults); null when the payload is not
 /// one.
 /// </summary>
 public static class KeyRequestResponder
@@ -265,7 +265,7 @@ public static class KeyRequestResponder
 }
 
 /// <summary>
-/// Answers a paired platform's group attestation request (006's CreateGroupResponse).
+/// Answers a paired platform's group attestation request (Envelope's CreateGroupResponse).
 /// </summary>
 public static class CertificateRequestResponder
 {
@@ -275,7 +275,7 @@ public static class CertificateRequestResponder
 }
 
 /// <summary>
-/// Answers a paired platform's epoch attestation request (006's CreateEpochResponse).
+/// Answers a paired platform's epoch attestation request (Envelope's CreateEpochResponse).
 /// </summary>
 public static class SignatureRequestResponder
 {

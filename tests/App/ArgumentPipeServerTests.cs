@@ -52,7 +52,7 @@ public class ArgumentPipeServerTests
         await Task.Delay(100);
         Assert.False(pending[0].Task.IsCompleted);
 
-        bus.Publish(new MarkerEleven());
+        bus.Publish(new AccountUnlocked());
         var first = await Next(0);
         Assert.Equal((Constants.StartAction.CRYPTFOR, "/data/report.pdf"), (first.Action, first.Argument));
 

@@ -49,22 +49,22 @@ public class MessageBusTests
         var bus = Bus();
         int once = 0, always = 0;
         ISubscription? self = null;
-        self = bus.On<MarkerOne>(_ => { once++; bus.Unsubscribe(self!); });
-        bus.On<MarkerOne>(_ => always++);
-        bus.Publish(new MarkerOne());
-        bus.Publish(new MarkerOne());
+        self = bus.On<GoogleCustomKeysChanged>(_ => { once++; bus.Unsubscribe(self!); });
+        bus.On<GoogleCustomKeysChanged>(_ => always++);
+        bus.Publish(new GoogleCustomKeysChanged());
+        bus.Publish(new GoogleCustomKeysChanged());
         Assert.Equal((1, 2), (once, always));
 
         var owner = new object();
         int owned = 0;
-        bus.Register<MarkerTwo>(_ => owned++, owner);
+        bus.Register<ProfileEdited>(_ => owned++, owner);
         bus.Register(owner);
-        bus.Publish(new MarkerTwo());
+        bus.Publish(new ProfileEdited());
         Assert.Equal(0, owned);
 
-        var subscription = (Subscription<MarkerTwo>)bus.Subscribe<MarkerTwo>(_ => owned++);
+        var subscription = (Subscription<ProfileEdited>)bus.Subscribe<ProfileEdited>(_ => owned++);
         subscription.Dispose();
-        bus.Publish(new MarkerTwo());
+        bus.Publish(new ProfileEdited());
         Assert.Equal(0, owned);
     }
 }

@@ -7,11 +7,11 @@ namespace Core;
 /// Payload-free message type: the type alone carries the meaning, so two marker classes must not be
 /// merged or renamed without changing every sender and receiver.
 /// </summary>
-public class MarkerOne
+public class GoogleCustomKeysChanged
 {
 }
 
-public class MarkerTwo
+public class ProfileEdited
 {
 }
 
@@ -32,7 +32,7 @@ public class UserConnectionInfo
     public UserConnection Connection { get; }
 }
 
-public class MarkerThree
+public class AccountExportRequested
 {
 }
 
@@ -40,23 +40,23 @@ public class MarkerFour
 {
 }
 
-public class MarkerFive
+public class GroupsChanged
 {
 }
 
-public class MarkerSix
+public class ImportedProfileSaved
 {
 }
 
-public class MarkerSeven
+public class KemMigrationRequested
 {
 }
 
-public class MarkerEight
+public class BusyStarted
 {
 }
 
-public class MarkerNine
+public class BusyEnded
 {
 }
 
@@ -94,7 +94,7 @@ public class ContactPermissionHolder
     public ContactFilePermission Permission { get; }
 }
 
-public class MarkerTen
+public class NextcloudClientConnectRequested
 {
 }
 
@@ -111,7 +111,7 @@ public class ItemHolder
     public SyncMode Item { get; private set; }
 }
 
-public class MarkerEleven
+public class AccountUnlocked
 {
 }
 
@@ -145,7 +145,7 @@ public class EncryptedUserHolder
     public EncryptUser User { get; }
 }
 
-public class MarkerThirteen
+public class SaveAccountOnLormetoRequested
 {
 }
 

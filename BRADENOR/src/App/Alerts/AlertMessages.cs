@@ -31,11 +31,11 @@ public class VisibleFlag
 /// <summary>
 /// Marker messages with no data; subscribers react to the type alone.
 /// </summary>
-public class MarkerSixteen
+public class ProgressStarted
 {
 }
 
-public class MarkerSeventeen
+public class AccountImportRequested
 {
 }
 
@@ -75,11 +75,11 @@ public class CryptoUserHolder
     public EncryptUser User { get; }
 }
 
-public class MarkerEighteen
+public class UpdateAvailable
 {
 }
 
-public class MarkerNineteen
+public class UpdateDownloaded
 {
 }
 
@@ -96,7 +96,7 @@ public class ConnectionHolder
     public UserConnection Connection { get; }
 }
 
-public class MarkerTwenty
+public class AccountDataChanged
 {
 }
 

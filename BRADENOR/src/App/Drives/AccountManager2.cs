@@ -81,7 +81,7 @@ public class AccountManager2 : IUserDataService
     
     public async Task<UserConnection> ConnectDrive<T>(Func<Task<string?>>? path) where T : IDriveType
     {
-        _messageBus.SendMessage(new MarkerEight());
+        _messageBus.SendMessage(new BusyStarted());
         //Set the default client
         var userConnection = CreateUserConnection();
         var driveClient = _driveClientProvider.Provide<IDriveClient<T>>();
@@ -137,9 +137,9 @@ public class AccountManager2 : IUserDataService
         }
         finally
         {
-            // MarkerNine always follows the MarkerEight sent at the start, whether connecting
+            // BusyEnded always follows the BusyStarted sent at the start, whether connecting
             // succeeds or fails.
-            _messageBus.SendMessage(new MarkerNine());
+            _messageBus.SendMessage(new BusyEnded());
         }
     }
 

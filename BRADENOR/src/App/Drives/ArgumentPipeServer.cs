@@ -62,9 +62,9 @@ namespace App.Drives
             };
 
             ISubscription? dispose = null;
-            // One-shot handler: the first MarkerEleven marks the window as displayed, then
+            // One-shot handler: the first AccountUnlocked marks the window as displayed, then
             // unsubscribes on the UI thread.
-            dispose = events.On<MarkerEleven>(async change =>
+            dispose = events.On<AccountUnlocked>(async change =>
             {
                 is_app_display = true;
                 Dispatcher.UIThread.InvokeAsync(() =>
@@ -74,7 +74,7 @@ namespace App.Drives
             });
 
             // Any CacheResetMessage whose IsInactive is false clears the displayed flag, so later
-            // arguments wait for the next MarkerEleven.
+            // arguments wait for the next AccountUnlocked.
             _events.On<CacheResetMessage>(g => DesActivate(g));
         }
 
@@ -108,12 +108,12 @@ namespace App.Drives
             else
             {
                 // Profile import is published before display; every other request is held until
-                // MarkerEleven fires.
+                // AccountUnlocked fires.
                 AnalysingBeforeDisplay(args);
                 ISubscription? subscription = null;
                 // Each call adds its own subscription, which removes itself after handling its own
                 // args once.
-                subscription = _events.On<MarkerEleven>(async change =>
+                subscription = _events.On<AccountUnlocked>(async change =>
                 {
                     is_app_display = true;
                     await HandleArgumentsAsync(args);

@@ -38,7 +38,7 @@ public class GroupCatalog : IGroupService, IGroupFilter
         _keyDecryptor = keyDecryptor;
         _eventBus = eventBus;
         _logger = logger;
-        eventBus.A<MarkerEleven>(OnSessionChanged, null);
+        eventBus.A<AccountUnlocked>(OnSessionChanged, null);
         eventBus.A<ServiceOptions>(OnKeysChanged, null);
         eventBus.A<CacheResetMessage>(OnCacheReset, null);
     }
@@ -180,7 +180,7 @@ public class GroupCatalog : IGroupService, IGroupFilter
 
         // Listeners are notified after every completed load, including discarded and failed ones,
         // so they re-read the state.
-        _eventBus.A<MarkerFive>(new MarkerFive());
+        _eventBus.A<GroupsChanged>(new GroupsChanged());
     }
 
     private async Task<List<Group>?> LoadGroups()
@@ -267,7 +267,7 @@ public class GroupCatalog : IGroupService, IGroupFilter
             _allPasswords.AddRange(data);
         }
         _logger.LogInformation("GroupManager.LoadSinglePassword: group '{Name}' published {Count} passwords", group.Name, data.Count);
-        _eventBus.A<MarkerFive>(new MarkerFive());
+        _eventBus.A<GroupsChanged>(new GroupsChanged());
         return data;
     }
 
@@ -355,7 +355,7 @@ public class GroupCatalog : IGroupService, IGroupFilter
         }
     }
 
-    private async void OnSessionChanged(MarkerEleven e)
+    private async void OnSessionChanged(AccountUnlocked e)
     {
         await Refresh();
     }
@@ -378,7 +378,7 @@ public class GroupCatalog : IGroupService, IGroupFilter
         // Disposal runs outside the lock on the detached list, so other callers are not held up
         // while key material is released.
         KeyHelpers.DisposeAll(removed);
-        _eventBus.A<MarkerFive>(new MarkerFive());
+        _eventBus.A<GroupsChanged>(new GroupsChanged());
     }
 
     private List<GroupInfo> TakeAllPasswords()

@@ -54,7 +54,7 @@ namespace App.Drives
         public LicenseClient(IMessageBus messageBus, IConfiguration config, IConnectionStore connectionStore, HttpClient client, ILogger<LicenseClient> log, DecryptorBase decryptorBase, IUserDataService userData, CertificateOptions options)
         {
             serverUrl = config[StringTable.Km()];
-            messageBus.A<MarkerEleven>(OnCacheChanged, null);
+            messageBus.A<AccountUnlocked>(OnCacheChanged, null);
             encryptor = connectionStore;
             httpClient = client;
             logger = log;
@@ -363,7 +363,7 @@ namespace App.Drives
                 throw new Exception(StringTable.LY());
         }
 
-        async void OnCacheChanged(MarkerEleven message)
+        async void OnCacheChanged(AccountUnlocked message)
         {
             _ = LoadCacheAsync();
         }

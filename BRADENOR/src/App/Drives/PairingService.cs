@@ -79,7 +79,7 @@ namespace App.Drives
             // Both subscriptions live as long as the service. A cache reset closes every pending
             // and paired session.
             messageBus.Subscribe<CacheResetMessage>(OnCacheReset, null);
-            messageBus.Subscribe<MarkerEleven>(OnMarkerEleven, null);
+            messageBus.Subscribe<AccountUnlocked>(OnAccountUnlocked, null);
         }
 
         /// <summary>Occurs when pairings are added or dropped.</summary>
@@ -493,7 +493,7 @@ namespace App.Drives
             Changed?.Invoke();
         }
 
-        private void OnMarkerEleven(MarkerEleven message)
+        private void OnAccountUnlocked(AccountUnlocked message)
         {
             Changed?.Invoke();
         }

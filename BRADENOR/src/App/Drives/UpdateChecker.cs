@@ -42,7 +42,7 @@ public class UpdateChecker : IDeviceRegistry, IDisposable
         _logger = logger;
         _messenger = messenger;
 
-        messenger.Subscribe<MarkerEleven>(OnUpdateRequested);
+        messenger.Subscribe<AccountUnlocked>(OnUpdateRequested);
     }
 
     public async Task StartUpdaterAsync()
@@ -100,7 +100,7 @@ public class UpdateChecker : IDeviceRegistry, IDisposable
     {
         _logger.LogInformation("Mise à jour disponible : {LatestVersion}", e.LatestVersion?.Version);
 
-        _messenger.Send<MarkerEighteen>(new MarkerEighteen());
+        _messenger.Send<UpdateAvailable>(new UpdateAvailable());
     }
 
     /// <summary>
@@ -113,7 +113,7 @@ public class UpdateChecker : IDeviceRegistry, IDisposable
 
         _logger.LogInformation("Mise à jour téléchargée : {Path}", installerPath);
 
-        _messenger.Send<MarkerNineteen>(new MarkerNineteen());
+        _messenger.Send<UpdateDownloaded>(new UpdateDownloaded());
     }
 
 
@@ -167,7 +167,7 @@ public class UpdateChecker : IDeviceRegistry, IDisposable
         _sparkleUpdater?.Dispose();
     }
 
-    private async void OnUpdateRequested(MarkerEleven message)
+    private async void OnUpdateRequested(AccountUnlocked message)
     {
         await StartUpdaterAsync();
     }

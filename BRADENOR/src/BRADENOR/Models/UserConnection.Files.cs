@@ -117,14 +117,14 @@ public static class ScopedTaskExtensions
 {
     public static async Task RunScopedAsync(IMessageBus messageBus, Func<Task> action)
     {
-        messageBus.Publish(new MarkerEight());
+        messageBus.Publish(new BusyStarted());
         try
         {
             await action();
         }
         finally
         {
-            messageBus.Publish(new MarkerNine());
+            messageBus.Publish(new BusyEnded());
         }
     }
 }

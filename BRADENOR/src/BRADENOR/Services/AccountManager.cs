@@ -73,9 +73,9 @@ public class AccountManager : IAccountManager
     {
         if (KeyPairExist(user.UserProfile.KeyPair))
         {
-            _subscription = _messenger.Subscribe<MarkerEleven>(_ => SyncUserDataAsync(user, _subscription));
+            _subscription = _messenger.Subscribe<AccountUnlocked>(_ => SyncUserDataAsync(user, _subscription));
             _userProfileStorage.SaveProfile(user.UserProfile);
-            _messenger.Send<MarkerSix>(new MarkerSix());
+            _messenger.Send<ImportedProfileSaved>(new ImportedProfileSaved());
         }
         else
         {
@@ -135,7 +135,7 @@ public class AccountManager : IAccountManager
                 if (token.Provider != GlobalResource.DeliveryException) 
                     await _tokenStorage.StoreAccessToken(token);
             }
-            _messenger.Send<MarkerTwenty>(new MarkerTwenty());
+            _messenger.Send<AccountDataChanged>(new AccountDataChanged());
         }
 
         _messenger.Unsubscribe(subscription);

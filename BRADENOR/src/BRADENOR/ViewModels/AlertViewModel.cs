@@ -63,7 +63,7 @@ namespace BRADENOR.ViewModels
         public void StartKemMigration()
         {
             SELSAVIAScreen.Clear();
-            _events.Publish(new MarkerSeven());
+            _events.Publish(new KemMigrationRequested());
         }
     }
 }

@@ -38,7 +38,7 @@ namespace BRADENOR.ViewModels
             _groupService = groupService;
             _eventAggregator = eventAggregator;
 
-            eventAggregator.Subscribe<MarkerFive>(OnGroupsChanged, null);
+            eventAggregator.Subscribe<GroupsChanged>(OnGroupsChanged, null);
 
             Refresh();
         }
@@ -146,7 +146,7 @@ namespace BRADENOR.ViewModels
         /// Handler for the group change message. Marshals <see cref="Refresh"/> onto the UI thread
         /// via <c>Dispatcher.UIThread.Post</c>, since it touches bound view-model state.
         /// </summary>
-        private void OnGroupsChanged(MarkerFive groupsChangedEvent)
+        private void OnGroupsChanged(GroupsChanged groupsChangedEvent)
         {
             // The change message may arrive off the UI thread; Refresh is queued instead of run
             // inline, so rows update on a later dispatcher pass.

@@ -175,9 +175,9 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
         // the refresh once the mode switches back.
         if (!IsOfflineMode)
         {
-            // MarkerNine is published when the initial load finishes, whether it succeeded or
+            // BusyEnded is published when the initial load finishes, whether it succeeded or
             // failed.
-            InitFiles().ContinueWith(t => { _eventAggregatorService.Publier(new MarkerNine()); });
+            InitFiles().ContinueWith(t => { _eventAggregatorService.Publier(new BusyEnded()); });
         }
         
             DriveType = setDriveValueType();
@@ -262,7 +262,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
     public void ShowNextcloudClientConnect()
     {
-        _serviceProvider.GetMessageBus().Publier(new MarkerTen());
+        _serviceProvider.GetMessageBus().Publier(new NextcloudClientConnectRequested());
     }
 
     public bool setDriveValueType()
@@ -394,8 +394,8 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
     private async Task launchUpload(string[] filePaths)
     {
         CountFileImported = 0;
-        _eventAggregatorService.Publier(new MarkerEight());
-        _eventAggregatorService.Publier(new MarkerSixteen());
+        _eventAggregatorService.Publier(new BusyStarted());
+        _eventAggregatorService.Publier(new ProgressStarted());
         try
         {
             Count = PathEntryCounter.CountEntries(filePaths);
@@ -406,7 +406,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
             _logger.LogError(e, "Error while uploading files");
             _eventAggregatorService.Publier(new LocalizedText("ErrorMessage", null, "Error"));
         }
-        _eventAggregatorService.Publier(new MarkerNine());
+        _eventAggregatorService.Publier(new BusyEnded());
         _eventAggregatorService.Publier(new UserConnectionInfo(false, _userConnection()));
         Count = 0;
         CountFileImported = 0;
@@ -545,7 +545,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
     public async Task Progress(object sender, bool crypt)
     {
         var selection = GetSelectedItems(sender).Cast<DriveFileEntity>().ToList();
-        _eventAggregatorService.Publier(new MarkerSixteen());
+        _eventAggregatorService.Publier(new ProgressStarted());
         // All of this runs on a thread-pool thread, so the bus messages below are published from
         // off the UI thread.
         await Task.Run(async () =>
@@ -677,8 +677,8 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
     public async Task RefreshView()
     {
-        _eventAggregatorService.Publier(new MarkerEight());
-        await RefreshViewWithoutEvent().ContinueWith(task => { _eventAggregatorService.Publier(new MarkerNine()); });
+        _eventAggregatorService.Publier(new BusyStarted());
+        await RefreshViewWithoutEvent().ContinueWith(task => { _eventAggregatorService.Publier(new BusyEnded()); });
     }
 
     /// <summary>
@@ -725,7 +725,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
         var selectedItems = GetSelectedItems(sender);
         if (selectedItems.Count > 0)
         {
-            _eventAggregatorService.Publier(new MarkerEight());
+            _eventAggregatorService.Publier(new BusyStarted());
             items = new List<DriveFileEntity>(selectedItems.Cast<DriveFileEntity>().ToArray());
 
             // The downloads run on a dedicated thread. Its async void body means exceptions
@@ -753,7 +753,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
                         _eventAggregatorService.Publier(new LocalizedNotice("ErrorAccessingFile"));
                     } finally
                     {
-                        _eventAggregatorService.Publier(new MarkerNine());
+                        _eventAggregatorService.Publier(new BusyEnded());
                     }
                 });
             thread.Start();
@@ -766,7 +766,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
         var dialog = new SaveFileDialog();
         AddFiltersSaveFileDialog(dialog);
         var selectedItems = GetSelectedItems(sender).Cast<DriveFileEntity>().ToList();
-        _eventAggregatorService.Publier(new MarkerEight());
+        _eventAggregatorService.Publier(new BusyStarted());
         try
         {
             foreach (DriveFileEntity selectedFile in selectedItems)
@@ -807,7 +807,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
 
         } finally
         {
-            _eventAggregatorService.Publier(new MarkerNine());
+            _eventAggregatorService.Publier(new BusyEnded());
         }
     }
 
@@ -1132,14 +1132,14 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
         }
 
         RefreshView();
-        _eventAggregatorService.Publier(new MarkerNine());
+        _eventAggregatorService.Publier(new BusyEnded());
     }
 
     public async Task Update(string path, DriveFileEntity file, PublicKey[] pubKeys,
         RemoteAesEntry[] remoteAesEntries, Action callback)
     {
         _logger.LogInformation("Update file from {0}", path);
-        _eventAggregatorService.Publier(new MarkerEight());
+        _eventAggregatorService.Publier(new BusyStarted());
         if (!string.IsNullOrWhiteSpace(path))
         {
             DropFile = "";
@@ -1162,7 +1162,7 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
                 {
                     _logger.LogError(e, "Error while updating file");
                     _eventAggregatorService.Publier(new LocalizedText("ErrorMessage", null, "Error"));
-                    _eventAggregatorService.Publier(new MarkerNine());
+                    _eventAggregatorService.Publier(new BusyEnded());
                 }
                 finally
                 {
@@ -1358,14 +1358,14 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
     {
         try
         {
-            _eventAggregatorService.Publier(new MarkerEight());
+            _eventAggregatorService.Publier(new BusyStarted());
             DefinePath();
             _addressBar.ActualPath = ActualPath;
-            RefreshView().ContinueWith( task => _eventAggregatorService.Publier(new MarkerNine()));
+            RefreshView().ContinueWith( task => _eventAggregatorService.Publier(new BusyEnded()));
         }
         catch
         {
-            _eventAggregatorService.Publier(new MarkerNine());
+            _eventAggregatorService.Publier(new BusyEnded());
         }
     }
     
@@ -1455,16 +1455,16 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
     {
         IsFolderNamePopupVisible = false;
         var parentFolder = ActualPath.LastOrDefault();
-        _eventAggregatorService.Publier(new MarkerEight());
+        _eventAggregatorService.Publier(new BusyStarted());
 
         DriveFileEntity folderCreated = await _userConnection().DriveClient
             .CreateDriveFolderAsync(_uniqueNameService.GenerateUniqueName(AllFiles, _folderNameToAdd), parentFolder?.Id ?? 
                                                                                                         (DriveType ? _userConnection().AccessToken.AccessToken : "root"));
         FolderNameToAdd = "";
 
-        // RefreshViewWithoutEvent is used because MarkerEight/Nine are published around it here.
+        // RefreshViewWithoutEvent is used because BusyStarted/BusyEnded are published around it here.
         await RefreshViewWithoutEvent();
-        _eventAggregatorService.Publier(new MarkerNine());
+        _eventAggregatorService.Publier(new BusyEnded());
 
         return folderCreated;
     }
@@ -1771,9 +1771,9 @@ public class ListFileViewModel : ViewModelBase, ITempFileReleaseHandler
         {
             try
             {
-                _eventAggregatorService.Publier(new MarkerEight());
+                _eventAggregatorService.Publier(new BusyStarted());
                 await _userConnection().MoveFiles(filesToMove, destinationFolderId);
-                _eventAggregatorService.Publier(new MarkerNine());
+                _eventAggregatorService.Publier(new BusyEnded());
                 await RefreshView();
             }
             catch (Exception e)

@@ -196,33 +196,33 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		_eventAggregatorService.Subscribe<LocalizedNotice>(ManageModalError);
 		_eventAggregatorService.Subscribe<TextHolder>(ManageModalSuccess);
 		_eventAggregatorService.Subscribe<CacheResetMessage>(Disconnect);
-		_eventAggregatorService.Subscribe<MarkerEleven>(FollowPairingLinkAwaitingUnlock);
-		_eventAggregatorService.Subscribe<MarkerEight>(_ => IsSpinnerVisible = true);
-		_eventAggregatorService.Subscribe<MarkerNine>(_ => IsSpinnerVisible = false);
-		_eventAggregatorService.Subscribe<MarkerSix>(_ => SwitchPopInAfterImport());
+		_eventAggregatorService.Subscribe<AccountUnlocked>(FollowPairingLinkAwaitingUnlock);
+		_eventAggregatorService.Subscribe<BusyStarted>(_ => IsSpinnerVisible = true);
+		_eventAggregatorService.Subscribe<BusyEnded>(_ => IsSpinnerVisible = false);
+		_eventAggregatorService.Subscribe<ImportedProfileSaved>(_ => SwitchPopInAfterImport());
 		_eventAggregatorService.Subscribe<ProfileOptions>(_ => SwitchComponentToAddAccount());
 		_eventAggregatorService.Subscribe<ItemHolder>(a => OnlineOrOfflineAction(a));
 		_eventAggregatorService.Subscribe<NameHolder>(a => SetComponent(a.Name));
 		_eventAggregatorService.Subscribe<DeletePopupShowEvent>(_ => IsDeletePopupVisible = true);
 		_eventAggregatorService.Subscribe<EnabledHolder>(a => IsDeletePopupVisible = a.GetEnabled());
-		_eventAggregatorService.Subscribe<MarkerTwo>(_ =>
+		_eventAggregatorService.Subscribe<ProfileEdited>(_ =>
 			HeaderText = _userConnectionModelManager.GetProfile().Name
 		);
 		_eventAggregatorService.Subscribe<LabeledFlag>(UpdateProgress);
 		_eventAggregatorService.Subscribe<UserConnectionInfo>(EndProgress);
-		_eventAggregatorService.Subscribe<MarkerSixteen>(StartProgress);
+		_eventAggregatorService.Subscribe<ProgressStarted>(StartProgress);
 		_eventAggregatorService.Subscribe<EncryptedUserHolder>(OnResetPasswordEventCatch);
 		_eventAggregatorService.Subscribe<StartupRequest>(OnStartAction);
 		_eventAggregatorService.Subscribe<CloseDropDownMessage>(CloseEncryptForPopup);
 		_eventAggregatorService.Subscribe<CryptoUserHolder>(OnTwoDifferentKeyEventCatch);
 		_eventAggregatorService.Subscribe<EncryptViewModelCreateEvent>(CreateEncryptViewModel);
 		_eventAggregatorService.Subscribe<ExportOptions>(CSRSent);
-		_eventAggregatorService.Subscribe<MarkerThirteen>(OpenSaveAccountOnLormetoPopup);
+		_eventAggregatorService.Subscribe<SaveAccountOnLormetoRequested>(OpenSaveAccountOnLormetoPopup);
 		_eventAggregatorService.Subscribe<AccountCertificationRequiredEvent>(AccountCertificationRequired);
 		_eventAggregatorService.Subscribe<CacheOptions>(OnChangePasswordRequested);
 		// The Nextcloud gateway's hand-ons: the connect popup the file browser asks for, and the
 		// approval of a client signing in.
-		_eventAggregatorService.Subscribe<MarkerTen>(_ => Dispatcher.UIThread.Post(() => Navigate<NextcloudClientConnectPopupViewModel>()));
+		_eventAggregatorService.Subscribe<NextcloudClientConnectRequested>(_ => Dispatcher.UIThread.Post(() => Navigate<NextcloudClientConnectPopupViewModel>()));
 		_eventAggregatorService.Subscribe<SELSAVIA.NextcloudGateway.ClientApproval>(request =>
 			Dispatcher.UIThread.Post(() => Navigate<NextcloudClientApprovalPopupViewModel>(vm => vm.Approval = request)));
 
@@ -236,9 +236,9 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 			});
 		});
 
-		_eventAggregatorService.Subscribe<MarkerSeven>(OnKemMigrationRequested);
+		_eventAggregatorService.Subscribe<KemMigrationRequested>(OnKemMigrationRequested);
 
-		_eventAggregatorService.Subscribe<MarkerEighteen>(_ =>
+		_eventAggregatorService.Subscribe<UpdateAvailable>(_ =>
 		{
 			Dispatcher.UIThread.Post(() =>
 			{
@@ -246,7 +246,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 			});
 		});
 
-		_eventAggregatorService.Subscribe<MarkerNineteen>(_ =>
+		_eventAggregatorService.Subscribe<UpdateDownloaded>(_ =>
 		{
 			Dispatcher.UIThread.Post(() =>
 			{
@@ -428,7 +428,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 	{
 		AsymmetricCipherKeyPair keyPair = _cryptToolProvider.PostQuantumAgility.ToRsaKeyPair();
 		// With no RSA key pair, the account is still locked. The link is kept, and the
-		// MarkerEleven published after an unlock or register replays it through
+		// AccountUnlocked published after an unlock or register replays it through
 		// FollowPairingLinkAwaitingUnlock. A newer link overwrites an older one.
 		if (keyPair == null)
 		{
@@ -462,7 +462,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 	/// <summary>
 	/// Replays a pairing link received while the account was locked.
 	/// </summary>
-	private void FollowPairingLinkAwaitingUnlock(MarkerEleven unlocked)
+	private void FollowPairingLinkAwaitingUnlock(AccountUnlocked unlocked)
 	{
 		// The field is cleared before the replay. Because of this a link is followed at most once,
 		// even if the account is unlocked again.
@@ -479,7 +479,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		EncryptFVM = null;
 	}
 
-	public void StartProgress(MarkerSixteen startEvent)
+	public void StartProgress(ProgressStarted startEvent)
 	{
 		ValueProgress = null;
 		MaxProgress = null;
@@ -1077,7 +1077,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 
 	public void ImportAccount()
 	{
-		_eventAggregatorService.Publish(new MarkerSeventeen());
+		_eventAggregatorService.Publish(new AccountImportRequested());
 	}
 
 	private async Task InitializeUserProfileAsync()
@@ -1223,8 +1223,8 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 			_uncryptedKeyPair = uncrypted;
 			HeaderText = user_profile.Name;
 
-			_eventAggregatorService.Publish(new MarkerTwenty());
-			_eventAggregatorService.Publish(new MarkerEleven());
+			_eventAggregatorService.Publish(new AccountDataChanged());
+			_eventAggregatorService.Publish(new AccountUnlocked());
 			ConnectionChecker.EnsureStarted();
 
 			IsRegisterPopinVisible = false;
@@ -1298,8 +1298,8 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 			});
 
 
-			_eventAggregatorService.Publish(new MarkerTwenty());
-			_eventAggregatorService.Publish(new MarkerEleven());
+			_eventAggregatorService.Publish(new AccountDataChanged());
+			_eventAggregatorService.Publish(new AccountUnlocked());
 			IsPasswordPopupVisible = false;
 			HeaderText = user_profile.Name;
 			UserEmail = user_profile.Email;
@@ -1375,7 +1375,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 			await Task.Run(() => GenerateKeys(upgrades, currentProfile, password));
 
 			_userConnectionModelManager.SaveProfile(currentProfile);
-			_eventAggregatorService.Publish(new MarkerTwenty());
+			_eventAggregatorService.Publish(new AccountDataChanged());
 			Password = "";
 			var messages = new List<string>();
 			foreach (var upgrade in upgrades)
@@ -1434,7 +1434,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 	/// <summary>
 	/// Handles a request to migrate to post-quantum keys.
 	/// </summary>
-	private void OnKemMigrationRequested(MarkerSeven request)
+	private void OnKemMigrationRequested(KemMigrationRequested request)
 	{
 		// On platforms without ML-KEM, the user gets a notice instead of a proposal.
 		if (_cryptToolProvider.PostQuantumAgility.IsMlKemSupported() == false)
@@ -1623,7 +1623,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		return _cryptToolProvider.PostQuantumAgility.ExportPublicForBackup(RsaKeyType.Standard);
 	}
 
-	private void OpenSaveAccountOnLormetoPopup(MarkerThirteen saveAccountOnLormetoEvent)
+	private void OpenSaveAccountOnLormetoPopup(SaveAccountOnLormetoRequested saveAccountOnLormetoEvent)
 	{
 		IsContextFromResetPassword = false;
 		LastStatePopupNav = NavPopUpString;
@@ -1803,7 +1803,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 
 	public void ExportMyAccount()
 	{
-		_eventAggregatorService.Publish(new MarkerThree());
+		_eventAggregatorService.Publish(new AccountExportRequested());
 	}
 
 	public async Task SendEmailRecoverAccount()

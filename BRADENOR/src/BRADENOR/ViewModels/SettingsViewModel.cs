@@ -21,7 +21,7 @@ namespace BRADENOR.ViewModels;
 
 /// <summary>
 /// Backs the settings screen: download folder, language, inactivity timeout and an optional custom
-/// Google client id and secret. The custom key fields are filled only when MarkerEleven arrives,
+/// Google client id and secret. The custom key fields are filled only when AccountUnlocked arrives,
 /// not here.
 /// </summary>
 public class SettingsViewModel : ViewModelBase, ISettingsViewModel
@@ -73,11 +73,11 @@ public class SettingsViewModel : ViewModelBase, ISettingsViewModel
 
         // Until this message arrives, ClientId and SecretCode stay null, CanValidate is false and
         // the key visibility flags keep their defaults.
-        eventAggregator.Subscribe<MarkerEleven>(InitializeAsync);
+        eventAggregator.Subscribe<AccountUnlocked>(InitializeAsync);
         _eventAggregatorService.Subscribe<CloseDropDownMessage>(CloseForm);
     }
 
-    private async void InitializeAsync(MarkerEleven e)
+    private async void InitializeAsync(AccountUnlocked e)
     {
         // When the dictionary is null, both key fields keep their current values, but the
         // visibility flags below are still recomputed from ClientId.
@@ -213,7 +213,7 @@ public class SettingsViewModel : ViewModelBase, ISettingsViewModel
     }
 
     /// <summary>
-    /// Stores both values exactly as typed. MarkerOne makes UserArrayViewModel log out every Google
+    /// Stores both values exactly as typed. GoogleCustomKeysChanged makes UserArrayViewModel log out every Google
     /// Drive connection.
     /// </summary>
     public async Task ValidateCommand()
@@ -224,7 +224,7 @@ public class SettingsViewModel : ViewModelBase, ISettingsViewModel
         // setVisiblity reads CustomKeyExists, so the flag must be set first or the add-key panel
         // would reappear.
         setVisiblity(false);
-        _eventAggregatorService.Publish(new MarkerOne());
+        _eventAggregatorService.Publish(new GoogleCustomKeysChanged());
     }
 
     public async Task RedirectToLormeto()
@@ -284,7 +284,7 @@ public class SettingsViewModel : ViewModelBase, ISettingsViewModel
     }
 
     /// <summary>
-    /// Clears both stored values by writing null, then publishes MarkerOne so Google Drive
+    /// Clears both stored values by writing null, then publishes GoogleCustomKeysChanged so Google Drive
     /// connections are dropped, as after saving new keys.
     /// </summary>
     public async Task DeleteCustomKeys()
@@ -301,7 +301,7 @@ public class SettingsViewModel : ViewModelBase, ISettingsViewModel
         setVisiblity(false);
         IsButtonAddCustomKeyExists = true;
 
-        _eventAggregatorService.Publish(new MarkerOne());
+        _eventAggregatorService.Publish(new GoogleCustomKeysChanged());
     }
 
     private void CloseForm(CloseDropDownMessage e)

@@ -88,18 +88,18 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
         _fileDialogService = fileDialogService;
         _accountManager = accountManager;
 
-        _eventAggregatorService.Subscribe<MarkerTwenty>(_ => LoadUsers());
-        _eventAggregatorService.Subscribe<MarkerSeventeen>(_ => ImportUserAccount());
+        _eventAggregatorService.Subscribe<AccountDataChanged>(_ => LoadUsers());
+        _eventAggregatorService.Subscribe<AccountImportRequested>(_ => ImportUserAccount());
         _eventAggregatorService.Subscribe<ServiceOptions>(ToDoIfCertificatAdded);
         _eventAggregatorService.Subscribe<UserLogoutRequestedMessage>(a => LogoutUser(a.User));
         _eventAggregatorService.Subscribe<ItemHolder>(a => IsOffline = a.Item == SyncMode.Incremental);
-        _eventAggregatorService.Subscribe<MarkerThree>(a => ExportUserAccount());
+        _eventAggregatorService.Subscribe<AccountExportRequested>(a => ExportUserAccount());
 
         // Not awaited, so the constructor returns before the list and profile are filled.
         LoadUsers();
 
-        // SettingsViewModel publishes MarkerOne after custom Google keys are saved or deleted.
-        _eventAggregatorService.Subscribe<MarkerOne>(DisconnectGoogleDrive);
+        // SettingsViewModel publishes GoogleCustomKeysChanged after custom Google keys are saved or deleted.
+        _eventAggregatorService.Subscribe<GoogleCustomKeysChanged>(DisconnectGoogleDrive);
 
         _csrService = csrService;
     }
@@ -139,11 +139,11 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
         checkCertificate();
     }
 
-    public async void DisconnectGoogleDrive(MarkerOne e)
+    public async void DisconnectGoogleDrive(GoogleCustomKeysChanged e)
     {
-        // MarkerEight and MarkerNine bracket the logouts. Matches are copied out first, because
+        // BusyStarted and BusyEnded bracket the logouts. Matches are copied out first, because
         // LogoutUser removes entries from the collection being enumerated.
-        _eventAggregatorService.Publish(new MarkerEight());
+        _eventAggregatorService.Publish(new BusyStarted());
         var userConnectionTempList = new ObservableCollection<UserConnection>();
 
         foreach(var userConnection in _userConnections)
@@ -157,7 +157,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
         {
             await LogoutUser(userConnection);
         }
-        _eventAggregatorService.Publish(new MarkerNine());
+        _eventAggregatorService.Publish(new BusyEnded());
     }
 
     private async Task LogoutUser(UserConnection user)
@@ -368,7 +368,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
             // Updating the snapshot makes a later cancel restore the confirmed values.
             OldPhoneNumber = PhoneNumber;
             OldName = Name;
-            _eventAggregatorService.Publish(new MarkerTwo());
+            _eventAggregatorService.Publish(new ProfileEdited());
 
             EditProfil();
         }
@@ -461,7 +461,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
 
     public void SaveAccountOnLormeto()
     {
-        _eventAggregatorService.Publish(new MarkerThirteen());
+        _eventAggregatorService.Publish(new SaveAccountOnLormetoRequested());
     }
 
     public void VerifyAccount()
@@ -472,7 +472,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
 
     public void UpgradeToPostQuantum()
     {
-        _eventAggregatorService.Publish(new MarkerSeven());
+        _eventAggregatorService.Publish(new KemMigrationRequested());
     }
 
     /// <summary>

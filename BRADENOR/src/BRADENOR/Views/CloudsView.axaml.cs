@@ -82,7 +82,7 @@ public partial class CloudsView : UserControl
             MethodInfo connect = typeof(IUserDataService).GetMethod(nameof(IUserDataService.ConnectDrive))!.MakeGenericMethod(choice.DriveType);
             Func<Task<string>> path = () => navigation.InitializeAsync();
             await (Task)connect.Invoke(userData, new object[] { path })!;
-            Locator.Current.GetService<IMessageBus>()?.Publish(new MarkerTwenty());
+            Locator.Current.GetService<IMessageBus>()?.Publish(new AccountDataChanged());
         }
         catch (Exception ex)
         {

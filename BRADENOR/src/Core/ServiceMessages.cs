@@ -49,17 +49,17 @@ public class AccountCertificationRequiredEvent
 }
 
 /// <summary>A certificate was added to the profile: keys and groups are read again.</summary>
-public class ServiceOptions
+public class CertificateAdded
 {
 }
 
 /// <summary>The certificate request was sent.</summary>
-public class ExportOptions
+public class CertificateRequestSent
 {
 }
 
 /// <summary>The broker connection failed or was lost.</summary>
-public class NetworkOptions
+public class BrokerConnectionLost
 {
 }
 
@@ -69,12 +69,12 @@ public class FlagHolder
 }
 
 /// <summary>The user asks to change the password.</summary>
-public class CacheOptions
+public class ChangePasswordRequested
 {
 }
 
 /// <summary>The user asks to add an account.</summary>
-public class ProfileOptions
+public class AddAccountRequested
 {
 }
 

@@ -62,7 +62,7 @@ namespace App.Drives
             Avalonia.Threading.Dispatcher.UIThread.Post(() =>
             {
                 if (succeeded)
-                    this.messageBus.Publish(new ExportOptions());
+                    this.messageBus.Publish(new CertificateRequestSent());
                 else
                     this.messageBus.Publish(new LocalizedNotice(this.resourceManager.GetString(StringTable.cX())));
             });

@@ -39,7 +39,7 @@ public class GroupCatalog : IGroupService, IGroupFilter
         _eventBus = eventBus;
         _logger = logger;
         eventBus.A<AccountUnlocked>(OnSessionChanged, null);
-        eventBus.A<ServiceOptions>(OnKeysChanged, null);
+        eventBus.A<CertificateAdded>(OnKeysChanged, null);
         eventBus.A<CacheResetMessage>(OnCacheReset, null);
     }
 
@@ -360,7 +360,7 @@ public class GroupCatalog : IGroupService, IGroupFilter
         await Refresh();
     }
 
-    private async void OnKeysChanged(ServiceOptions e)
+    private async void OnKeysChanged(CertificateAdded e)
     {
         await Refresh();
     }

@@ -44,7 +44,7 @@ namespace BRADENOR.ViewModels
                 IsBusy = true;
             });
             // The bridge tells of a broken connection this way.
-            messageBus.Subscribe<NetworkOptions>(_ => CurrentStep = BridgeStep.Failed);
+            messageBus.Subscribe<BrokerConnectionLost>(_ => CurrentStep = BridgeStep.Failed);
         }
 
         public BridgeStep CurrentStep

@@ -200,7 +200,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		_eventAggregatorService.Subscribe<BusyStarted>(_ => IsSpinnerVisible = true);
 		_eventAggregatorService.Subscribe<BusyEnded>(_ => IsSpinnerVisible = false);
 		_eventAggregatorService.Subscribe<ImportedProfileSaved>(_ => SwitchPopInAfterImport());
-		_eventAggregatorService.Subscribe<ProfileOptions>(_ => SwitchComponentToAddAccount());
+		_eventAggregatorService.Subscribe<AddAccountRequested>(_ => SwitchComponentToAddAccount());
 		_eventAggregatorService.Subscribe<ItemHolder>(a => OnlineOrOfflineAction(a));
 		_eventAggregatorService.Subscribe<NameHolder>(a => SetComponent(a.Name));
 		_eventAggregatorService.Subscribe<DeletePopupShowEvent>(_ => IsDeletePopupVisible = true);
@@ -216,10 +216,10 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		_eventAggregatorService.Subscribe<CloseDropDownMessage>(CloseEncryptForPopup);
 		_eventAggregatorService.Subscribe<CryptoUserHolder>(OnTwoDifferentKeyEventCatch);
 		_eventAggregatorService.Subscribe<EncryptViewModelCreateEvent>(CreateEncryptViewModel);
-		_eventAggregatorService.Subscribe<ExportOptions>(CSRSent);
+		_eventAggregatorService.Subscribe<CertificateRequestSent>(CSRSent);
 		_eventAggregatorService.Subscribe<SaveAccountOnLormetoRequested>(OpenSaveAccountOnLormetoPopup);
 		_eventAggregatorService.Subscribe<AccountCertificationRequiredEvent>(AccountCertificationRequired);
-		_eventAggregatorService.Subscribe<CacheOptions>(OnChangePasswordRequested);
+		_eventAggregatorService.Subscribe<ChangePasswordRequested>(OnChangePasswordRequested);
 		// The Nextcloud gateway's hand-ons: the connect popup the file browser asks for, and the
 		// approval of a client signing in.
 		_eventAggregatorService.Subscribe<NextcloudClientConnectRequested>(_ => Dispatcher.UIThread.Post(() => Navigate<NextcloudClientConnectPopupViewModel>()));
@@ -290,7 +290,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		}
 	}
 
-	private void CSRSent(ExportOptions @event)
+	private void CSRSent(CertificateRequestSent @event)
 	{
 		Navigate<CertifRequestSentPopupViewModel>();
 	}
@@ -306,7 +306,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 		});
 	}
 
-	private void OnChangePasswordRequested(CacheOptions @event)
+	private void OnChangePasswordRequested(ChangePasswordRequested @event)
 	{
 		Navigate<ChangePasswordPopupViewModel>();
 	}
@@ -378,7 +378,7 @@ public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel, ICYDScre
 						a.OnClose = ProposeBackupUpdate;
 					});
 				});
-				_eventAggregatorService.Publish(new ServiceOptions());
+				_eventAggregatorService.Publish(new CertificateAdded());
 			}
 
 			if (action.Action == Constants.StartAction.REGISTERORGANIZATION)

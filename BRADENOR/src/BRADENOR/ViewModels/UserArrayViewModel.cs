@@ -90,7 +90,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
 
         _eventAggregatorService.Subscribe<AccountDataChanged>(_ => LoadUsers());
         _eventAggregatorService.Subscribe<AccountImportRequested>(_ => ImportUserAccount());
-        _eventAggregatorService.Subscribe<ServiceOptions>(ToDoIfCertificatAdded);
+        _eventAggregatorService.Subscribe<CertificateAdded>(ToDoIfCertificatAdded);
         _eventAggregatorService.Subscribe<UserLogoutRequestedMessage>(a => LogoutUser(a.User));
         _eventAggregatorService.Subscribe<ItemHolder>(a => IsOffline = a.Item == SyncMode.Incremental);
         _eventAggregatorService.Subscribe<AccountExportRequested>(a => ExportUserAccount());
@@ -134,7 +134,7 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
             VerifyAccountButtonText = _resourceManager.GetString("VerifyAccount");
     }
 
-    public void ToDoIfCertificatAdded(ServiceOptions e)
+    public void ToDoIfCertificatAdded(CertificateAdded e)
     {
         checkCertificate();
     }
@@ -441,12 +441,12 @@ public class UserArrayViewModel : ViewModelBase, IUserArrayViewModel
 
     public void OpenChangePasswordPopup()
     {
-        _eventAggregatorService.Publish(new CacheOptions());
+        _eventAggregatorService.Publish(new ChangePasswordRequested());
     }
 
     public void SwitchComponent()
     {
-        _eventAggregatorService.Publish(new ProfileOptions());
+        _eventAggregatorService.Publish(new AddAccountRequested());
     }
 
     public void Disconnect()

@@ -22,7 +22,7 @@ namespace BRADENOR.Services.Bridge
             _eventAggregator = eventAggregator;
             _eventAggregator.Subscribe<ItemHolder>(logInStatus => {
                 if(logInStatus.Item == SyncMode.Incremental) {
-                    _eventAggregator.Publish(new NetworkOptions());
+                    _eventAggregator.Publish(new BrokerConnectionLost());
                 }
             });
         }
@@ -42,7 +42,7 @@ namespace BRADENOR.Services.Bridge
                 invocation.ReturnValue = invocation.Method.Invoke(this._mqttClient, invocation.Arguments);
             } catch(Exception e)  {
                 if(e.InnerException != null && typeof(MqttCommunicationException).IsAssignableFrom(e.InnerException.GetType())) {
-                    _eventAggregator.Publish(new NetworkOptions());
+                    _eventAggregator.Publish(new BrokerConnectionLost());
                 }
                 throw;
             }
@@ -56,7 +56,7 @@ namespace BRADENOR.Services.Bridge
                 await _initMethod(_mqttClient);
             } catch(Exception e) {
                 _logger.LogWarning(e, "Mqtt Connection error");
-                _eventAggregator.Publish(new NetworkOptions());
+                _eventAggregator.Publish(new BrokerConnectionLost());
             }
            
         }

@@ -68,7 +68,7 @@ namespace BRADENOR.Services.Bridge
                 catch (Exception e)
                 {
                     _logger.LogWarning(e, "Error retrieving Confirm code or AES KEY ");
-                    _eventAggregatorService.Publish(new NetworkOptions());
+                    _eventAggregatorService.Publish(new BrokerConnectionLost());
                 }
                 return Task.CompletedTask;
             });

@@ -197,21 +197,18 @@ namespace App.Caching
                     result = await client.Upload(parentId, fileStream, fileName);
                 }
             }
-            catch (Exception)
+            finally
             {
-                try { System.IO.File.Delete(tmpFile); } catch (Exception) { }
-                throw;
-            }
+                // Failing to delete the temporary file is ignored so that a finished upload is still
+                // reported; such files may remain in the working folder.
+                try
+                {
+                    System.IO.File.Delete(tmpFile);
+                }
+                catch (Exception)
+                {
 
-            // Failing to delete the temporary file is ignored so that a finished upload is still
-            // reported; such files may remain in the working folder.
-            try
-            {
-                System.IO.File.Delete(tmpFile);
-            }
-            catch (Exception)
-            {
-
+                }
             }
 
             if (result == true)

@@ -72,10 +72,11 @@ namespace AuthCallback
             }
             HttpListenerContext context = await httpListener.GetContextAsync();
             byte[] _responseArray = Encoding.UTF8.GetBytes(Constants.Networking.RequestTreatedMsg);
+            // Keep-alive is turned off before the body write sends the headers.
+            context.Response.KeepAlive = false;
             context.Response.OutputStream.Write(_responseArray, 0, _responseArray.Length);
             // Response is finished before returning so the browser shows the page; the request
             // object remains readable afterwards.
-            context.Response.KeepAlive = false;
             context.Response.Close();
             return context.Request;
         }

@@ -82,4 +82,23 @@ public class BrowserSignInTests
     {
         await Assert.ThrowsAsync<Exception>(() => new LoopbackLogin(new CallbackListener(), "-1").RequestAuthorizationCode());
     }
+
+    [Fact]
+    public async Task TheCallbackPage_IsAnsweredWithConnectionClose()
+    {
+        var listener = new CallbackListener();
+        listener.StartListening();
+        try
+        {
+            var request = listener.GetOneRequestAsync();
+            using var client = new HttpClient();
+            using var response = await client.GetAsync(listener.CallbackUri + "?code=c");
+            Assert.Equal("c", (await request).QueryString["code"]);
+            Assert.True(response.Headers.ConnectionClose);
+        }
+        finally
+        {
+            listener.StopListening();
+        }
+    }
 }

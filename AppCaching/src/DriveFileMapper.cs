@@ -45,9 +45,10 @@ namespace App.Caching
                 // separator has no parent path and gets null.
                 var separatorIndex = result.Id.LastIndexOf(StringTable.GetStringAlt01());
                 result.ParentId = separatorIndex >= 0 ? result.Id.Remove(separatorIndex) : null;
-                // The extension is the text after the last dot, lower-cased; a name without a dot
-                // yields the whole name.
-                result.Extension = result.Id.ToLower().Split(StringTable.GetStringAlt21()).Last();
+                // The extension is the text after the last dot of the file's own name, lower-cased;
+                // a name without a dot has none.
+                var fileName = result.Id[(separatorIndex + 1)..].ToLower();
+                result.Extension = fileName.Contains(StringTable.GetStringAlt21()) ? fileName.Split(StringTable.GetStringAlt21()).Last() : null;
             }
 
             // Folders get no extension even when their name contains a dot.

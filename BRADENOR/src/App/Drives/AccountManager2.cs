@@ -82,20 +82,20 @@ public class AccountManager2 : IUserDataService
     public async Task<UserConnection> ConnectDrive<T>(Func<Task<string?>>? path) where T : IDriveType
     {
         _messageBus.SendMessage(new BusyStarted());
-        //Set the default client
-        var userConnection = CreateUserConnection();
-        var driveClient = _driveClientProvider.Provide<IDriveClient<T>>();
-        if (driveClient is IPreparableDriveClient preparableDriveClient)
-        {
-            // A preparable client needs a home path first. Here the path callback must not be
-            // null, and a null result stops the connection.
-            var p = await path!();
-            if (p == null) throw new Exception(StringTable.EmptyHomePath());
-            preparableDriveClient.PrepareDrive(p);
-        }
-        userConnection.DriveClient = driveClient;
         try
         {
+            //Set the default client
+            var userConnection = CreateUserConnection();
+            var driveClient = _driveClientProvider.Provide<IDriveClient<T>>();
+            if (driveClient is IPreparableDriveClient preparableDriveClient)
+            {
+                // A preparable client needs a home path first. Here the path callback must not be
+                // null, and a null result stops the connection.
+                var p = await path!();
+                if (p == null) throw new Exception(StringTable.EmptyHomePath());
+                preparableDriveClient.PrepareDrive(p);
+            }
+            userConnection.DriveClient = driveClient;
             //Connect user to drive
             var accessToken = await userConnection.DriveClient.SetAccessToken(null);
             userConnection.AccessToken = accessToken;

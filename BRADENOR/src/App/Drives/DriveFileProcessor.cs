@@ -390,6 +390,7 @@ public class DriveFileProcessor : FileManager
                         logger.LogWarning(exception.ToString());
                     }
                 };
+                process.EnableRaisingEvents = true;
                 process.Exited += exitHandler;
                 process.Start();
                 if (StringNormalizationExtensions.Normalize(openedExtension) != Locator.Current.GetService<IConfiguration>()[StringTable.Ll()])

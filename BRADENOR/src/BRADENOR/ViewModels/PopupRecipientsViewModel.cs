@@ -357,9 +357,13 @@ namespace BRADENOR.ViewModels
             }
 
             // Drive permissions are applied before the file is re-encrypted. A failed
-            // re-encryption therefore leaves the drive permissions already changed.
-            await UpdateFileContactsPermissions(SelectedFilePermissionList, InitialSelectedFilePermissionList);
-            await UpdateFileContactsPermissions(SelectedFileOutDrivePermissions, InitialSelectedFileOutDrivePermissions);
+            // re-encryption therefore leaves the drive permissions already changed, and a failed
+            // permission change stops the share with the popup open.
+            if (!await UpdateFileContactsPermissions(SelectedFilePermissionList, InitialSelectedFilePermissionList) ||
+                !await UpdateFileContactsPermissions(SelectedFileOutDrivePermissions, InitialSelectedFileOutDrivePermissions))
+            {
+                return;
+            }
 
             // Only the drive list supplies the public keys. Guests are passed to the re-encryption
             // by e-mail.
@@ -513,7 +517,8 @@ namespace BRADENOR.ViewModels
         /// </summary>
         /// <param name="newPermissions">The current recipient list.</param>
         /// <param name="oldPermissions">The initial recipient list.</param>
-        private async Task UpdateFileContactsPermissions(ObservableCollection<ContactFilePermission> newPermissions, List<ContactFilePermission> oldPermissions)
+        /// <returns>False when a drive call failed.</returns>
+        private async Task<bool> UpdateFileContactsPermissions(ObservableCollection<ContactFilePermission> newPermissions, List<ContactFilePermission> oldPermissions)
         {
             List<ContactFilePermission> contactsToRemove = new();
             try
@@ -544,13 +549,16 @@ namespace BRADENOR.ViewModels
                         }
                     }
                 }
-                // Revocation runs after all updates. An exception at any point is logged, and the
-                // rest of the loop is skipped.
+                // Revocation runs after all updates. An exception at any point is logged and
+                // reported, and the rest of the loop is skipped.
                 await RevokeFileAccess(contactsToRemove);
+                return true;
             }
             catch (Exception e)
             {
                 _logger.LogError("Error while updating file permission : " + e.ToString());
+                _eventAggregatorService.GetEvent<LocalizedNotice>(new LocalizedNotice("ErrorMessage"));
+                return false;
             }
         }
 
